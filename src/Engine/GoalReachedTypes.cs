@@ -1,0 +1,8 @@
+namespace ActivityTracker.Engine
+{
+	public enum GoalReachedTypes
+	{
+		GoalReached,
+		GoalHalfReached
+	}
+}

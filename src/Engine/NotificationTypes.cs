@@ -1,0 +1,10 @@
+namespace ActivityTracker.Engine
+{
+	public enum NotificationTypes
+	{
+		Ongoing,
+		Daily,
+		DailyProgress,
+		Weekly
+	}
+}
