@@ -25,7 +25,7 @@ using ActivityTracker.Interface;
 namespace ActivityTracker.Engine
 {
 	[Activity (Label = "GoogleFit", Theme = "@style/Theme.Transparent")]
-	internal class GoogleFit : Activity, IResultCallback {
+	internal class GoogleFit : Android.App.Activity, IResultCallback {
 
 		System.Timers.Timer timer;
 		System.DateTime unixEpoch;

@@ -16,7 +16,6 @@ using Java.Interop;
 using Math = System.Math;
 
 using Android.Support.V4.App;
-using ActivityTracker.Helpers;
 
 namespace ActivityTracker.Engine
 {
@@ -95,7 +94,7 @@ namespace ActivityTracker.Engine
             // The density is rounded before multiplying, so tiles are always a whole multiple of
             // 35 px. For example, a density of 2.625 rounds to 3, giving 105 px tiles.
             float tileSize = 35 * (int)Math.Round(displayDensity);
-            Bitmap icons = Toolkit.GetIconsMainBitmap(context, opt, darkTheme: false);
+            Bitmap icons = Toolkit.GetIconsMainBitmap(context, opt, biggestSize: false);
 
             iconApp = BitmapFactory.DecodeResource(context.Resources, Resource.Mipmap.ic_launcher, opt);
             // The sheet's first row holds four tiles in the order steps, calories, distance and

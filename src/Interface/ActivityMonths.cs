@@ -17,8 +17,7 @@ using Android.Widget;
 using ActivityTracker.Business;
 using ActivityTracker.Engine;
 
-using Toolkit;
-using Source.General;
+using static ActivityTracker.Toolkit;
 
 namespace ActivityTracker.Interface
 {
@@ -86,7 +85,7 @@ namespace ActivityTracker.Interface
 				RegisterReceiver(broadcastReceiver, new IntentFilter("PauseAds"));
 				broadcastReceiver.PauseAdsReceived += (sender, e) =>
 				{
-					Toolkit.Toolkit.Log("ActivityMonths.PauseAds");
+					Toolkit.Log("ActivityMonths.PauseAds");
 					AdContainer.Visibility = ViewStates.Invisible;
 					AdContainer.Alpha = 0f;
 					// The pause broadcast only removes the banner space if the user has upgraded
@@ -102,7 +101,7 @@ namespace ActivityTracker.Interface
 				RegisterReceiver(broadcastReceiver, new IntentFilter("ResumeAds"));
 				broadcastReceiver.ResumeAdsReceived += (sender, e) =>
 				{
-					Toolkit.Toolkit.Log("ActivityMonths.ResumeAds");
+					Toolkit.Log("ActivityMonths.ResumeAds");
 					InitAdBanner();
 				};
 			}
@@ -129,7 +128,7 @@ namespace ActivityTracker.Interface
 
 			BitmapFactory.Options options = new BitmapFactory.Options();
 			options.InScaled = false;
-			Bitmap icons = Toolkit.Toolkit.GetIconsBitmap(this, options);
+			Bitmap icons = Toolkit.GetIconsBitmap(this, options);
 
 			float scaledDensity = (float)Math.Round(Resources.DisplayMetrics.ScaledDensity);
 			float iconSize = 30 * scaledDensity;
@@ -188,8 +187,8 @@ namespace ActivityTracker.Interface
 				// Example: 12345 steps rounds to 12.3, shown as "12.3K".
 				double stepsInThousands = Math.Round(((double)steps / 1000.0), 1);
 				castleDataSteps[i] = ($"{stepsInThousands}K");
-				castleDataDistance[i] = Toolkit.Toolkit.FormatNumberByRegion(this, (float)(Math.Round(Toolkit.Toolkit.DistanceFromSteps(steps), 1)), 0);
-				castleDataCalories[i] = Toolkit.Toolkit.FormatNumberByRegion(this, (int)(Math.Round(Toolkit.Toolkit.CaloriesFromSteps(steps))));
+				castleDataDistance[i] = Toolkit.FormatNumberByRegion(this, (float)(Math.Round(Toolkit.DistanceFromSteps(steps), 1)), 0);
+				castleDataCalories[i] = Toolkit.FormatNumberByRegion(this, (int)(Math.Round(Toolkit.CaloriesFromSteps(steps))));
 				castleDataBottomText[i] = ($"{monthNumber}/{yearNumber}");
 			}
 
@@ -197,12 +196,12 @@ namespace ActivityTracker.Interface
 			labelInformationType = FindViewById<TextView>(Resource.Id.LabelInformationType);
 
 			labelTitle.Text = Resources.GetString(Resource.String.months);
-			labelTitle.Typeface = Toolkit.Toolkit.AvenirDemiBoldFont(this);
+			labelTitle.Typeface = Toolkit.AvenirDemiBoldFont(this);
 			labelTitle.SetTextSize(ComplexUnitType.Sp, 25);
 			labelTitle.SetTextColor(Color.White);
 
 			labelInformationType.Text = Resources.GetString(Resource.String.steps);
-			labelInformationType.Typeface = Toolkit.Toolkit.AvenirMediumFont(this);
+			labelInformationType.Typeface = Toolkit.AvenirMediumFont(this);
 			labelInformationType.SetTextSize(ComplexUnitType.Sp, 20);
 			labelInformationType.SetTextColor(Color.White);
 
@@ -374,7 +373,7 @@ namespace ActivityTracker.Interface
 
 		private void OnScrollReachedLeftLimit(object sender, EventArgs e)
 		{
-			Toolkit.Toolkit.Log("Max Left");
+			Toolkit.Log("Max Left");
 
 			// Fourteen or fewer months are all drawn in the first batch, so there is nothing more
 			// to load.
@@ -443,7 +442,7 @@ namespace ActivityTracker.Interface
 
 		void InitAdBanner()
 		{
-			Toolkit.Toolkit.Log("");
+			Toolkit.Log("");
 
 			AdContainer = FindViewById<LinearLayout>(Resource.Id.AdContainer);
 
@@ -501,7 +500,7 @@ namespace ActivityTracker.Interface
 
 			public override void OnAdLoaded()
 			{
-				Toolkit.Toolkit.Log("ActivityMonths.AdListener");
+				Toolkit.Log("ActivityMonths.AdListener");
 				base.OnAdLoaded();
 				// Ad callbacks may not arrive on the UI thread, so view changes are posted to it.
 				main.RunOnUiThread(() =>
@@ -513,7 +512,7 @@ namespace ActivityTracker.Interface
 
 			public override void OnAdFailedToLoad(int errorCode)
 			{
-				Toolkit.Toolkit.Log("ActivityMonths.AdListener");
+				Toolkit.Log("ActivityMonths.AdListener");
 				main.RunOnUiThread(() =>
 				{
 					main.AdContainer.Visibility = ViewStates.Invisible;

@@ -19,7 +19,7 @@ using Android.Widget;
 
 using Android.Support.Design.Widget;
 using Android.Support.V7.App;
-using Android.Support.V7.Preference;
+using Android.Support.V7.Preferences;
 
 using Android.Net;
 using Android.Provider;
@@ -28,7 +28,7 @@ using Plugin.InAppBilling;
 using Java.IO;
 using ActivityTracker.Engine;
 using static ActivityTracker.Interface.ActivitySettings;
-using Toolkit = ActivityTracker.Interface.Toolkit;
+using Toolkit = ActivityTracker.Toolkit;
 
 namespace ActivityTracker.Interface
 {

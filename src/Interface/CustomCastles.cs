@@ -11,7 +11,6 @@ using Android.Util;
 using Android.Views;
 using Android.Views.Animations;
 
-using ActivityTracker.Helpers;
 using ActivityTracker.Engine;
 using Android.Text;
 

@@ -1,0 +1,53 @@
+// Stand-in for Xamarin.GooglePlayServices.Ads: Android.Gms.Ads (AdView, AdRequest, AdListener) - members the app calls, plain.
+using System;
+using Android.Content;
+using Android.Util;
+using Android.Views;
+
+namespace Android.Gms.Ads
+{
+    public sealed class AdRequest : Java.Lang.Object
+    {
+        private AdRequest() { }
+
+        public sealed class Builder : Java.Lang.Object
+        {
+            public Builder() { }
+            public AdRequest Build() { return new AdRequest(); }
+        }
+    }
+
+    public abstract class AdListener : Java.Lang.Object
+    {
+        public AdListener() { }
+        public virtual void OnAdLoaded() { }
+        public virtual void OnAdFailedToLoad(int errorCode) { }
+    }
+
+    public class BaseAdView : ViewGroup
+    {
+        private AdRequest request;
+
+        public BaseAdView(Context context) : base(context) { }
+        public BaseAdView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public BaseAdView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
+
+        public AdListener AdListener { get; set; }
+        public string AdUnitId { get; set; }
+        internal AdRequest Request { get { return request; } }
+
+        public void LoadAd(AdRequest adRequest) { request = adRequest; }
+        public void Pause() { }
+        public void Resume() { }
+        public void Destroy() { }
+
+        protected override void OnLayout(bool changed, int l, int t, int r, int b) { }
+    }
+
+    public sealed class AdView : BaseAdView
+    {
+        public AdView(Context context) : base(context) { }
+        public AdView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public AdView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
+    }
+}

@@ -1,0 +1,441 @@
+// Stand-in for Xamarin.GooglePlayServices.Fitness: Android.Gms.Fitness(.Data, .Request, .Result) (FitnessClass, DataType, Field, DataSource, DataPoint, DataSet, Bucket, Value, DataReadRequest, DataReadResult...) - members the app calls, plain; data kept in real fields.
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using Android.Gms.Common.Apis;
+using Android.Gms.Fitness.Data;
+using Android.Gms.Fitness.Request;
+using Android.Runtime;
+using Java.Util.Concurrent;
+
+namespace Android.Gms.Fitness
+{
+    public interface IHistoryApi : IJavaObject
+    {
+        PendingResult ReadData(GoogleApiClient client, DataReadRequest request);
+    }
+
+    public interface IRecordingApi : IJavaObject
+    {
+        PendingResult ListSubscriptions(GoogleApiClient client);
+    }
+
+    public static class FitnessClass
+    {
+        public static readonly Api HISTORY_API = new Api("Fitness.HISTORY_API");
+        public static readonly Api RECORDING_API = new Api("Fitness.RECORDING_API");
+        public static readonly Scope ScopeActivityRead = new Scope("https://www.googleapis.com/auth/fitness.activity.read");
+        public static readonly IHistoryApi HistoryApi = new HistoryApiImpl();
+        public static readonly IRecordingApi RecordingApi = new RecordingApiImpl();
+
+        private sealed class HistoryApiImpl : Java.Lang.Object, IHistoryApi
+        {
+            public PendingResult ReadData(GoogleApiClient client, DataReadRequest request) { return new PendingResult(); }
+        }
+
+        private sealed class RecordingApiImpl : Java.Lang.Object, IRecordingApi
+        {
+            public PendingResult ListSubscriptions(GoogleApiClient client) { return new PendingResult(); }
+        }
+    }
+}
+
+namespace Android.Gms.Fitness.Data
+{
+    public sealed class Field : Java.Lang.Object
+    {
+        public const int FormatInt32 = 1;
+        public const int FormatFloat = 2;
+        public const int FormatString = 3;
+        public const int FormatMap = 4;
+
+        public static readonly Field FieldSteps = new Field("steps", FormatInt32);
+        public static readonly Field FieldActivity = new Field("activity", FormatInt32);
+        public static readonly Field FieldDuration = new Field("duration", FormatInt32);
+        public static readonly Field FieldNumSegments = new Field("num_segments", FormatInt32);
+
+        private Field(string name, int format) { Name = name; Format = format; }
+
+        public string Name { get; }
+        public int Format { get; }
+
+        public override bool Equals(object obj) { return obj is Field f && f.Name == Name && f.Format == Format; }
+        public override int GetHashCode() { return Name.GetHashCode(); }
+        public override string ToString() { return Name + "(" + (Format == FormatInt32 ? "i" : "f") + ")"; }
+    }
+
+    public sealed class DataType : Java.Lang.Object
+    {
+        public static readonly DataType TypeStepCountDelta = new DataType("com.google.step_count.delta", Field.FieldSteps);
+        public static readonly DataType TypeActivitySegment = new DataType("com.google.activity.segment", Field.FieldActivity);
+        public static readonly DataType AggregateStepCountDelta = TypeStepCountDelta;
+        public static readonly DataType AggregateActivitySummary = new DataType("com.google.activity.summary", Field.FieldActivity, Field.FieldDuration, Field.FieldNumSegments);
+
+        private DataType(string name, params Field[] fields)
+        {
+            Name = name;
+            Fields = new ReadOnlyCollection<Field>(fields);
+        }
+
+        public string Name { get; }
+        public IList<Field> Fields { get; }
+
+        public int IndexOf(Field field)
+        {
+            int i = Fields.IndexOf(field);
+            if (i < 0) throw new Java.Lang.IllegalArgumentException(field + " not a field of " + this);
+            return i;
+        }
+
+        public override string ToString() { return "DataType{" + Name + "[" + string.Join(", ", Fields) + "]}"; }
+    }
+
+    public sealed class Value : Java.Lang.Object
+    {
+        private int intValue;
+        private float floatValue;
+
+        internal Value(int format) { Format = format; }
+
+        public int Format { get; }
+        public bool IsSet { get; private set; }
+
+        public int AsInt()
+        {
+            if (Format != Field.FormatInt32) throw new Java.Lang.IllegalStateException("Value is not in int format");
+            return intValue;
+        }
+
+        public float AsFloat()
+        {
+            if (Format != Field.FormatFloat) throw new Java.Lang.IllegalStateException("Value is not in float format");
+            return floatValue;
+        }
+
+        public void SetInt(int value)
+        {
+            if (Format != Field.FormatInt32) throw new Java.Lang.IllegalStateException("Attempting to set an int value to a field that is not in INT32 format.  Please check the data type definition and use the right format.");
+            intValue = value;
+            IsSet = true;
+        }
+
+        public void SetFloat(float value)
+        {
+            if (Format != Field.FormatFloat) throw new Java.Lang.IllegalStateException("Attempting to set an float value to a field that is not in FLOAT format.  Please check the data type definition and use the right format.");
+            floatValue = value;
+            IsSet = true;
+        }
+
+        public override string ToString()
+        {
+            if (!IsSet) return "unset";
+            return Format == Field.FormatInt32 ? intValue.ToString() : floatValue.ToString(System.Globalization.CultureInfo.InvariantCulture);
+        }
+    }
+
+    public sealed class DataSource : Java.Lang.Object
+    {
+        public const int TypeRaw = 0;
+        public const int TypeDerived = 1;
+
+        private DataSource(Builder builder)
+        {
+            DataType = builder.dataType;
+            Type = builder.type;
+            StreamName = builder.streamName ?? "";
+            AppPackageName = builder.appPackageName;
+        }
+
+        public DataType DataType { get; }
+        public int Type { get; }
+        public string StreamName { get; }
+        public string AppPackageName { get; }
+        public string StreamIdentifier
+        {
+            get
+            {
+                string typeName = Type == TypeRaw ? "raw" : "derived";
+                string id = typeName + ":" + DataType.Name;
+                if (AppPackageName != null) id += ":" + AppPackageName;
+                if (StreamName.Length > 0) id += ":" + StreamName;
+                return id;
+            }
+        }
+
+        public override bool Equals(object obj) { return obj is DataSource s && s.StreamIdentifier == StreamIdentifier; }
+        public override int GetHashCode() { return StreamIdentifier.GetHashCode(); }
+        public override string ToString() { return "DataSource{" + StreamIdentifier + "}"; }
+
+        public sealed class Builder : Java.Lang.Object
+        {
+            internal DataType dataType;
+            internal int type = -1;
+            internal string streamName;
+            internal string appPackageName;
+
+            public Builder() { }
+
+            public Builder SetDataType(DataType dataType) { this.dataType = dataType; return this; }
+            public Builder SetType(int type) { this.type = type; return this; }
+            public Builder SetStreamName(string streamName) { this.streamName = streamName; return this; }
+            public Builder SetAppPackageName(string packageName) { appPackageName = packageName; return this; }
+
+            public DataSource Build()
+            {
+                if (dataType == null) throw new Java.Lang.IllegalStateException("Must set data type");
+                if (type < 0) throw new Java.Lang.IllegalStateException("Must set data source type");
+                return new DataSource(this);
+            }
+        }
+    }
+
+    public sealed class DataPoint : Java.Lang.Object
+    {
+        private readonly Value[] values;
+        private long startTimeNanos;
+        private long endTimeNanos;
+
+        private DataPoint(DataSource dataSource)
+        {
+            DataSource = dataSource;
+            IList<Field> fields = dataSource.DataType.Fields;
+            values = new Value[fields.Count];
+            for (int i = 0; i < values.Length; i++) values[i] = new Value(fields[i].Format);
+        }
+
+        public static DataPoint Create(DataSource dataSource) { return new DataPoint(dataSource); }
+
+        public DataSource DataSource { get; }
+        public DataType DataType { get { return DataSource.DataType; } }
+
+        public Value GetValue(Field field) { return values[DataType.IndexOf(field)]; }
+
+        public long GetStartTime(TimeUnit timeUnit) { return timeUnit.Convert(startTimeNanos, TimeUnit.Nanoseconds); }
+        public long GetEndTime(TimeUnit timeUnit) { return timeUnit.Convert(endTimeNanos, TimeUnit.Nanoseconds); }
+        public long GetTimestamp(TimeUnit timeUnit) { return timeUnit.Convert(endTimeNanos, TimeUnit.Nanoseconds); }
+
+        public DataPoint SetTimeInterval(long startTime, long endTime, TimeUnit timeUnit)
+        {
+            startTimeNanos = timeUnit.ToNanos(startTime);
+            endTimeNanos = timeUnit.ToNanos(endTime);
+            return this;
+        }
+
+        public DataPoint SetTimestamp(long timestamp, TimeUnit timeUnit)
+        {
+            endTimeNanos = timeUnit.ToNanos(timestamp);
+            return this;
+        }
+
+        public override string ToString()
+        {
+            return "DataPoint{" + string.Join<Value>(",", values) + "@[" + startTimeNanos + ", " + endTimeNanos + "](" + DataSource.StreamIdentifier + ")}";
+        }
+    }
+
+    public sealed class DataSet : Java.Lang.Object
+    {
+        private readonly List<DataPoint> dataPoints = new List<DataPoint>();
+
+        private DataSet(DataSource dataSource) { DataSource = dataSource; }
+
+        public static DataSet Create(DataSource dataSource) { return new DataSet(dataSource); }
+
+        public DataSource DataSource { get; }
+        public DataType DataType { get { return DataSource.DataType; } }
+        public IList<DataPoint> DataPoints { get { return dataPoints.AsReadOnly(); } }
+        public bool IsEmpty { get { return dataPoints.Count == 0; } }
+
+        public DataPoint CreateDataPoint() { return DataPoint.Create(DataSource); }
+
+        public void Add(DataPoint dataPoint)
+        {
+            if (!dataPoint.DataSource.Equals(DataSource)) throw new Java.Lang.IllegalArgumentException("Conflicting data sources found " + dataPoint.DataSource + " vs " + DataSource);
+            dataPoints.Add(dataPoint);
+        }
+
+        public override string ToString() { return "DataSet{" + DataSource.StreamIdentifier + " " + dataPoints.Count + " points}"; }
+    }
+
+    public sealed class Bucket : Java.Lang.Object
+    {
+        public const int TypeTime = 1;
+        public const int TypeSession = 2;
+        public const int TypeActivityType = 3;
+        public const int TypeActivitySegment = 4;
+
+        private readonly long startTimeMillis;
+        private readonly long endTimeMillis;
+
+        internal Bucket(long startTimeMillis, long endTimeMillis, int bucketType, IList<DataSet> dataSets)
+        {
+            this.startTimeMillis = startTimeMillis;
+            this.endTimeMillis = endTimeMillis;
+            BucketType = bucketType;
+            DataSets = new ReadOnlyCollection<DataSet>(new List<DataSet>(dataSets));
+        }
+
+        public int BucketType { get; }
+        public IList<DataSet> DataSets { get; }
+
+        public long GetStartTime(TimeUnit timeUnit) { return timeUnit.Convert(startTimeMillis, TimeUnit.Milliseconds); }
+        public long GetEndTime(TimeUnit timeUnit) { return timeUnit.Convert(endTimeMillis, TimeUnit.Milliseconds); }
+
+        public DataSet GetDataSet(DataType dataType)
+        {
+            foreach (DataSet set in DataSets)
+            {
+                if (set.DataType.Equals(dataType)) return set;
+            }
+            return null;
+        }
+
+        public override string ToString() { return "Bucket{" + startTimeMillis + "-" + endTimeMillis + ", " + DataSets.Count + " data sets}"; }
+    }
+
+    public sealed class Subscription : Java.Lang.Object
+    {
+        internal Subscription(DataSource dataSource, DataType dataType)
+        {
+            DataSource = dataSource;
+            this.dataType = dataType;
+        }
+
+        private readonly DataType dataType;
+
+        public DataSource DataSource { get; }
+        public DataType DataType { get { return dataType ?? DataSource?.DataType; } }
+
+        public override string ToString() { return "Subscription{" + (DataSource != null ? DataSource.ToString() : DataType.Name) + "}"; }
+    }
+}
+
+namespace Android.Gms.Fitness.Request
+{
+    public interface IOnDataPointListener : IJavaObject
+    {
+        void OnDataPoint(DataPoint dataPoint);
+    }
+
+    public sealed class DataReadRequest : Java.Lang.Object
+    {
+        private readonly long startTimeMillis;
+        private readonly long endTimeMillis;
+        private readonly long bucketDurationMillis;
+        private readonly bool serverQueriesEnabled;
+
+        private DataReadRequest(Builder builder)
+        {
+            startTimeMillis = builder.startTimeMillis;
+            endTimeMillis = builder.endTimeMillis;
+            bucketDurationMillis = builder.bucketDurationMillis;
+            serverQueriesEnabled = builder.serverQueriesEnabled;
+            BucketType = builder.bucketType;
+            AggregatedDataTypes = builder.aggregatedDataTypes.AsReadOnly();
+            AggregatedDataSources = builder.aggregatedDataSources.AsReadOnly();
+        }
+
+        public int BucketType { get; }
+        public IList<DataType> AggregatedDataTypes { get; }
+        public IList<DataSource> AggregatedDataSources { get; }
+        internal bool ServerQueriesEnabled { get { return serverQueriesEnabled; } }
+
+        public long GetStartTime(TimeUnit timeUnit) { return timeUnit.Convert(startTimeMillis, TimeUnit.Milliseconds); }
+        public long GetEndTime(TimeUnit timeUnit) { return timeUnit.Convert(endTimeMillis, TimeUnit.Milliseconds); }
+        public long GetBucketDuration(TimeUnit timeUnit) { return timeUnit.Convert(bucketDurationMillis, TimeUnit.Milliseconds); }
+
+        public override string ToString()
+        {
+            return "DataReadRequest{" + startTimeMillis + "-" + endTimeMillis + ", bucket " + BucketType + "/" + bucketDurationMillis + "ms, " + AggregatedDataSources.Count + " sources, " + AggregatedDataTypes.Count + " types}";
+        }
+
+        public sealed class Builder : Java.Lang.Object
+        {
+            internal long startTimeMillis;
+            internal long endTimeMillis;
+            internal long bucketDurationMillis;
+            internal int bucketType;
+            internal bool serverQueriesEnabled;
+            internal readonly List<DataType> aggregatedDataTypes = new List<DataType>();
+            internal readonly List<DataSource> aggregatedDataSources = new List<DataSource>();
+
+            public Builder() { }
+
+            public Builder Aggregate(DataSource dataSource, DataType outputDataType)
+            {
+                if (!aggregatedDataSources.Contains(dataSource)) aggregatedDataSources.Add(dataSource);
+                return this;
+            }
+
+            public Builder Aggregate(DataType inputDataType, DataType outputDataType)
+            {
+                if (!aggregatedDataTypes.Contains(inputDataType)) aggregatedDataTypes.Add(inputDataType);
+                return this;
+            }
+
+            public Builder BucketByTime(int duration, TimeUnit timeUnit)
+            {
+                if (duration <= 0) throw new Java.Lang.IllegalArgumentException("Must specify a valid minimum duration for an activity segment: " + duration);
+                bucketType = Bucket.TypeTime;
+                bucketDurationMillis = timeUnit.ToMillis(duration);
+                return this;
+            }
+
+            public Builder SetTimeRange(long start, long end, TimeUnit timeUnit)
+            {
+                startTimeMillis = timeUnit.ToMillis(start);
+                endTimeMillis = timeUnit.ToMillis(end);
+                return this;
+            }
+
+            public Builder EnableServerQueries() { serverQueriesEnabled = true; return this; }
+
+            public DataReadRequest Build()
+            {
+                if (aggregatedDataTypes.Count == 0 && aggregatedDataSources.Count == 0) throw new Java.Lang.IllegalStateException("Must add at least one data source (aggregated or detailed)");
+                if (startTimeMillis <= 0) throw new Java.Lang.IllegalStateException("Invalid start time: " + startTimeMillis);
+                if (endTimeMillis <= 0 || endTimeMillis <= startTimeMillis) throw new Java.Lang.IllegalStateException("Invalid end time: " + endTimeMillis);
+                if (bucketType == 0) throw new Java.Lang.IllegalStateException("Must specify a valid bucketing strategy while requesting aggregation");
+                return new DataReadRequest(this);
+            }
+        }
+    }
+}
+
+namespace Android.Gms.Fitness.Result
+{
+    public sealed class DataReadResult : Java.Lang.Object, IResult
+    {
+        internal DataReadResult(IList<Bucket> buckets, IList<DataSet> dataSets, Statuses status)
+        {
+            Buckets = new ReadOnlyCollection<Bucket>(new List<Bucket>(buckets));
+            DataSets = new ReadOnlyCollection<DataSet>(new List<DataSet>(dataSets));
+            Status = status;
+        }
+
+        public IList<Bucket> Buckets { get; }
+        public IList<DataSet> DataSets { get; }
+        public Statuses Status { get; }
+
+        public DataSet GetDataSet(DataType dataType)
+        {
+            foreach (DataSet set in DataSets)
+            {
+                if (set.DataType.Equals(dataType)) return set;
+            }
+            return null;
+        }
+    }
+
+    public sealed class ListSubscriptionsResult : Java.Lang.Object, IResult
+    {
+        internal ListSubscriptionsResult(IList<Subscription> subscriptions, Statuses status)
+        {
+            Subscriptions = new ReadOnlyCollection<Subscription>(new List<Subscription>(subscriptions));
+            Status = status;
+        }
+
+        public IList<Subscription> Subscriptions { get; }
+        public Statuses Status { get; }
+    }
+}

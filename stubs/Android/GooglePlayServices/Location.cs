@@ -1,0 +1,116 @@
+// Stand-in for Xamarin.GooglePlayServices.Location: Android.Gms.Location (ActivityRecognitionClient, ActivityRecognitionResult, DetectedActivity) - members the app calls, plain; data kept in real fields.
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using Android.App;
+using Android.Content;
+using Android.Gms.Common.Apis;
+using Android.Gms.Tasks;
+using Android.OS;
+
+namespace Android.Gms.Location
+{
+    public class DetectedActivity : Java.Lang.Object
+    {
+        public const int InVehicle = 0;
+        public const int OnBicycle = 1;
+        public const int OnFoot = 2;
+        public const int Still = 3;
+        public const int Unknown = 4;
+        public const int Tilting = 5;
+        public const int Walking = 7;
+        public const int Running = 8;
+
+        public DetectedActivity(int activityType, int confidence) { Type = activityType; Confidence = confidence; }
+
+        public int Type { get; }
+        public int Confidence { get; }
+
+        public override string ToString() { return "DetectedActivity [type=" + Type + ", confidence=" + Confidence + "]"; }
+    }
+
+    public class ActivityRecognitionResult : Java.Lang.Object, IParcelable
+    {
+        internal const string ExtraActivityResult = "com.google.android.location.internal.EXTRA_ACTIVITY_RESULT";
+
+        public ActivityRecognitionResult(DetectedActivity mostProbableActivity, long time, long elapsedRealtimeMillis)
+            : this(new List<DetectedActivity> { mostProbableActivity }, time, elapsedRealtimeMillis) { }
+
+        public ActivityRecognitionResult(IList<DetectedActivity> probableActivities, long time, long elapsedRealtimeMillis)
+        {
+            if (probableActivities == null || probableActivities.Count == 0) throw new Java.Lang.IllegalArgumentException("Must have at least 1 detected activity");
+            if (time <= 0 || elapsedRealtimeMillis <= 0) throw new Java.Lang.IllegalArgumentException("Must set times");
+            ProbableActivities = new ReadOnlyCollection<DetectedActivity>(new List<DetectedActivity>(probableActivities));
+            Time = time;
+            ElapsedRealtimeMillis = elapsedRealtimeMillis;
+        }
+
+        public IList<DetectedActivity> ProbableActivities { get; }
+        public DetectedActivity MostProbableActivity { get { return ProbableActivities[0]; } }
+        public long Time { get; }
+        public long ElapsedRealtimeMillis { get; }
+
+        public int GetActivityConfidence(int activityType)
+        {
+            foreach (DetectedActivity a in ProbableActivities)
+            {
+                if (a.Type == activityType) return a.Confidence;
+            }
+            return 0;
+        }
+
+        public static bool HasResult(Intent intent)
+        {
+            return intent != null && intent.HasExtra(ExtraActivityResult);
+        }
+
+        public static ActivityRecognitionResult ExtractResult(Intent intent)
+        {
+            if (!HasResult(intent)) return null;
+            return intent.GetParcelableExtra(ExtraActivityResult) as ActivityRecognitionResult;
+        }
+
+        public int DescribeContents() { return 0; }
+        public void WriteToParcel(Parcel dest, ParcelableWriteFlags flags) { }
+
+        public override string ToString()
+        {
+            return "ActivityRecognitionResult [probableActivities=[" + string.Join(", ", ProbableActivities) + "], timeMillis=" + Time + ", elapsedRealtimeMillis=" + ElapsedRealtimeMillis + "]";
+        }
+    }
+
+    public class ActivityRecognitionClient : GoogleApi
+    {
+        private readonly object sync = new object();
+        private PendingIntent pendingIntent;
+        private long detectionIntervalMillis;
+
+        public ActivityRecognitionClient(Context context) : base(context) { }
+
+        internal PendingIntent PendingIntent { get { lock (sync) { return pendingIntent; } } }
+        internal long DetectionIntervalMillis { get { lock (sync) { return detectionIntervalMillis; } } }
+
+        public virtual Task RequestActivityUpdates(long detectionIntervalMillis, PendingIntent callbackIntent)
+        {
+            lock (sync)
+            {
+                this.detectionIntervalMillis = detectionIntervalMillis;
+                pendingIntent = callbackIntent;
+            }
+            var source = new TaskCompletionSource();
+            source.SetResult(null);
+            return source.Task;
+        }
+
+        public virtual Task RemoveActivityUpdates(PendingIntent callbackIntent)
+        {
+            lock (sync)
+            {
+                if (pendingIntent != null && pendingIntent.Equals(callbackIntent)) pendingIntent = null;
+            }
+            var source = new TaskCompletionSource();
+            source.SetResult(null);
+            return source.Task;
+        }
+    }
+}

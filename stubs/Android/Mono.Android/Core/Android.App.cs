@@ -1,0 +1,383 @@
+// Stand-in for Mono.Android: Android.App (Activity, Service, IntentService, Application, Dialog, AlertDialog, PendingIntent, Notification*, AlarmManager, ActivityManager, manifest attributes) - members the app calls, plain.
+using System;
+using System.Collections.Generic;
+using Android.Content;
+using Android.Content.PM;
+using Android.OS;
+using Android.Runtime;
+using Android.Views;
+
+namespace Android.App
+{
+    public enum Result
+    {
+        Canceled = 0,
+        Ok = -1,
+        FirstUser = 1,
+    }
+
+    public class Activity : ContextThemeWrapper
+    {
+        private Intent intent;
+
+        public Activity() { }
+
+        public virtual Intent Intent { get { return intent; } set { intent = value; } }
+        public Application Application { get; internal set; }
+        public bool IsFinishing { get; internal set; }
+        public virtual Window Window { get; internal set; }
+        public virtual IWindowManager WindowManager { get { return GetSystemService(WindowService) as IWindowManager; } }
+        public virtual LayoutInflater LayoutInflater { get { return GetSystemService(LayoutInflaterService) as LayoutInflater; } }
+
+        internal Result ResultCode { get; private set; }
+        internal Intent ResultData { get; private set; }
+        internal View ContentView { get; private set; }
+
+        protected virtual void OnCreate(Bundle savedInstanceState) { }
+        protected virtual void OnStart() { }
+        protected virtual void OnRestart() { }
+        protected virtual void OnResume() { }
+        protected virtual void OnPause() { }
+        protected virtual void OnStop() { }
+        protected virtual void OnDestroy() { }
+        protected virtual void OnNewIntent(Intent intent) { }
+        protected virtual void OnSaveInstanceState(Bundle outState) { }
+        protected virtual void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data) { }
+        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults) { }
+        public virtual void OnBackPressed() { Finish(); }
+        public virtual bool OnTouchEvent(MotionEvent e) { return false; }
+
+        public virtual void SetContentView(int layoutResID) { }
+        public virtual void SetContentView(View view) { ContentView = view; }
+        public virtual View FindViewById(int id) { return ContentView?.FindViewById(id); }
+        public T FindViewById<T>(int id) where T : View { return FindViewById(id) as T; }
+
+        public virtual void StartActivityForResult(Intent intent, int requestCode) { }
+        public void SetResult(Result resultCode) { ResultCode = resultCode; ResultData = null; }
+        public void SetResult(Result resultCode, Intent data) { ResultCode = resultCode; ResultData = data; }
+        public virtual void Finish() { IsFinishing = true; }
+        public virtual void RunOnUiThread(Action action) { action(); }
+        public void RequestPermissions(string[] permissions, int requestCode) { }
+    }
+
+    public class Application : ContextWrapper
+    {
+        public Application() : base(null) { }
+        public static Context Context { get; internal set; }
+        public virtual void OnCreate() { }
+    }
+
+    public abstract class Service : ContextWrapper
+    {
+        public Service() : base(null) { }
+        public Application Application { get; internal set; }
+        public virtual void OnCreate() { }
+        public virtual StartCommandResult OnStartCommand(Intent intent, [GeneratedEnum] StartCommandFlags flags, int startId) { return StartCommandResult.Sticky; }
+        public abstract IBinder OnBind(Intent intent);
+        public virtual void OnDestroy() { }
+        public void StartForeground(int id, Notification notification) { ForegroundNotificationId = id; ForegroundNotification = notification; }
+        internal int ForegroundNotificationId { get; private set; }
+        internal Notification ForegroundNotification { get; private set; }
+    }
+
+    public abstract class IntentService : Service
+    {
+        protected IntentService() { }
+        protected IntentService(string name) { Name = name; }
+        internal string Name { get; }
+        public override IBinder OnBind(Intent intent) { return null; }
+        protected abstract void OnHandleIntent(Intent intent);
+    }
+
+    public enum StartCommandResult
+    {
+        StickyCompatibility = 0,
+        Sticky = 1,
+        NotSticky = 2,
+        RedeliverIntent = 3,
+    }
+
+    [Flags]
+    public enum StartCommandFlags
+    {
+        Redelivery = 1,
+        Retry = 2,
+    }
+
+    public abstract class ActionBar : Java.Lang.Object
+    {
+    }
+
+    public class Dialog : Java.Lang.Object, IDialogInterface
+    {
+        private View contentView;
+
+        public Dialog(Context context) { Context = context; }
+        public Context Context { get; }
+        public virtual Window Window { get; internal set; }
+        public bool IsShowing { get; private set; }
+        internal bool Cancelable { get; private set; } = true;
+        internal bool CanceledOnTouchOutside { get; private set; } = true;
+
+        protected virtual void OnCreate(Bundle savedInstanceState) { }
+        protected virtual void OnStart() { }
+        protected virtual void OnStop() { }
+        public virtual void OnBackPressed() { if (Cancelable) Cancel(); }
+
+        public bool RequestWindowFeature(int featureId) { return true; }
+        public virtual void SetContentView(int layoutResID) { }
+        public virtual void SetContentView(View view) { contentView = view; }
+        public virtual View FindViewById(int id) { return contentView?.FindViewById(id); }
+        public T FindViewById<T>(int id) where T : View { return FindViewById(id) as T; }
+        public void SetCancelable(bool flag) { Cancelable = flag; }
+        public virtual void SetCanceledOnTouchOutside(bool cancel) { CanceledOnTouchOutside = cancel; }
+        public virtual void Show() { IsShowing = true; }
+        public virtual void Dismiss() { IsShowing = false; }
+        public virtual void Cancel() { Dismiss(); }
+    }
+
+    public class AlertDialog : Dialog
+    {
+        protected AlertDialog(Context context) : base(context) { }
+        internal string Title { get; private set; }
+        internal string Message { get; private set; }
+        internal View View { get; private set; }
+        public void SetTitle(string title) { Title = title; }
+        public void SetMessage(string message) { Message = message; }
+        public void SetView(View view) { View = view; }
+
+        public class Builder : Java.Lang.Object
+        {
+            private readonly Context context;
+            private string title;
+            private string message;
+            private View view;
+
+            public Builder(Context context) { this.context = context; }
+            public Builder SetTitle(string title) { this.title = title; return this; }
+            public Builder SetMessage(string message) { this.message = message; return this; }
+            public Builder SetView(View view) { this.view = view; return this; }
+            public AlertDialog Create()
+            {
+                AlertDialog dialog = new AlertDialog(context);
+                dialog.SetTitle(title);
+                dialog.SetMessage(message);
+                dialog.SetView(view);
+                return dialog;
+            }
+        }
+    }
+
+    [Flags]
+    public enum PendingIntentFlags
+    {
+        OneShot = 1073741824,
+        NoCreate = 536870912,
+        CancelCurrent = 268435456,
+        UpdateCurrent = 134217728,
+        Immutable = 67108864,
+    }
+
+    public sealed class PendingIntent : Java.Lang.Object, IParcelable
+    {
+        internal enum Kind { Activity, Service, Broadcast }
+
+        private PendingIntent(Context context, Kind kind, int requestCode, Intent intent, PendingIntentFlags flags)
+        {
+            Context = context;
+            TargetKind = kind;
+            RequestCode = requestCode;
+            Intent = intent == null ? null : new Intent(intent);
+            Flags = flags;
+        }
+
+        internal Context Context { get; }
+        internal Kind TargetKind { get; }
+        internal int RequestCode { get; }
+        internal Intent Intent { get; }
+        internal PendingIntentFlags Flags { get; }
+
+        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) { return new PendingIntent(context, Kind.Activity, requestCode, intent, flags); }
+        public static PendingIntent GetService(Context context, int requestCode, Intent intent, PendingIntentFlags flags) { return new PendingIntent(context, Kind.Service, requestCode, intent, flags); }
+        public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) { return new PendingIntent(context, Kind.Broadcast, requestCode, intent, flags); }
+
+        public override bool Equals(object obj)
+        {
+            if (!(obj is PendingIntent p)) return false;
+            if (p.TargetKind != TargetKind || p.RequestCode != RequestCode) return false;
+            if (p.Intent == null || Intent == null) return p.Intent == Intent;
+            return p.Intent.Action == Intent.Action && p.Intent.Type == Intent.Type && p.Intent.Package == Intent.Package
+                && Equals(p.Intent.Component, Intent.Component) && Equals(p.Intent.Data?.ToString(), Intent.Data?.ToString());
+        }
+
+        public override int GetHashCode()
+        {
+            return TargetKind.GetHashCode() ^ RequestCode ^ (Intent?.Action ?? "").GetHashCode() ^ (Intent?.Component?.GetHashCode() ?? 0);
+        }
+    }
+
+    public class Notification : Java.Lang.Object, IParcelable
+    {
+        public const string CategoryService = "service";
+        public const string ExtraTitle = "android.title";
+        public const string ExtraText = "android.text";
+
+        public Notification() { }
+        public string ChannelId { get; set; }
+        public string Category { get; set; }
+        public int Icon { get; set; }
+        public int Number { get; set; }
+        public long When { get; set; }
+        public NotificationFlags Flags { get; set; }
+        public PendingIntent ContentIntent { get; set; }
+        public Android.Widget.RemoteViews ContentView { get; set; }
+        public Bundle Extras { get; set; } = new Bundle();
+    }
+
+    [Flags]
+    public enum NotificationFlags
+    {
+        ShowLights = 1,
+        OngoingEvent = 2,
+        Insistent = 4,
+        OnlyAlertOnce = 8,
+        AutoCancel = 16,
+        NoClear = 32,
+        ForegroundService = 64,
+    }
+
+    public enum NotificationImportance
+    {
+        Unspecified = -1000,
+        None = 0,
+        Min = 1,
+        Low = 2,
+        Default = 3,
+        High = 4,
+        Max = 5,
+    }
+
+    public enum NotificationVisibility
+    {
+        Secret = -1,
+        Private = 0,
+        Public = 1,
+    }
+
+    public sealed class NotificationChannel : Java.Lang.Object, IParcelable
+    {
+        public NotificationChannel(string id, string name, NotificationImportance importance) { Id = id; Name = name; Importance = importance; }
+        public string Id { get; }
+        public string Name { get; set; }
+        public NotificationImportance Importance { get; set; }
+        public NotificationVisibility LockscreenVisibility { get; set; }
+        internal Android.Net.Uri Sound { get; private set; }
+        internal Android.Media.AudioAttributes AudioAttributes { get; private set; }
+        internal bool ShowBadge { get; private set; } = true;
+        public void SetShowBadge(bool showBadge) { ShowBadge = showBadge; }
+        public void SetSound(Android.Net.Uri sound, Android.Media.AudioAttributes audioAttributes) { Sound = sound; AudioAttributes = audioAttributes; }
+    }
+
+    public class NotificationManager : Java.Lang.Object
+    {
+        private readonly Dictionary<int, Notification> notifications = new Dictionary<int, Notification>();
+        private readonly Dictionary<string, NotificationChannel> channels = new Dictionary<string, NotificationChannel>();
+
+        public NotificationManager() { }
+        public void Notify(int id, Notification notification) { lock (notifications) notifications[id] = notification; }
+        public void CreateNotificationChannel(NotificationChannel channel) { lock (channels) if (!channels.ContainsKey(channel.Id)) channels[channel.Id] = channel; }
+        internal IDictionary<string, NotificationChannel> Channels { get { return channels; } }
+        internal IDictionary<int, Notification> Active { get { return notifications; } }
+    }
+
+    public enum AlarmType
+    {
+        RtcWakeup = 0,
+        Rtc = 1,
+        ElapsedRealtimeWakeup = 2,
+        ElapsedRealtime = 3,
+    }
+
+    public class AlarmManager : Java.Lang.Object
+    {
+        internal sealed class Alarm
+        {
+            public AlarmType Type;
+            public long TriggerAtMillis;
+            public long IntervalMillis;
+            public PendingIntent Operation;
+        }
+
+        private readonly List<Alarm> alarms = new List<Alarm>();
+
+        public AlarmManager() { }
+
+        private void Add(AlarmType type, long triggerAtMillis, long intervalMillis, PendingIntent operation)
+        {
+            lock (alarms)
+            {
+                alarms.RemoveAll(a => a.Operation.Equals(operation));
+                alarms.Add(new Alarm { Type = type, TriggerAtMillis = triggerAtMillis, IntervalMillis = intervalMillis, Operation = operation });
+            }
+        }
+        public void SetExactAndAllowWhileIdle(AlarmType type, long triggerAtMillis, PendingIntent operation) { Add(type, triggerAtMillis, 0, operation); }
+        public void SetInexactRepeating(AlarmType type, long triggerAtMillis, long intervalMillis, PendingIntent operation) { Add(type, triggerAtMillis, intervalMillis, operation); }
+        public void Cancel(PendingIntent operation) { lock (alarms) alarms.RemoveAll(a => a.Operation.Equals(operation)); }
+        internal IList<Alarm> Alarms { get { return alarms; } }
+    }
+
+    public class ActivityManager : Java.Lang.Object
+    {
+        private readonly List<RunningServiceInfo> running = new List<RunningServiceInfo>();
+
+        public ActivityManager() { }
+        public IList<RunningServiceInfo> GetRunningServices(int maxNum)
+        {
+            lock (running) return running.GetRange(0, Math.Min(maxNum, running.Count));
+        }
+        internal IList<RunningServiceInfo> Running { get { return running; } }
+
+        public class RunningServiceInfo : Java.Lang.Object, IParcelable
+        {
+            public RunningServiceInfo() { }
+            public string Process { get; set; }
+            public ComponentName Service { get; set; }
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
+    public sealed class ActivityAttribute : Attribute
+    {
+        public string Label { get; set; }
+        public string Name { get; set; }
+        public string Theme { get; set; }
+        public bool MainLauncher { get; set; }
+        public bool NoHistory { get; set; }
+        public ScreenOrientation ScreenOrientation { get; set; }
+        public LaunchMode LaunchMode { get; set; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
+    public sealed class ServiceAttribute : Attribute
+    {
+        public string Name { get; set; }
+        public bool Enabled { get; set; }
+        public bool Exported { get; set; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = false)]
+    public sealed class IntentFilterAttribute : Attribute
+    {
+        public IntentFilterAttribute(string[] actions) { Actions = actions; }
+        public string[] Actions { get; }
+        public int Priority { get; set; }
+    }
+
+    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Assembly, AllowMultiple = true, Inherited = false)]
+    public sealed class MetaDataAttribute : Attribute
+    {
+        public MetaDataAttribute(string name) { Name = name; }
+        public string Name { get; }
+        public string Resource { get; set; }
+    }
+}

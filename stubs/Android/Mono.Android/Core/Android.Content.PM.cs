@@ -1,0 +1,51 @@
+// Stand-in for Mono.Android: Android.Content.PM (PackageManager, PackageInfo, Permission, ScreenOrientation, LaunchMode) - members the app calls, plain.
+using System;
+
+namespace Android.Content.PM
+{
+    public enum Permission
+    {
+        Denied = -1,
+        Granted = 0,
+    }
+
+    public enum ScreenOrientation
+    {
+        Unspecified = -1,
+        Landscape = 0,
+        Portrait = 1,
+    }
+
+    public enum LaunchMode
+    {
+        Multiple = 0,
+        SingleTop = 1,
+        SingleTask = 2,
+        SingleInstance = 3,
+    }
+
+    [Flags]
+    public enum PackageInfoFlags
+    {
+        Activities = 1,
+        Services = 4,
+        MetaData = 128,
+    }
+
+    public class PackageInfo : Java.Lang.Object
+    {
+        public string PackageName { get; set; }
+        public string VersionName { get; set; }
+        public int VersionCode { get; set; }
+    }
+
+    public abstract class PackageManager : Java.Lang.Object
+    {
+        public abstract PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags);
+
+        public class NameNotFoundException : Java.Lang.Exception
+        {
+            public NameNotFoundException(string message) : base(message) { }
+        }
+    }
+}

@@ -1,0 +1,43 @@
+// Stand-in for Mono.Android: Android.Content.Res (Resources, Resources.Theme, AssetManager, TypedArray, ColorStateList) - members the app calls, plain.
+using System;
+using Android.Util;
+
+namespace Android.Content.Res
+{
+    public class Resources : Java.Lang.Object
+    {
+        public virtual DisplayMetrics DisplayMetrics { get; } = new DisplayMetrics();
+        public virtual string GetString(int id) { return null; }
+
+        public class NotFoundException : Java.Lang.Exception
+        {
+            public NotFoundException(string message) : base(message) { }
+        }
+
+        public class Theme : Java.Lang.Object
+        {
+            public virtual bool ResolveAttribute(int resid, TypedValue outValue, bool resolveRefs) { return false; }
+            public virtual TypedArray ObtainStyledAttributes(int resid, int[] attrs) { return new TypedArray(attrs.Length); }
+        }
+    }
+
+    public class AssetManager : Java.Lang.Object
+    {
+    }
+
+    public class TypedArray : Java.Lang.Object
+    {
+        private readonly int[] colors;
+        private readonly bool[] present;
+        public TypedArray(int length) { colors = new int[length]; present = new bool[length]; }
+        internal void SetColor(int index, int color) { colors[index] = color; present[index] = true; }
+        public int GetColor(int index, int defValue) { return present[index] ? colors[index] : defValue; }
+    }
+
+    public class ColorStateList : Java.Lang.Object
+    {
+        public ColorStateList(int[][] states, int[] colors) { States = states; Colors = colors; }
+        internal int[][] States { get; }
+        internal int[] Colors { get; }
+    }
+}

@@ -1,0 +1,96 @@
+// Stand-in for Mono.Android: Android.Hardware (SensorManager, Sensor, SensorEvent, ISensorEventListener) - members the app calls, plain.
+using System;
+using System.Collections.Generic;
+using Android.Runtime;
+
+namespace Android.Hardware
+{
+    public enum SensorType
+    {
+        Accelerometer = 1,
+        Pressure = 6,
+        StepCounter = 19,
+    }
+
+    public enum SensorDelay
+    {
+        Fastest = 0,
+        Game = 1,
+        Ui = 2,
+        Normal = 3,
+    }
+
+    public enum SensorStatus
+    {
+        NoContact = -1,
+        Unreliable = 0,
+        AccuracyLow = 1,
+        AccuracyMedium = 2,
+        AccuracyHigh = 3,
+    }
+
+    public sealed class Sensor : Java.Lang.Object
+    {
+        public Sensor(SensorType type, string name) { Type = type; Name = name; }
+        public SensorType Type { get; }
+        public string Name { get; }
+    }
+
+    public class SensorEvent : Java.Lang.Object
+    {
+        public SensorEvent(Sensor sensor, long timestamp, IList<float> values) { Sensor = sensor; Timestamp = timestamp; Values = values; }
+        public Sensor Sensor { get; }
+        public long Timestamp { get; }
+        public IList<float> Values { get; }
+    }
+
+    public interface ISensorEventListener : IJavaObject
+    {
+        void OnAccuracyChanged(Sensor sensor, [GeneratedEnum] SensorStatus accuracy);
+        void OnSensorChanged(SensorEvent e);
+    }
+
+    public class SensorManager : Java.Lang.Object
+    {
+        public const float PressureStandardAtmosphere = 1013.25f;
+
+        internal sealed class Registration
+        {
+            public ISensorEventListener Listener;
+            public Sensor Sensor;
+            public SensorDelay Delay;
+        }
+
+        private readonly List<Sensor> sensors = new List<Sensor>();
+        private readonly List<Registration> registrations = new List<Registration>();
+
+        public SensorManager() { }
+        public SensorManager(IEnumerable<Sensor> sensors) { this.sensors.AddRange(sensors); }
+
+        public Sensor GetDefaultSensor(SensorType type) { return sensors.Find(s => s.Type == type); }
+
+        public bool RegisterListener(ISensorEventListener listener, Sensor sensor, SensorDelay samplingPeriod)
+        {
+            if (listener == null || sensor == null) return false;
+            lock (registrations)
+            {
+                if (registrations.Exists(r => r.Listener == listener && r.Sensor == sensor)) return true;
+                registrations.Add(new Registration { Listener = listener, Sensor = sensor, Delay = samplingPeriod });
+            }
+            return true;
+        }
+
+        public void UnregisterListener(ISensorEventListener listener)
+        {
+            lock (registrations) registrations.RemoveAll(r => r.Listener == listener);
+        }
+
+        internal IList<Registration> Registrations { get { return registrations; } }
+
+        public static float GetAltitude(float p0, float p)
+        {
+            const float coef = 1.0f / 5.255f;
+            return 44330.0f * (1.0f - (float)Math.Pow(p / p0, coef));
+        }
+    }
+}

@@ -1,0 +1,562 @@
+// Stand-in for Mono.Android: Android.Widget (TextView, Button, ImageView, LinearLayout, RelativeLayout, FrameLayout, ScrollViews, ListView, BaseAdapter, ProgressBar, SeekBar, NumberPicker, ToggleButton, Switch, RemoteViews, Toast) - members the app calls, plain; state kept in fields.
+using System;
+using System.Collections.Generic;
+using Android.App;
+using Android.Content;
+using Android.Content.Res;
+using Android.Graphics;
+using Android.Graphics.Drawables;
+using Android.Runtime;
+using Android.Text.Method;
+using Android.Util;
+using Android.Views;
+
+namespace Android.Widget
+{
+    public enum Orientation
+    {
+        Horizontal = 0,
+        Vertical = 1
+    }
+
+    public enum LayoutRules
+    {
+        LeftOf = 0,
+        RightOf = 1,
+        Below = 3,
+        AlignLeft = 5,
+        AlignBottom = 8,
+        AlignParentLeft = 9,
+        AlignParentTop = 10,
+        AlignParentRight = 11,
+        AlignParentBottom = 12,
+        CenterHorizontal = 14,
+        CenterVertical = 15
+    }
+
+    public enum ToastLength
+    {
+        Short = 0,
+        Long = 1
+    }
+
+    public class TextView : View
+    {
+        private string text = "";
+        private Typeface typeface;
+        private float textSize;
+        private ComplexUnitType textSizeUnit = ComplexUnitType.Sp;
+        private Color textColor;
+        private GravityFlags gravity;
+        private bool allCaps;
+        private ITransformationMethod transformationMethod;
+        private PaintFlags paintFlags;
+
+        public TextView(Context context) : base(context) { }
+        public TextView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public TextView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+
+        public string Text { get { return text; } set { text = value ?? ""; } }
+        public virtual Typeface Typeface { get { return typeface; } set { typeface = value; } }
+        public virtual GravityFlags Gravity { get { return gravity; } set { gravity = value; } }
+        public ITransformationMethod TransformationMethod { get { return transformationMethod; } set { transformationMethod = value; } }
+        public virtual PaintFlags PaintFlags { get { return paintFlags; } set { paintFlags = value; } }
+
+        public virtual float TextSize
+        {
+            get { return textSize; }
+            set { SetTextSize(ComplexUnitType.Sp, value); }
+        }
+
+        public virtual void SetTextSize(ComplexUnitType unit, float size)
+        {
+            textSizeUnit = unit;
+            textSize = size;
+        }
+
+        public virtual void SetTextColor(Color color) { textColor = color; }
+
+        public virtual void SetAllCaps(bool allCaps) { this.allCaps = allCaps; }
+    }
+
+    public class Button : TextView
+    {
+        public Button(Context context) : base(context) { Clickable = true; }
+        public Button(Context context, IAttributeSet attrs) : base(context, attrs) { Clickable = true; }
+        public Button(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { Clickable = true; }
+    }
+
+    public abstract class CompoundButton : Button
+    {
+        private bool isChecked;
+
+        protected CompoundButton(Context context) : base(context) { }
+        protected CompoundButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        protected CompoundButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+
+        public virtual bool Checked
+        {
+            get { return isChecked; }
+            set
+            {
+                if (isChecked == value) return;
+                isChecked = value;
+                EventHandler<CheckedChangeEventArgs> handler = CheckedChange;
+                if (handler != null) handler(this, new CheckedChangeEventArgs(value));
+            }
+        }
+
+        public virtual void Toggle() { Checked = !Checked; }
+
+        public override bool PerformClick()
+        {
+            Toggle();
+            return base.PerformClick();
+        }
+
+        public event EventHandler<CheckedChangeEventArgs> CheckedChange;
+
+        public class CheckedChangeEventArgs : EventArgs
+        {
+            public CheckedChangeEventArgs(bool isChecked) { IsChecked = isChecked; }
+            public bool IsChecked { get; }
+        }
+    }
+
+    public class ToggleButton : CompoundButton
+    {
+        public ToggleButton(Context context) : base(context) { }
+        public ToggleButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public ToggleButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+
+        public string TextOn { get; set; }
+        public string TextOff { get; set; }
+
+        public override bool Checked
+        {
+            get { return base.Checked; }
+            set
+            {
+                base.Checked = value;
+                string t = value ? TextOn : TextOff;
+                if (t != null) Text = t;
+            }
+        }
+    }
+
+    public class Switch : CompoundButton
+    {
+        public Switch(Context context) : base(context) { }
+        public Switch(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public Switch(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+
+        public virtual ColorStateList TrackTintList { get; set; }
+        public virtual ColorStateList ThumbTintList { get; set; }
+        public virtual PorterDuff.Mode TrackTintMode { get; set; }
+    }
+
+    public class ImageView : View
+    {
+        private Bitmap imageBitmap;
+        private Color colorFilter;
+
+        public ImageView(Context context) : base(context) { }
+        public ImageView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public ImageView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+
+        public virtual void SetImageBitmap(Bitmap bm) { imageBitmap = bm; }
+
+        public void SetColorFilter(Color color) { colorFilter = color; }
+    }
+
+    public class LinearLayout : ViewGroup
+    {
+        private Orientation orientation = Orientation.Horizontal;
+        private GravityFlags gravity;
+
+        public LinearLayout(Context context) : base(context) { }
+        public LinearLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public LinearLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+
+        public virtual Orientation Orientation { get { return orientation; } set { orientation = value; } }
+
+        public virtual void SetGravity(GravityFlags gravity) { this.gravity = gravity; }
+
+        protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams()
+        {
+            if (orientation == Orientation.Vertical) return new LayoutParams(LayoutParams.MatchParent, LayoutParams.WrapContent);
+            return new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent);
+        }
+
+        protected override void OnLayout(bool changed, int l, int t, int r, int b) { }
+
+        public new class LayoutParams : ViewGroup.MarginLayoutParams
+        {
+            public LayoutParams(int width, int height) : base(width, height) { }
+            public LayoutParams(int width, int height, float weight) : base(width, height) { Weight = weight; }
+
+            public float Weight { get; set; }
+        }
+    }
+
+    public class RelativeLayout : ViewGroup
+    {
+        public RelativeLayout(Context context) : base(context) { }
+        public RelativeLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public RelativeLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+
+        protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams()
+        {
+            return new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent);
+        }
+
+        protected override void OnLayout(bool changed, int l, int t, int r, int b) { }
+
+        public new class LayoutParams : ViewGroup.MarginLayoutParams
+        {
+            private const int True = -1;
+            private readonly int[] rules = new int[22];
+
+            public LayoutParams(int width, int height) : base(width, height) { }
+
+            public void AddRule(LayoutRules verb) { rules[(int)verb] = True; }
+
+            public void AddRule(LayoutRules verb, int subject) { rules[(int)verb] = subject; }
+        }
+    }
+
+    public class FrameLayout : ViewGroup
+    {
+        public FrameLayout(Context context) : base(context) { }
+        public FrameLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public FrameLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+
+        protected override void OnLayout(bool changed, int left, int top, int right, int bottom) { }
+    }
+
+    public class ScrollView : FrameLayout
+    {
+        public ScrollView(Context context) : base(context) { }
+        public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public ScrollView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+    }
+
+    public class HorizontalScrollView : FrameLayout
+    {
+        public HorizontalScrollView(Context context) : base(context) { }
+        public HorizontalScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public HorizontalScrollView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+
+        public virtual bool FullScroll(FocusSearchDirection direction)
+        {
+            int x = 0;
+            if (direction == FocusSearchDirection.Right && ChildCount > 0) x = GetChildAt(0).Width;
+            ScrollTo(x, ScrollY);
+            return false;
+        }
+
+        public override void ScrollTo(int x, int y)
+        {
+            if (ChildCount == 0) return;
+            base.ScrollTo(Clamp(x, Width - PaddingRight - PaddingLeft, GetChildAt(0).Width), y);
+        }
+
+        private static int Clamp(int n, int my, int child)
+        {
+            if (my >= child || n < 0) return 0;
+            if (my + n > child) return child - my;
+            return n;
+        }
+    }
+
+    public class ProgressBar : View
+    {
+        private int progress;
+        private int max = 100;
+        private bool indeterminate;
+
+        public ProgressBar(Context context) : base(context) { }
+        public ProgressBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public ProgressBar(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+
+        public virtual bool Indeterminate { get { return indeterminate; } set { indeterminate = value; } }
+
+        public virtual int Progress { get { return progress; } set { SetProgressInternal(value, false); } }
+
+        public virtual void SetProgress(int progress, bool animate) { SetProgressInternal(progress, false); }
+
+        public virtual int Max
+        {
+            get { return max; }
+            set
+            {
+                max = Math.Max(0, value);
+                if (progress > max) SetProgressInternal(max, false);
+            }
+        }
+
+        internal void SetProgressInternal(int value, bool fromUser)
+        {
+            int clamped = Math.Max(0, Math.Min(max, value));
+            if (clamped == progress) return;
+            progress = clamped;
+            OnProgressRefresh(fromUser);
+        }
+
+        internal virtual void OnProgressRefresh(bool fromUser) { }
+    }
+
+    public abstract class AbsSeekBar : ProgressBar
+    {
+        protected AbsSeekBar(Context context) : base(context) { }
+        protected AbsSeekBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        protected AbsSeekBar(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+    }
+
+    public class SeekBar : AbsSeekBar
+    {
+        public SeekBar(Context context) : base(context) { }
+        public SeekBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public SeekBar(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+
+        public event EventHandler<ProgressChangedEventArgs> ProgressChanged;
+
+        internal override void OnProgressRefresh(bool fromUser)
+        {
+            EventHandler<ProgressChangedEventArgs> handler = ProgressChanged;
+            if (handler != null) handler(this, new ProgressChangedEventArgs(this, Progress, fromUser));
+        }
+
+        public class ProgressChangedEventArgs : EventArgs
+        {
+            public ProgressChangedEventArgs(SeekBar seekBar, int progress, bool fromUser)
+            {
+                SeekBar = seekBar;
+                Progress = progress;
+                FromUser = fromUser;
+            }
+            public SeekBar SeekBar { get; }
+            public int Progress { get; }
+            public bool FromUser { get; }
+        }
+    }
+
+    public class NumberPicker : LinearLayout
+    {
+        private int minValue;
+        private int maxValue;
+        private int value;
+        private string[] displayedValues;
+        private bool wrapSelectorWheel;
+
+        public NumberPicker(Context context) : base(context) { }
+        public NumberPicker(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public NumberPicker(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+
+        public virtual int MinValue
+        {
+            get { return minValue; }
+            set
+            {
+                if (value < 0) throw new ArgumentException("minValue must be >= 0");
+                minValue = value;
+                if (minValue > this.value) this.value = minValue;
+            }
+        }
+
+        public virtual int MaxValue
+        {
+            get { return maxValue; }
+            set
+            {
+                if (value < 0) throw new ArgumentException("maxValue must be >= 0");
+                maxValue = value;
+                if (maxValue < this.value) this.value = maxValue;
+            }
+        }
+
+        public virtual int Value
+        {
+            get { return value; }
+            set { this.value = Math.Max(minValue, Math.Min(maxValue, value)); }
+        }
+
+        public virtual bool WrapSelectorWheel { get { return wrapSelectorWheel; } set { wrapSelectorWheel = value; } }
+
+        public virtual void SetDisplayedValues(string[] displayedValues) { this.displayedValues = displayedValues; }
+    }
+
+    public interface IAdapter : IJavaObject
+    {
+        int Count { get; }
+        Java.Lang.Object GetItem(int position);
+        long GetItemId(int position);
+        View GetView(int position, View convertView, ViewGroup parent);
+    }
+
+    public interface IListAdapter : IAdapter
+    {
+    }
+
+    public abstract class BaseAdapter : Java.Lang.Object, IListAdapter
+    {
+        protected BaseAdapter() { }
+
+        public abstract int Count { get; }
+        public abstract Java.Lang.Object GetItem(int position);
+        public abstract long GetItemId(int position);
+        public abstract View GetView(int position, View convertView, ViewGroup parent);
+    }
+
+    public abstract class AdapterView : ViewGroup
+    {
+        protected AdapterView(Context context) : base(context) { }
+        protected AdapterView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        protected AdapterView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+
+        protected abstract IAdapter RawAdapter { get; }
+
+        public abstract void SetSelection(int position);
+
+        public Java.Lang.Object GetItemAtPosition(int position)
+        {
+            IAdapter adapter = RawAdapter;
+            return adapter == null || position < 0 ? null : adapter.GetItem(position);
+        }
+
+        public event EventHandler<ItemClickEventArgs> ItemClick;
+
+        public bool PerformItemClick(View view, int position, long id)
+        {
+            EventHandler<ItemClickEventArgs> handler = ItemClick;
+            if (handler == null) return false;
+            handler(this, new ItemClickEventArgs(this, view, position, id));
+            return true;
+        }
+
+        protected override void OnLayout(bool changed, int left, int top, int right, int bottom) { }
+
+        public class ItemClickEventArgs : EventArgs
+        {
+            public ItemClickEventArgs(AdapterView parent, View view, int position, long id)
+            {
+                Parent = parent;
+                View = view;
+                Position = position;
+                Id = id;
+            }
+            public AdapterView Parent { get; }
+            public View View { get; }
+            public int Position { get; }
+            public long Id { get; }
+        }
+    }
+
+    public abstract class AdapterView<T> : AdapterView where T : class, IAdapter
+    {
+        protected AdapterView(Context context) : base(context) { }
+        protected AdapterView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        protected AdapterView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+
+        public abstract T Adapter { get; set; }
+
+        protected override IAdapter RawAdapter { get { return Adapter; } }
+    }
+
+    public abstract class AbsListView : AdapterView<IListAdapter>
+    {
+        protected AbsListView(Context context) : base(context) { }
+        protected AbsListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        protected AbsListView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+    }
+
+    public class ListView : AbsListView
+    {
+        private IListAdapter adapter;
+        private Drawable divider;
+        private int dividerHeight;
+        private int selection;
+
+        public ListView(Context context) : base(context) { }
+        public ListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public ListView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+
+        public override IListAdapter Adapter { get { return adapter; } set { adapter = value; } }
+
+        public virtual Drawable Divider { get { return divider; } set { divider = value; } }
+
+        public virtual int DividerHeight { get { return dividerHeight; } set { dividerHeight = value; } }
+
+        public override void SetSelection(int position) { selection = position; }
+    }
+
+    public class RemoteViews : Java.Lang.Object
+    {
+        private readonly string packageName;
+        private readonly int layoutId;
+        private readonly Dictionary<int, string> texts = new Dictionary<int, string>();
+        private readonly Dictionary<int, float> textSizes = new Dictionary<int, float>();
+        private readonly Dictionary<int, Color> textColors = new Dictionary<int, Color>();
+        private readonly Dictionary<int, Bitmap> bitmaps = new Dictionary<int, Bitmap>();
+        private readonly Dictionary<int, Dictionary<string, int>> intCalls = new Dictionary<int, Dictionary<string, int>>();
+        private readonly Dictionary<int, List<RemoteViews>> addedViews = new Dictionary<int, List<RemoteViews>>();
+        private readonly Dictionary<int, PendingIntent> clickIntents = new Dictionary<int, PendingIntent>();
+
+        public RemoteViews(string packageName, int layoutId)
+        {
+            this.packageName = packageName;
+            this.layoutId = layoutId;
+        }
+
+        public void SetTextViewText(int viewId, string text) { texts[viewId] = text; }
+
+        public void SetTextViewTextSize(int viewId, int units, float size) { textSizes[viewId] = size; }
+
+        public void SetTextColor(int viewId, Color color) { textColors[viewId] = color; }
+
+        public void SetImageViewBitmap(int viewId, Bitmap bitmap) { bitmaps[viewId] = bitmap; }
+
+        public void SetInt(int viewId, string methodName, int value)
+        {
+            if (!intCalls.TryGetValue(viewId, out Dictionary<string, int> calls))
+            {
+                calls = new Dictionary<string, int>();
+                intCalls[viewId] = calls;
+            }
+            calls[methodName] = value;
+        }
+
+        public void SetOnClickPendingIntent(int viewId, PendingIntent pendingIntent) { clickIntents[viewId] = pendingIntent; }
+
+        public void RemoveAllViews(int viewId) { addedViews.Remove(viewId); }
+
+        public void AddView(int viewId, RemoteViews nestedView)
+        {
+            if (!addedViews.TryGetValue(viewId, out List<RemoteViews> list))
+            {
+                list = new List<RemoteViews>();
+                addedViews[viewId] = list;
+            }
+            list.Add(nestedView);
+        }
+    }
+
+    public class Toast : Java.Lang.Object
+    {
+        private readonly Context context;
+        private string text;
+        private ToastLength duration;
+
+        public Toast(Context context) { this.context = context; }
+
+        public static Toast MakeText(Context context, string text, ToastLength duration)
+        {
+            Toast toast = new Toast(context);
+            toast.text = text;
+            toast.duration = duration;
+            return toast;
+        }
+
+        public virtual void Show() { }
+    }
+}

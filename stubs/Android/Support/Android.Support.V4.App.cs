@@ -1,0 +1,288 @@
+// Stand-in for Xamarin.Android.Support.v4 / Fragment / Compat: Android.Support.V4.App (Fragment, FragmentActivity, FragmentManager, FragmentTransaction, FragmentStatePagerAdapter, ActivityCompat, NotificationCompat) - members the app calls, plain.
+using System;
+using System.Collections.Generic;
+using Android.App;
+using Android.Content;
+using Android.Content.PM;
+using Android.Content.Res;
+using Android.OS;
+using Android.Runtime;
+using Android.Support.V4.Content;
+using Android.Support.V4.View;
+using Android.Views;
+using Android.Widget;
+
+namespace Android.Support.V4.App
+{
+    public class Fragment : Java.Lang.Object
+    {
+        private FragmentActivity host;
+
+        public Fragment() { }
+
+        public FragmentActivity Activity { get { return host; } }
+        public Context Context { get { return host; } }
+        public Resources Resources
+        {
+            get
+            {
+                if (host == null) throw new Java.Lang.IllegalStateException("Fragment " + this + " not attached to a context.");
+                return host.Resources;
+            }
+        }
+        public Bundle Arguments { get; set; }
+        public Android.Views.View View { get; internal set; }
+
+        internal FragmentManager Manager { get; set; }
+        internal int ContainerId { get; set; }
+        internal string FragmentTag { get; set; }
+        internal void Attach(FragmentManager manager, FragmentActivity activity) { Manager = manager; host = activity; }
+        internal void Detach() { Manager = null; host = null; }
+
+        public virtual void OnAttach(Context context) { }
+        public virtual void OnCreate(Bundle savedInstanceState) { }
+        public virtual Android.Views.View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) { return null; }
+        public virtual void OnViewCreated(Android.Views.View view, Bundle savedInstanceState) { }
+        public virtual void OnActivityCreated(Bundle savedInstanceState) { }
+        public virtual void OnStart() { }
+        public virtual void OnResume() { }
+        public virtual void OnPause() { }
+        public virtual void OnStop() { }
+        public virtual void OnDestroyView() { }
+        public virtual void OnDestroy() { }
+        public virtual void OnDetach() { }
+        public virtual void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data) { }
+        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults) { }
+
+        public void StartActivityForResult(Intent intent, int requestCode)
+        {
+            if (host == null) throw new Java.Lang.IllegalStateException("Fragment " + this + " not attached to Activity");
+            host.StartActivityFromFragment(this, intent, requestCode);
+        }
+    }
+
+    public class FragmentActivity : Android.App.Activity, ActivityCompat.IOnRequestPermissionsResultCallback
+    {
+        private FragmentManager supportFragmentManager;
+
+        public FragmentActivity() { }
+
+        public FragmentManager SupportFragmentManager
+        {
+            get
+            {
+                if (supportFragmentManager == null) supportFragmentManager = new FragmentManager(this);
+                return supportFragmentManager;
+            }
+        }
+
+        protected virtual void OnResumeFragments() { }
+
+        public virtual void StartActivityFromFragment(Fragment fragment, Intent intent, int requestCode)
+        {
+            StartActivityForResult(intent, requestCode);
+        }
+    }
+
+    public class FragmentManager : Java.Lang.Object
+    {
+        private readonly FragmentActivity host;
+        private readonly List<Fragment> added = new List<Fragment>();
+
+        internal FragmentManager(FragmentActivity host) { this.host = host; }
+
+        public IList<Fragment> Fragments { get { return added.AsReadOnly(); } }
+
+        public FragmentTransaction BeginTransaction() { return new FragmentTransaction(this); }
+
+        internal void AddFragment(Fragment fragment, int containerViewId, string tag)
+        {
+            fragment.ContainerId = containerViewId;
+            fragment.FragmentTag = tag;
+            fragment.Attach(this, host);
+            if (!added.Contains(fragment)) added.Add(fragment);
+        }
+
+        internal void RemoveFragment(Fragment fragment)
+        {
+            added.Remove(fragment);
+        }
+    }
+
+    public class FragmentTransaction : Java.Lang.Object
+    {
+        private readonly FragmentManager manager;
+        private readonly List<Action> ops = new List<Action>();
+        private bool committed;
+
+        internal FragmentTransaction(FragmentManager manager) { this.manager = manager; }
+
+        public FragmentTransaction Add(int containerViewId, Fragment fragment, string tag)
+        {
+            ops.Add(() => manager.AddFragment(fragment, containerViewId, tag));
+            return this;
+        }
+
+        public FragmentTransaction Remove(Fragment fragment)
+        {
+            ops.Add(() => manager.RemoveFragment(fragment));
+            return this;
+        }
+
+        public int Commit()
+        {
+            if (committed) throw new Java.Lang.IllegalStateException("commit already called");
+            committed = true;
+            foreach (Action op in ops) op();
+            return -1;
+        }
+    }
+
+    public abstract class FragmentStatePagerAdapter : PagerAdapter
+    {
+        private readonly FragmentManager fragmentManager;
+        private readonly List<Fragment> fragments = new List<Fragment>();
+        private FragmentTransaction curTransaction;
+
+        public FragmentStatePagerAdapter(FragmentManager fm) { fragmentManager = fm; }
+
+        public abstract Fragment GetItem(int position);
+
+        public override Java.Lang.Object InstantiateItem(ViewGroup container, int position)
+        {
+            if (fragments.Count > position && fragments[position] != null) return fragments[position];
+            if (curTransaction == null) curTransaction = fragmentManager.BeginTransaction();
+            Fragment fragment = GetItem(position);
+            while (fragments.Count <= position) fragments.Add(null);
+            fragments[position] = fragment;
+            curTransaction.Add(container.Id, fragment, null);
+            return fragment;
+        }
+
+        public override void DestroyItem(ViewGroup container, int position, Java.Lang.Object @object)
+        {
+            if (curTransaction == null) curTransaction = fragmentManager.BeginTransaction();
+            if (position < fragments.Count) fragments[position] = null;
+            curTransaction.Remove((Fragment)@object);
+        }
+
+        public override void FinishUpdate(ViewGroup container)
+        {
+            if (curTransaction != null)
+            {
+                curTransaction.Commit();
+                curTransaction = null;
+            }
+        }
+
+        public override bool IsViewFromObject(Android.Views.View view, Java.Lang.Object @object)
+        {
+            return ((Fragment)@object).View == view;
+        }
+    }
+
+    public class ActivityCompat : ContextCompat
+    {
+        protected ActivityCompat() { }
+
+        public static void RequestPermissions(Android.App.Activity activity, string[] permissions, int requestCode)
+        {
+            activity.RequestPermissions(permissions, requestCode);
+        }
+
+        public interface IOnRequestPermissionsResultCallback : IJavaObject
+        {
+            void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults);
+        }
+    }
+
+    public class NotificationCompat : Java.Lang.Object
+    {
+        public class Builder : Java.Lang.Object
+        {
+            private readonly Context context;
+            private readonly string channelId;
+            private string contentTitle;
+            private string contentText;
+            private int smallIcon;
+            private PendingIntent contentIntent;
+            private bool ongoing;
+            private string category;
+            private int number;
+            private RemoteViews customContentView;
+            private Android.Net.Uri sound;
+            private Style style;
+            private readonly long when;
+
+            [Obsolete("Use Builder(Context, string) with a channel id.")]
+            public Builder(Context context) : this(context, null) { }
+            public Builder(Context context, string channelId) { this.context = context; this.channelId = channelId; when = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); }
+
+            public Builder SetContentTitle(string title) { contentTitle = title; return this; }
+            public Builder SetContentText(string text) { contentText = text; return this; }
+            public Builder SetSmallIcon(int icon) { smallIcon = icon; return this; }
+            public Builder SetContentIntent(PendingIntent intent) { contentIntent = intent; return this; }
+            public Builder SetOngoing(bool ongoing) { this.ongoing = ongoing; return this; }
+            public Builder SetCategory(string category) { this.category = category; return this; }
+            public Builder SetNumber(int number) { this.number = number; return this; }
+            public Builder SetCustomContentView(RemoteViews contentView) { customContentView = contentView; return this; }
+            public Builder SetSound(Android.Net.Uri sound) { this.sound = sound; return this; }
+            public Builder SetStyle(Style style)
+            {
+                if (this.style != style)
+                {
+                    this.style = style;
+                    if (style != null) style.SetBuilder(this);
+                }
+                return this;
+            }
+
+            public Notification Build()
+            {
+                Notification notification = new Notification();
+                notification.ChannelId = channelId;
+                notification.When = when;
+                notification.Icon = smallIcon;
+                notification.ContentIntent = contentIntent;
+                notification.Category = category;
+                notification.Number = number;
+                notification.ContentView = customContentView;
+                if (ongoing) notification.Flags |= NotificationFlags.OngoingEvent;
+                if (contentTitle != null) notification.Extras.PutString(Notification.ExtraTitle, contentTitle);
+                if (contentText != null) notification.Extras.PutString(Notification.ExtraText, contentText);
+                if (style != null) style.AddCompatExtras(notification.Extras);
+                return notification;
+            }
+        }
+
+        public abstract class Style : Java.Lang.Object
+        {
+            protected Builder mBuilder;
+
+            internal virtual void AddCompatExtras(Bundle extras) { }
+
+            public void SetBuilder(Builder builder)
+            {
+                if (mBuilder != builder)
+                {
+                    mBuilder = builder;
+                    if (mBuilder != null) mBuilder.SetStyle(this);
+                }
+            }
+        }
+
+        public class BigTextStyle : Style
+        {
+            private string bigText;
+
+            public BigTextStyle() { }
+
+            public BigTextStyle BigText(string cs) { bigText = cs; return this; }
+
+            internal override void AddCompatExtras(Bundle extras)
+            {
+                if (bigText != null) extras.PutString("android.bigText", bigText);
+            }
+        }
+    }
+}

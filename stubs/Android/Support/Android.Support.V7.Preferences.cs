@@ -1,0 +1,129 @@
+// Stand-in for Xamarin.Android.Support.v7.Preference: Android.Support.V7.Preferences (PreferenceFragmentCompat, PreferenceManager, Preference, PreferenceGroup, PreferenceCategory, PreferenceScreen, PreferenceViewHolder) - members the app calls, plain.
+using System;
+using System.Collections.Generic;
+using Android.Content;
+using Android.Graphics.Drawables;
+using Android.OS;
+using Android.Support.V7.Widget;
+using Android.Util;
+using Android.Views;
+using Android.Widget;
+
+namespace Android.Support.V7.Preferences
+{
+    public class Preference : Java.Lang.Object
+    {
+        private readonly Context context;
+
+        public Preference(Context context) : this(context, null) { }
+        public Preference(Context context, IAttributeSet attrs) : this(context, attrs, 0) { }
+        public Preference(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs, defStyleAttr, 0) { }
+        public Preference(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) { this.context = context; }
+
+        public Context Context { get { return context; } }
+        public string Title { get; set; }
+        public int LayoutResource { get; set; }
+
+        public virtual void OnBindViewHolder(PreferenceViewHolder holder)
+        {
+            TextView titleView = holder.FindViewById(Android.Resource.Id.Title) as TextView;
+            if (titleView != null && !string.IsNullOrEmpty(Title)) titleView.Text = Title;
+        }
+
+        protected virtual void OnClick() { }
+    }
+
+    public abstract class PreferenceGroup : Preference
+    {
+        private readonly List<Preference> preferences = new List<Preference>();
+
+        public PreferenceGroup(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public PreferenceGroup(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        public PreferenceGroup(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { }
+
+        public int PreferenceCount { get { return preferences.Count; } }
+        public Preference GetPreference(int index) { return preferences[index]; }
+
+        public virtual bool AddPreference(Preference preference)
+        {
+            if (preferences.Contains(preference)) return true;
+            preferences.Add(preference);
+            return true;
+        }
+    }
+
+    public class PreferenceCategory : PreferenceGroup
+    {
+        public PreferenceCategory(Context context) : base(context, null) { }
+        public PreferenceCategory(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public PreferenceCategory(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        public PreferenceCategory(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { }
+    }
+
+    public sealed class PreferenceScreen : PreferenceGroup
+    {
+        internal PreferenceScreen(Context context, IAttributeSet attrs) : base(context, attrs) { }
+    }
+
+    public class PreferenceManager : Java.Lang.Object
+    {
+        private readonly Context context;
+        private PreferenceScreen preferenceScreen;
+
+        public PreferenceManager(Context context) { this.context = context; }
+
+        public Context Context { get { return context; } }
+        public PreferenceScreen PreferenceScreen { get { return preferenceScreen; } }
+
+        public PreferenceScreen CreatePreferenceScreen(Context context)
+        {
+            return new PreferenceScreen(context, null);
+        }
+
+        public bool SetPreferences(PreferenceScreen preferenceScreen)
+        {
+            if (preferenceScreen == this.preferenceScreen) return false;
+            this.preferenceScreen = preferenceScreen;
+            return true;
+        }
+    }
+
+    public class PreferenceViewHolder : RecyclerView.ViewHolder
+    {
+        internal PreferenceViewHolder(View itemView) : base(itemView) { }
+
+        public static PreferenceViewHolder CreateInstanceForTests(View itemView) { return new PreferenceViewHolder(itemView); }
+
+        public View FindViewById(int id) { return ItemView.FindViewById<View>(id); }
+    }
+
+    public abstract class PreferenceFragmentCompat : Android.Support.V4.App.Fragment
+    {
+        public const string ArgPreferenceRoot = "android.support.v7.preference.PreferenceFragmentCompat.PREFERENCE_ROOT";
+
+        private PreferenceManager preferenceManager;
+
+        public PreferenceFragmentCompat() { }
+
+        public PreferenceManager PreferenceManager { get { return preferenceManager; } }
+
+        public PreferenceScreen PreferenceScreen
+        {
+            get { return preferenceManager.PreferenceScreen; }
+            set { preferenceManager.SetPreferences(value); }
+        }
+
+        public override void OnCreate(Bundle savedInstanceState)
+        {
+            base.OnCreate(savedInstanceState);
+            preferenceManager = new PreferenceManager(Context);
+            string rootKey = Arguments != null ? Arguments.GetString(ArgPreferenceRoot) : null;
+            OnCreatePreferences(savedInstanceState, rootKey);
+        }
+
+        public abstract void OnCreatePreferences(Bundle savedInstanceState, string rootKey);
+
+        public virtual void SetDivider(Drawable divider) { }
+    }
+}
+

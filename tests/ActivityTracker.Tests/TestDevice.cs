@@ -1,0 +1,36 @@
+using System;
+using System.IO;
+using System.Reflection;
+using Android.Host;
+using ActivityTracker;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace ActivityTracker.Tests
+{
+    /// <summary>A device booted on a new data folder, with the app's AppState started afresh.</summary>
+    public static class TestDevice
+    {
+        public static Device Boot(Action<string> prepareFiles = null)
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "at-tests", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(dir, "home", "Documents"));
+            prepareFiles?.Invoke(Path.Combine(dir, "home", "Documents"));
+            Device device = Device.Boot(dir, typeof(AppState).Assembly);
+            typeof(AppState).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            return device;
+        }
+
+        /// <summary>A Data.xml hour line, as DataIO writes it.</summary>
+        public static string Hour(DateTime time, int steps, float minutes = 0)
+        {
+            return string.Format(System.Globalization.CultureInfo.InvariantCulture,
+                "<hour date=\"{0:yyyy-MM-dd HH}:00\" steps=\"{1}\" time=\"{2}\" />", time, steps, minutes);
+        }
+
+        public static void WriteData(string folder, params string[] hours)
+        {
+            File.WriteAllText(Path.Combine(folder, "Data.xml"), "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<hours>\n" + string.Join("\n", hours) + "\n</hours>\n");
+        }
+    }
+}
