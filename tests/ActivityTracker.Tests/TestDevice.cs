@@ -11,13 +11,22 @@ namespace ActivityTracker.Tests
     /// <summary>A device booted on a new data folder, with the app's AppState started afresh.</summary>
     public static class TestDevice
     {
-        public static Device Boot(Action<string> prepareFiles = null)
+        public static Device Boot(Action<string> prepareFiles = null, string dir = null)
         {
-            string dir = Path.Combine(Path.GetTempPath(), "at-tests", Guid.NewGuid().ToString("N"));
+            dir ??= Path.Combine(Path.GetTempPath(), "at-tests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(Path.Combine(dir, "home", "Documents"));
             prepareFiles?.Invoke(Path.Combine(dir, "home", "Documents"));
             Device device = Device.Boot(dir, typeof(AppState).Assembly);
             typeof(AppState).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            return device;
+        }
+
+        /// <summary>Boots on the folder and starts the app as the device program does.</summary>
+        public static Device Start(Action<string> prepareFiles = null, string dir = null)
+        {
+            Device device = Boot(prepareFiles, dir);
+            device.Launch();
+            device.Pump();
             return device;
         }
 

@@ -44,6 +44,7 @@ namespace Android.Gms.Ads
         protected override void OnLayout(bool changed, int l, int t, int r, int b) { }
     }
 
+    [Android.Runtime.Register("com/google/android/gms/ads/AdView", DoNotGenerateAcw = true)]
     public sealed class AdView : BaseAdView
     {
         public AdView(Context context) : base(context) { }

@@ -134,6 +134,25 @@ namespace Android.Host
 
         partial void AfterPump();
 
+        /// <summary>
+        /// Runs one device command (HOST.md): screen, tap, longpress, swipe, item, set, back, steps,
+        /// activity, broadcast, alarms, fire, notifications, widget, widgets, intents, wait.
+        /// Returns what the device prints.
+        /// </summary>
+        public string Command(string line)
+        {
+            string[] a = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            string result;
+            switch (a[0])
+            {
+                case "screen": result = ""; break;
+                case "wait": System.Threading.Thread.Sleep(int.Parse(a[1])); result = ""; break;
+                default: result = CommandApp(a) ?? CommandViews(a) ?? "unknown command: " + a[0]; break;
+            }
+            Pump();
+            return result.Length == 0 ? Screen() : result + "\n" + Screen();
+        }
+
         // Preferences, persisted as one file per name: a line per key, "type<TAB>key<TAB>value".
 
         private readonly Dictionary<string, SharedPreferences> preferences = new Dictionary<string, SharedPreferences>();

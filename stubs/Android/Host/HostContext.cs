@@ -10,12 +10,15 @@ namespace Android.Host
     public class HostContext : Context
     {
         private readonly Device device;
+        private readonly Context outer;
         private readonly HostResources resources;
         private readonly HostPackageManager packageManager;
 
-        public HostContext(Device device)
+        /// <summary>A base context; outer is the activity or service it is attached to (null for the Application's).</summary>
+        public HostContext(Device device, Context outer = null)
         {
             this.device = device;
+            this.outer = outer;
             resources = new HostResources(device);
             packageManager = new HostPackageManager(device);
         }
@@ -28,12 +31,12 @@ namespace Android.Host
         public override Resources Resources { get { return resources; } }
         public override Resources.Theme Theme { get; } = new Resources.Theme();
         public override Java.Lang.Object GetSystemService(string name) { return device.GetSystemService(name); }
-        public override void StartActivity(Intent intent) { device.StartActivity(null, intent, -1); }
+        public override void StartActivity(Intent intent) { device.StartActivity(outer as Android.App.Activity, intent, -1); }
         public override ComponentName StartService(Intent service) { return device.StartService(service); }
         public override ComponentName StartForegroundService(Intent service) { return device.StartService(service); }
         public override bool BindService(Intent service, IServiceConnection conn, Bind flags) { return device.BindService(service, conn, flags); }
         public override void UnbindService(IServiceConnection conn) { device.UnbindService(conn); }
-        public override Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) { return device.RegisterReceiver(receiver, filter); }
+        public override Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) { return device.RegisterReceiver(outer ?? device.Application, receiver, filter); }
         public override void UnregisterReceiver(BroadcastReceiver receiver) { device.UnregisterReceiver(receiver); }
         public override void SendBroadcast(Intent intent) { device.SendBroadcast(intent); }
         public override Permission CheckSelfPermission(string permission) { return device.Permissions.Contains(permission) ? Permission.Granted : Permission.Denied; }

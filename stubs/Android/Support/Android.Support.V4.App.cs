@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.Android.Support.v4 / Fragment / Compat: Android.Support.V4.App (Fragment, FragmentActivity, FragmentManager, FragmentTransaction, FragmentStatePagerAdapter, ActivityCompat, NotificationCompat) - members the app calls, plain.
+// Stand-in for Xamarin.Android.Support.v4 / Fragment / Compat: Android.Support.V4.App (Fragment, FragmentActivity, FragmentManager, FragmentTransaction, FragmentStatePagerAdapter, ActivityCompat, NotificationCompat) - members the app calls; fragments follow their activity's lifecycle, results come back to the fragment.
 using System;
 using System.Collections.Generic;
 using Android.App;
@@ -39,6 +39,44 @@ namespace Android.Support.V4.App
         internal void Attach(FragmentManager manager, FragmentActivity activity) { Manager = manager; host = activity; }
         internal void Detach() { Manager = null; host = null; }
 
+        // Lifecycle as the FragmentManager moves it: 0 none, 1 created (view made), 2 started, 3 resumed.
+        internal int State;
+        internal void MoveTo(int target)
+        {
+            if (State == 0 && target > 0)
+            {
+                OnAttach(host);
+                OnCreate(null);
+                ViewGroup container = null;
+                if (ContainerId != 0)
+                {
+                    container = host.FindViewById(ContainerId) as ViewGroup;
+                    if (container == null) throw new Java.Lang.IllegalArgumentException("No view found for id 0x" + ContainerId.ToString("x") + " for fragment " + this);
+                }
+                View = OnCreateView(host.LayoutInflater, container, null);
+                if (View != null)
+                {
+                    container?.AddView(View);
+                    OnViewCreated(View, null);
+                }
+                OnActivityCreated(null);
+                State = 1;
+            }
+            if (State == 1 && target >= 2) { OnStart(); State = 2; }
+            if (State == 2 && target >= 3) { OnResume(); State = 3; }
+            if (State == 3 && target < 3) { OnPause(); State = 2; }
+            if (State == 2 && target < 2) { OnStop(); State = 1; }
+            if (State == 1 && target < 1)
+            {
+                OnDestroyView();
+                (View?.Parent as ViewGroup)?.RemoveView(View);
+                View = null;
+                OnDestroy();
+                OnDetach();
+                State = 0;
+            }
+        }
+
         public virtual void OnAttach(Context context) { }
         public virtual void OnCreate(Bundle savedInstanceState) { }
         public virtual Android.Views.View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState) { return null; }
@@ -76,11 +114,45 @@ namespace Android.Support.V4.App
             }
         }
 
-        protected virtual void OnResumeFragments() { }
+        private readonly Dictionary<int, Fragment> fragmentRequests = new Dictionary<int, Fragment>();
+        private int nextRequestIndex;
 
+        private void DispatchFragments(int state) { supportFragmentManager?.MoveTo(state); }
+        protected override void OnStart() { base.OnStart(); DispatchFragments(2); }
+        protected override void OnPostResume() { base.OnPostResume(); OnResumeFragments(); }
+        protected virtual void OnResumeFragments() { DispatchFragments(3); }
+        protected override void OnPause() { base.OnPause(); DispatchFragments(2); }
+        protected override void OnStop() { base.OnStop(); DispatchFragments(1); }
+        protected override void OnDestroy() { base.OnDestroy(); DispatchFragments(0); }
+
+        // As the support library: the fragment's request goes out with its index in the upper 16 bits,
+        // and the result comes back through this activity's OnActivityResult to the fragment.
         public virtual void StartActivityFromFragment(Fragment fragment, Intent intent, int requestCode)
         {
-            StartActivityForResult(intent, requestCode);
+            if (requestCode == -1)
+            {
+                StartActivityForResult(intent, -1);
+                return;
+            }
+            if ((requestCode & unchecked((int)0xffff0000)) != 0) throw new Java.Lang.IllegalArgumentException("Can only use lower 16 bits for requestCode");
+            int index = ++nextRequestIndex;
+            fragmentRequests[index] = fragment;
+            StartActivityForResult(intent, (index << 16) + (requestCode & 0xffff));
+        }
+
+        protected override void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data)
+        {
+            int index = requestCode >> 16;
+            if (index != 0)
+            {
+                if (fragmentRequests.TryGetValue(index, out Fragment fragment))
+                {
+                    fragmentRequests.Remove(index);
+                    fragment.OnActivityResult(requestCode & 0xffff, resultCode, data);
+                }
+                return;
+            }
+            base.OnActivityResult(requestCode, resultCode, data);
         }
     }
 
@@ -88,6 +160,7 @@ namespace Android.Support.V4.App
     {
         private readonly FragmentActivity host;
         private readonly List<Fragment> added = new List<Fragment>();
+        private int state = 1;
 
         internal FragmentManager(FragmentActivity host) { this.host = host; }
 
@@ -99,13 +172,24 @@ namespace Android.Support.V4.App
         {
             fragment.ContainerId = containerViewId;
             fragment.FragmentTag = tag;
+            if (added.Contains(fragment)) return;
             fragment.Attach(this, host);
-            if (!added.Contains(fragment)) added.Add(fragment);
+            added.Add(fragment);
+            // Up to the activity's state at once: the fragment's view goes into its container (HOST.md point 8).
+            fragment.MoveTo(state);
         }
 
         internal void RemoveFragment(Fragment fragment)
         {
-            added.Remove(fragment);
+            if (!added.Remove(fragment)) return;
+            fragment.MoveTo(0);
+            fragment.Detach();
+        }
+
+        internal void MoveTo(int state)
+        {
+            this.state = state;
+            foreach (Fragment fragment in added.ToArray()) fragment.MoveTo(state);
         }
     }
 

@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android: Android.App (Activity, Service, IntentService, Application, Dialog, AlertDialog, PendingIntent, Notification*, AlarmManager, ActivityManager, manifest attributes) - members the app calls, plain.
+// Stand-in for Mono.Android: Android.App (Activity, Service, IntentService, Application, Dialog, AlertDialog, PendingIntent, Notification*, AlarmManager, ActivityManager, manifest attributes) - members the app calls; activity, dialog and service lifecycles are run by Android.Host.Device.
 using System;
 using System.Collections.Generic;
 using Android.Content;
@@ -33,10 +33,17 @@ namespace Android.App
         internal Intent ResultData { get; private set; }
         internal View ContentView { get; private set; }
 
+        // The device's record of this activity: who started it for what, and where it is in its lifecycle.
+        internal Activity Caller;
+        internal int RequestCode = -1;
+        internal bool Started, Resumed;
+        internal readonly List<Action> PendingResults = new List<Action>();
+
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnStart() { }
         protected virtual void OnRestart() { }
         protected virtual void OnResume() { }
+        protected virtual void OnPostResume() { }
         protected virtual void OnPause() { }
         protected virtual void OnStop() { }
         protected virtual void OnDestroy() { }
@@ -47,17 +54,27 @@ namespace Android.App
         public virtual void OnBackPressed() { Finish(); }
         public virtual bool OnTouchEvent(MotionEvent e) { return false; }
 
-        public virtual void SetContentView(int layoutResID) { }
-        public virtual void SetContentView(View view) { ContentView = view; }
+        internal void PerformCreate() { OnCreate(null); }
+        internal void PerformStart(bool restart) { if (restart) OnRestart(); OnStart(); Started = true; }
+        internal void PerformResume() { OnResume(); Resumed = true; OnPostResume(); }
+        internal void PerformPause() { Resumed = false; OnPause(); }
+        internal void PerformStop() { Started = false; OnStop(); }
+        internal void PerformDestroy() { OnDestroy(); }
+        internal void PerformNewIntent(Intent intent) { OnNewIntent(intent); }
+        internal void PerformActivityResult(int requestCode, Result resultCode, Intent data) { OnActivityResult(requestCode, resultCode, data); }
+
+        public virtual void SetContentView(int layoutResID) { SetContentView(Android.Host.Device.Current.Inflate(this, layoutResID, null, false)); }
+        public virtual void SetContentView(View view) { ContentView = view; Android.Host.Device.PutInDecor(Window, view); }
         public virtual View FindViewById(int id) { return ContentView?.FindViewById(id); }
         public T FindViewById<T>(int id) where T : View { return FindViewById(id) as T; }
 
-        public virtual void StartActivityForResult(Intent intent, int requestCode) { }
+        public override void StartActivity(Intent intent) { Android.Host.Device.Current.StartActivity(this, intent, -1); }
+        public virtual void StartActivityForResult(Intent intent, int requestCode) { Android.Host.Device.Current.StartActivity(this, intent, requestCode); }
         public void SetResult(Result resultCode) { ResultCode = resultCode; ResultData = null; }
         public void SetResult(Result resultCode, Intent data) { ResultCode = resultCode; ResultData = data; }
-        public virtual void Finish() { IsFinishing = true; }
-        public virtual void RunOnUiThread(Action action) { action(); }
-        public void RequestPermissions(string[] permissions, int requestCode) { }
+        public virtual void Finish() { if (IsFinishing) return; IsFinishing = true; Android.Host.Device.Current.FinishActivity(this); }
+        public virtual void RunOnUiThread(Action action) { Android.Host.Device.Current.RunOnUiThread(action); }
+        public void RequestPermissions(string[] permissions, int requestCode) { Android.Host.Device.Current.RequestPermissions(this, permissions, requestCode); }
     }
 
     public class Application : ContextWrapper
@@ -75,7 +92,13 @@ namespace Android.App
         public virtual StartCommandResult OnStartCommand(Intent intent, [GeneratedEnum] StartCommandFlags flags, int startId) { return StartCommandResult.Sticky; }
         public abstract IBinder OnBind(Intent intent);
         public virtual void OnDestroy() { }
-        public void StartForeground(int id, Notification notification) { ForegroundNotificationId = id; ForegroundNotification = notification; }
+        public void StartForeground(int id, Notification notification)
+        {
+            ForegroundNotificationId = id;
+            ForegroundNotification = notification;
+            (GetSystemService(NotificationService) as NotificationManager)?.Notify(id, notification);
+        }
+        public void StopSelf() { Android.Host.Device.Current.StopService(this); }
         internal int ForegroundNotificationId { get; private set; }
         internal Notification ForegroundNotification { get; private set; }
     }
@@ -87,6 +110,12 @@ namespace Android.App
         internal string Name { get; }
         public override IBinder OnBind(Intent intent) { return null; }
         protected abstract void OnHandleIntent(Intent intent);
+        public override StartCommandResult OnStartCommand(Intent intent, [GeneratedEnum] StartCommandFlags flags, int startId)
+        {
+            OnHandleIntent(intent);
+            StopSelf();
+            return StartCommandResult.NotSticky;
+        }
     }
 
     public enum StartCommandResult
@@ -112,7 +141,9 @@ namespace Android.App
     {
         private View contentView;
 
-        public Dialog(Context context) { Context = context; }
+        private bool created;
+
+        public Dialog(Context context) { Context = context; Window = new Window(context); }
         public Context Context { get; }
         public virtual Window Window { get; internal set; }
         public bool IsShowing { get; private set; }
@@ -125,14 +156,29 @@ namespace Android.App
         public virtual void OnBackPressed() { if (Cancelable) Cancel(); }
 
         public bool RequestWindowFeature(int featureId) { return true; }
-        public virtual void SetContentView(int layoutResID) { }
-        public virtual void SetContentView(View view) { contentView = view; }
+        public virtual void SetContentView(int layoutResID) { SetContentView(Android.Host.Device.Current.Inflate(Context, layoutResID, null, false)); }
+        public virtual void SetContentView(View view) { contentView = view; Android.Host.Device.PutInDecor(Window, view); }
+        internal View ContentView { get { return contentView; } }
         public virtual View FindViewById(int id) { return contentView?.FindViewById(id); }
         public T FindViewById<T>(int id) where T : View { return FindViewById(id) as T; }
         public void SetCancelable(bool flag) { Cancelable = flag; }
         public virtual void SetCanceledOnTouchOutside(bool cancel) { CanceledOnTouchOutside = cancel; }
-        public virtual void Show() { IsShowing = true; }
-        public virtual void Dismiss() { IsShowing = false; }
+        public virtual void Show()
+        {
+            if (IsShowing) return;
+            if (!created) { created = true; OnCreate(null); }
+            OnStart();
+            IsShowing = true;
+            Android.Host.Device.Current.ShowDialog(this);
+        }
+
+        public virtual void Dismiss()
+        {
+            if (!IsShowing) return;
+            IsShowing = false;
+            Android.Host.Device.Current.DismissDialog(this);
+            OnStop();
+        }
         public virtual void Cancel() { Dismiss(); }
     }
 
@@ -335,7 +381,7 @@ namespace Android.App
         {
             lock (running) return running.GetRange(0, Math.Min(maxNum, running.Count));
         }
-        internal IList<RunningServiceInfo> Running { get { return running; } }
+        internal List<RunningServiceInfo> Running { get { return running; } }
 
         public class RunningServiceInfo : Java.Lang.Object, IParcelable
         {

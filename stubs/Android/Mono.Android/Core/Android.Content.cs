@@ -292,5 +292,11 @@ namespace Android.Views
         public ContextThemeWrapper() : base(null) { }
         public ContextThemeWrapper(Android.Content.Context @base, int themeResId) : base(@base) { ThemeResId = themeResId; }
         internal int ThemeResId { get; private set; }
+        private LayoutInflater inflater;
+        public override Java.Lang.Object GetSystemService(string name)
+        {
+            if (name == LayoutInflaterService) return inflater ?? (inflater = LayoutInflater.From(this));
+            return base.GetSystemService(name);
+        }
     }
 }

@@ -29,6 +29,8 @@ namespace Android.OS
         public Bundle(Bundle b) { if (b != null) PutAll(b); }
 
         public bool ContainsKey(string key) { return values.ContainsKey(key); }
+        public ICollection<string> KeySet() { return new List<string>(values.Keys); }
+        internal object Raw(string key) { return values.TryGetValue(key, out object v) ? v : null; }
         public void PutAll(Bundle bundle) { foreach (KeyValuePair<string, object> kv in bundle.values) values[kv.Key] = kv.Value; }
         internal void Put(string key, object value) { values[key] = value; }
 

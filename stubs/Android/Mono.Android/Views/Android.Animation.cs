@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android: Android.Animation (Animator, ValueAnimator, ObjectAnimator, AnimatorSet, PropertyValuesHolder) - members the app calls, plain; values kept in fields.
+// Stand-in for Mono.Android: Android.Animation (Animator, ValueAnimator, ObjectAnimator, AnimatorSet, PropertyValuesHolder) - members the app calls; Start runs through to the end value (HOST.md point 9).
 using System;
 using System.Collections.Generic;
 using Android.Runtime;
@@ -60,6 +60,22 @@ namespace Android.Animation
 
         public event EventHandler<AnimatorUpdateEventArgs> Update;
 
+        public event EventHandler AnimationEnd;
+
+        // No frames: the animator jumps to its end value, tells its update listeners, then its end listeners.
+        public override void Start()
+        {
+            animatedFraction = 1f;
+            if (values != null && values.Length > 0) animatedValue = values[0].EndValue;
+            running = true;
+            foreach (PropertyValuesHolder holder in values ?? new PropertyValuesHolder[0]) Apply(holder);
+            Update?.Invoke(this, new AnimatorUpdateEventArgs(this));
+            running = false;
+            AnimationEnd?.Invoke(this, EventArgs.Empty);
+        }
+
+        internal virtual void Apply(PropertyValuesHolder holder) { }
+
         public class AnimatorUpdateEventArgs : EventArgs
         {
             public AnimatorUpdateEventArgs(ValueAnimator animation) { Animation = animation; }
@@ -87,6 +103,14 @@ namespace Android.Animation
         {
             base.SetDuration(duration);
             return this;
+        }
+
+        // The target's property of that name gets the end value; a target without it is left alone (Android logs it).
+        internal override void Apply(PropertyValuesHolder holder)
+        {
+            string name = holder.PropertyName.Length == 0 ? propertyName : holder.PropertyName;
+            System.Reflection.PropertyInfo p = target?.GetType().GetProperty(char.ToUpperInvariant(name[0]) + name.Substring(1));
+            if (p != null && p.CanWrite && p.PropertyType == typeof(float)) p.SetValue(target, (float)holder.EndValue);
         }
     }
 
@@ -160,6 +184,9 @@ namespace Android.Animation
         {
             return new PropertyValuesHolder(propertyName, values);
         }
+
+        internal string PropertyName { get { return propertyName; } }
+        internal Java.Lang.Object EndValue { get { return floatValues[floatValues.Length - 1]; } }
     }
 
     public class StateListAnimator : Java.Lang.Object

@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android: Android.Views (View, ViewGroup, MotionEvent, GestureDetector, LayoutInflater, ViewTreeObserver, Window...) - members the app calls, plain; view state kept in fields.
+// Stand-in for Mono.Android: Android.Views (View, ViewGroup, MotionEvent, GestureDetector, LayoutInflater, ViewTreeObserver, Window...) - members the app calls; view state kept in fields; touch dispatch and gestures as Android's (HOST.md point 8).
 using System;
 using System.Collections.Generic;
 using Android.Animation;
@@ -108,11 +108,11 @@ namespace Android.Views
         public Resources Resources { get { return context == null ? null : context.Resources; } }
 
         public virtual int Id { get { return id; } set { id = value; } }
-        public virtual ViewStates Visibility { get { return visibility; } set { visibility = value; } }
+        public virtual ViewStates Visibility { get { return visibility; } set { visibility = value; RequestLayout(); } }
         public virtual float Alpha { get { return alpha; } set { alpha = value; } }
         public virtual bool Enabled { get { return enabled; } set { enabled = value; } }
         public virtual bool Clickable { get { return clickable; } set { clickable = value; } }
-        public virtual ViewGroup.LayoutParams LayoutParameters { get { return layoutParameters; } set { layoutParameters = value; } }
+        public virtual ViewGroup.LayoutParams LayoutParameters { get { return layoutParameters; } set { layoutParameters = value; RequestLayout(); } }
         public virtual Java.Lang.Object Tag { get { return tag; } set { tag = value; } }
         public virtual Drawable Background { get { return background; } set { background = value; } }
         public virtual TextAlignment TextAlignment { get { return textAlignment; } set { textAlignment = value; } }
@@ -140,8 +140,8 @@ namespace Android.Views
         public int Bottom { get { return bottom; } }
         public int Width { get { return right - left; } }
         public int Height { get { return bottom - top; } }
-        public int MeasuredWidth { get { return measuredWidth; } }
-        public int MeasuredHeight { get { return measuredHeight; } }
+        public int MeasuredWidth { get { return measuredWidth & 0xffffff; } }
+        public int MeasuredHeight { get { return measuredHeight & 0xffffff; } }
 
         public int PaddingLeft { get { return paddingLeft; } }
         public int PaddingTop { get { return paddingTop; } }
@@ -186,7 +186,11 @@ namespace Android.Views
             return animator;
         }
 
-        public void Invalidate() { }
+        // The device redraws and lays out again after any of these (HOST.md point 8).
+        internal static int Changes;
+        public void Invalidate() { Changes++; }
+        public virtual void RequestLayout() { Changes++; }
+        internal ViewTreeObserver ObserverIfAny { get { return viewTreeObserver; } }
 
         public View FindViewById(int id)
         {
@@ -247,10 +251,11 @@ namespace Android.Views
             return OnTouchEvent(e);
         }
 
+        // A clickable view takes the gesture and clicks when the finger goes up inside it.
         public virtual bool OnTouchEvent(MotionEvent e)
         {
             if (!clickable) return false;
-            if (enabled && e != null && e.Action == MotionEventActions.Up) PerformClick();
+            if (enabled && e.Action == MotionEventActions.Up && e.GetX() >= 0 && e.GetY() >= 0 && e.GetX() < Width && e.GetY() < Height) PerformClick();
             return true;
         }
 
@@ -268,6 +273,12 @@ namespace Android.Views
         {
             this.measuredWidth = measuredWidth;
             this.measuredHeight = measuredHeight;
+        }
+
+        public static int ResolveSize(int size, int measureSpec)
+        {
+            int mode = measureSpec & MeasureSpecModeMask, specSize = measureSpec & ~MeasureSpecModeMask;
+            return mode == MeasureSpecUnspecified ? size : mode == 1 << 30 ? specSize : Math.Min(size, specSize);
         }
 
         private static int DefaultSize(int size, int measureSpec)
@@ -367,20 +378,79 @@ namespace Android.Views
         public virtual void AddView(View child)
         {
             if (child == null) throw new ArgumentException("Cannot add a null child view to a ViewGroup");
+            if (child.Parent != null) throw new Java.Lang.IllegalStateException("The specified child already has a parent. You must call removeView() on the child's parent first.");
             if (child.LayoutParameters == null) child.LayoutParameters = GenerateDefaultLayoutParams();
             children.Add(child);
             child.AssignParent(this);
+            RequestLayout();
         }
 
         public virtual void RemoveView(View view)
         {
             if (view != null && children.Remove(view)) view.AssignParent(null);
+            RequestLayout();
         }
 
         public virtual void RemoveAllViews()
         {
             foreach (View child in children) child.AssignParent(null);
             children.Clear();
+            RequestLayout();
+        }
+
+        // layout_width / layout_height of an inflated child (HOST.md point 8).
+        public virtual LayoutParams GenerateLayoutParams(IAttributeSet attrs)
+        {
+            return new MarginLayoutParams(Android.Host.Device.Dimension(this, attrs, "layout_width"), Android.Host.Device.Dimension(this, attrs, "layout_height"));
+        }
+
+        public virtual bool OnInterceptTouchEvent(MotionEvent ev) { return false; }
+
+        private View touchTarget;
+
+        // As Android's: the down goes to the topmost child under it that takes it, the rest of the
+        // gesture to that child; else to this view itself.
+        public override bool DispatchTouchEvent(MotionEvent e)
+        {
+            if (e.Action == MotionEventActions.Down)
+            {
+                touchTarget = null;
+                if (!OnInterceptTouchEvent(e))
+                {
+                    for (int i = children.Count - 1; i >= 0; i--)
+                    {
+                        View c = children[i];
+                        float x = e.GetX() + ScrollX - c.Left, y = e.GetY() + ScrollY - c.Top;
+                        if (c.Visibility != ViewStates.Visible || x < 0 || y < 0 || x >= c.Width || y >= c.Height) continue;
+                        if (DispatchToChild(c, e)) { touchTarget = c; return true; }
+                    }
+                }
+            }
+            else if (touchTarget != null)
+            {
+                View target = touchTarget;
+                MotionEventActions action = e.Action;
+                if (action == MotionEventActions.Up || action == MotionEventActions.Cancel) touchTarget = null;
+                else if (OnInterceptTouchEvent(e))
+                {
+                    touchTarget = null;
+                    e.Action = MotionEventActions.Cancel;
+                    DispatchToChild(target, e);
+                    e.Action = action;
+                    return true;
+                }
+                return DispatchToChild(target, e);
+            }
+            return base.DispatchTouchEvent(e);
+        }
+
+        private bool DispatchToChild(View c, MotionEvent e)
+        {
+            float dx = ScrollX - c.Left, dy = ScrollY - c.Top;
+            e.OffsetLocation(dx, dy);
+            bool handled = c.DispatchTouchEvent(e);
+            e.OffsetLocation(-dx, -dy);
+            return handled;
         }
 
         public virtual DescendantFocusability DescendantFocusability { get { return descendantFocusability; } set { descendantFocusability = value; } }
@@ -392,11 +462,13 @@ namespace Android.Views
 
         protected abstract override void OnLayout(bool changed, int l, int t, int r, int b);
 
+        // Each shown child draws on a canvas of its own size (nothing is rendered).
         protected override void DispatchDraw(Canvas canvas)
         {
             foreach (View child in children.ToArray())
             {
-                if (child.Visibility == ViewStates.Visible) child.Draw(canvas);
+                if (child.Visibility == ViewStates.Visible && child.Width > 0 && child.Height > 0)
+                    child.Draw(new Canvas(Bitmap.CreateBitmap(child.Width, child.Height, Bitmap.Config.Argb8888)));
             }
         }
 
@@ -438,33 +510,145 @@ namespace Android.Views
         }
     }
 
+    public enum MetaKeyStates
+    {
+        None = 0
+    }
+
     public sealed class MotionEvent : Java.Lang.Object
     {
-        private float x;
-        private float y;
+        private float x, y, rawDx, rawDy;
 
         private MotionEvent() { }
 
+        public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, MetaKeyStates metaState)
+        {
+            return new MotionEvent { DownTime = downTime, EventTime = eventTime, Action = action, x = x, y = y };
+        }
+
+        public static MotionEvent Obtain(MotionEvent other)
+        {
+            return new MotionEvent { DownTime = other.DownTime, EventTime = other.EventTime, Action = other.Action, x = other.x, y = other.y, rawDx = other.rawDx, rawDy = other.rawDy };
+        }
+
         public MotionEventActions Action { get; set; }
+        public MotionEventActions ActionMasked { get { return Action; } }
+        public long DownTime { get; private set; }
+        public long EventTime { get; private set; }
 
         public float GetX() { return x; }
         public float GetY() { return y; }
+        public float RawX { get { return x - rawDx; } }
+        public float RawY { get { return y - rawDy; } }
 
         public void SetLocation(float x, float y) { this.x = x; this.y = y; }
+        public void OffsetLocation(float deltaX, float deltaY) { x += deltaX; y += deltaY; rawDx += deltaX; rawDy += deltaY; }
+        public void Recycle() { }
     }
 
+    // As Android's GestureDetector; its timed messages (show press, long press, tap confirmed)
+    // are looked at when the next event comes, and the tap confirmation runs on the UI queue.
     public class GestureDetector : Java.Lang.Object
     {
-        private readonly Context context;
+        private const int TapTimeout = 100, LongPressTimeout = 500, DoubleTapTimeout = 300;
         private readonly IOnGestureListener listener;
+        private readonly IOnDoubleTapListener doubleTapListener;
+        private readonly int touchSlopSquare, minFlingVelocity, maxFlingVelocity;
+        private MotionEvent currentDown;
+        private float lastX, lastY;
+        private bool stillDown, inLongPress, showPressed, alwaysInTapRegion, tapPending, deferConfirmSingleTap;
 
         public GestureDetector(Context context, IOnGestureListener listener)
         {
-            this.context = context;
             this.listener = listener;
+            doubleTapListener = listener as IOnDoubleTapListener;
+            float density = context == null ? 1 : context.Resources.DisplayMetrics.Density;
+            int slop = (int)(8 * density + 0.5f);
+            touchSlopSquare = slop * slop;
+            minFlingVelocity = (int)(50 * density + 0.5f);
+            maxFlingVelocity = (int)(8000 * density + 0.5f);
         }
 
-        public virtual bool OnTouchEvent(MotionEvent ev) { return false; }
+        public bool IsLongpressEnabled { get; set; } = true;
+
+        public virtual bool OnTouchEvent(MotionEvent ev)
+        {
+            bool handled = false;
+            float x = ev.GetX(), y = ev.GetY();
+            if (ev.Action != MotionEventActions.Down && stillDown) Timers(ev.EventTime);
+            switch (ev.Action)
+            {
+                case MotionEventActions.Down:
+                    tapPending = doubleTapListener != null;
+                    lastX = x; lastY = y;
+                    currentDown = MotionEvent.Obtain(ev);
+                    alwaysInTapRegion = stillDown = true;
+                    inLongPress = showPressed = deferConfirmSingleTap = false;
+                    handled |= listener.OnDown(ev);
+                    break;
+                case MotionEventActions.Move:
+                    if (inLongPress || currentDown == null) break;
+                    float scrollX = lastX - x, scrollY = lastY - y;
+                    if (alwaysInTapRegion)
+                    {
+                        float dx = x - currentDown.GetX(), dy = y - currentDown.GetY();
+                        if (dx * dx + dy * dy > touchSlopSquare)
+                        {
+                            handled = listener.OnScroll(currentDown, ev, scrollX, scrollY);
+                            lastX = x; lastY = y;
+                            alwaysInTapRegion = tapPending = false;
+                        }
+                    }
+                    else if (Math.Abs(scrollX) >= 1 || Math.Abs(scrollY) >= 1)
+                    {
+                        handled = listener.OnScroll(currentDown, ev, scrollX, scrollY);
+                        lastX = x; lastY = y;
+                    }
+                    break;
+                case MotionEventActions.Up:
+                    stillDown = false;
+                    if (currentDown == null) break;
+                    if (inLongPress)
+                    {
+                        inLongPress = tapPending = false;
+                    }
+                    else if (alwaysInTapRegion)
+                    {
+                        handled = listener.OnSingleTapUp(ev);
+                        if (deferConfirmSingleTap) doubleTapListener.OnSingleTapConfirmed(ev);
+                        else if (tapPending)
+                        {
+                            MotionEvent down = currentDown;
+                            Android.Host.Device.Current.Post(() => { if (tapPending && !stillDown && currentDown == down) { tapPending = false; doubleTapListener.OnSingleTapConfirmed(down); } });
+                        }
+                    }
+                    else
+                    {
+                        float dt = Math.Max(1, ev.EventTime - currentDown.EventTime) / 1000f;
+                        float vx = Math.Clamp((x - currentDown.GetX()) / dt, -maxFlingVelocity, maxFlingVelocity);
+                        float vy = Math.Clamp((y - currentDown.GetY()) / dt, -maxFlingVelocity, maxFlingVelocity);
+                        if (Math.Abs(vy) > minFlingVelocity || Math.Abs(vx) > minFlingVelocity) handled = listener.OnFling(currentDown, ev, vx, vy);
+                    }
+                    break;
+                case MotionEventActions.Cancel:
+                    stillDown = inLongPress = tapPending = false;
+                    break;
+            }
+            return handled;
+        }
+
+        private void Timers(long now)
+        {
+            long down = currentDown.EventTime;
+            if (!showPressed && alwaysInTapRegion && now >= down + TapTimeout) { showPressed = true; listener.OnShowPress(currentDown); }
+            if (tapPending && now >= down + DoubleTapTimeout) { tapPending = false; deferConfirmSingleTap = true; }
+            if (IsLongpressEnabled && !inLongPress && alwaysInTapRegion && now >= down + TapTimeout + LongPressTimeout)
+            {
+                tapPending = deferConfirmSingleTap = false;
+                inLongPress = true;
+                listener.OnLongPress(currentDown);
+            }
+        }
 
         public interface IOnGestureListener : IJavaObject
         {
@@ -476,7 +660,14 @@ namespace Android.Views
             bool OnSingleTapUp(MotionEvent e);
         }
 
-        public class SimpleOnGestureListener : Java.Lang.Object, IOnGestureListener
+        public interface IOnDoubleTapListener : IJavaObject
+        {
+            bool OnSingleTapConfirmed(MotionEvent e);
+            bool OnDoubleTap(MotionEvent e);
+            bool OnDoubleTapEvent(MotionEvent e);
+        }
+
+        public class SimpleOnGestureListener : Java.Lang.Object, IOnGestureListener, IOnDoubleTapListener
         {
             public SimpleOnGestureListener() { }
             public virtual bool OnDown(MotionEvent e) { return false; }
@@ -485,6 +676,9 @@ namespace Android.Views
             public virtual bool OnScroll(MotionEvent e1, MotionEvent e2, float distanceX, float distanceY) { return false; }
             public virtual void OnShowPress(MotionEvent e) { }
             public virtual bool OnSingleTapUp(MotionEvent e) { return false; }
+            public virtual bool OnSingleTapConfirmed(MotionEvent e) { return false; }
+            public virtual bool OnDoubleTap(MotionEvent e) { return false; }
+            public virtual bool OnDoubleTapEvent(MotionEvent e) { return false; }
         }
     }
 
@@ -500,7 +694,7 @@ namespace Android.Views
 
         public virtual View Inflate(int resource, ViewGroup root) { return Inflate(resource, root, root != null); }
 
-        public virtual View Inflate(int resource, ViewGroup root, bool attachToRoot) { return null; }
+        public virtual View Inflate(int resource, ViewGroup root, bool attachToRoot) { return Android.Host.Device.Current.Inflate(context, resource, root, attachToRoot); }
     }
 
     public sealed class ViewTreeObserver : Java.Lang.Object
@@ -536,7 +730,8 @@ namespace Android.Views
 
         internal ViewPropertyAnimator(View view) { this.view = view; }
 
-        public ViewPropertyAnimator Alpha(float value) { alpha = value; return this; }
+        // Runs through to its end value at once (HOST.md point 9).
+        public ViewPropertyAnimator Alpha(float value) { alpha = value; view.Alpha = value; return this; }
 
         public ViewPropertyAnimator SetDuration(long duration) { this.duration = duration; return this; }
     }

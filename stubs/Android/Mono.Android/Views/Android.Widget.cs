@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android: Android.Widget (TextView, Button, ImageView, LinearLayout, RelativeLayout, FrameLayout, ScrollViews, ListView, BaseAdapter, ProgressBar, SeekBar, NumberPicker, ToggleButton, Switch, RemoteViews, Toast) - members the app calls, plain; state kept in fields.
+// Stand-in for Mono.Android: Android.Widget (TextView, Button, ImageView, LinearLayout, RelativeLayout, FrameLayout, ScrollViews, ListView, BaseAdapter, ProgressBar, SeekBar, NumberPicker, ToggleButton, Switch, RemoteViews, Toast) - members the app calls; state kept in fields; text and image sizes, list rows from the adapter.
 using System;
 using System.Collections.Generic;
 using Android.App;
@@ -44,7 +44,7 @@ namespace Android.Widget
     {
         private string text = "";
         private Typeface typeface;
-        private float textSize;
+        private float textSize = 14;
         private ComplexUnitType textSizeUnit = ComplexUnitType.Sp;
         private Color textColor;
         private GravityFlags gravity;
@@ -56,7 +56,7 @@ namespace Android.Widget
         public TextView(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public TextView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 
-        public string Text { get { return text; } set { text = value ?? ""; } }
+        public string Text { get { return text; } set { text = value ?? ""; RequestLayout(); } }
         public virtual Typeface Typeface { get { return typeface; } set { typeface = value; } }
         public virtual GravityFlags Gravity { get { return gravity; } set { gravity = value; } }
         public ITransformationMethod TransformationMethod { get { return transformationMethod; } set { transformationMethod = value; } }
@@ -77,6 +77,18 @@ namespace Android.Widget
         public virtual void SetTextColor(Color color) { textColor = color; }
 
         public virtual void SetAllCaps(bool allCaps) { this.allCaps = allCaps; }
+
+        // No font metrics: a character is half the text size wide, a line 1.25 times it high.
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            DisplayMetrics m = Resources.DisplayMetrics;
+            float px = textSizeUnit == ComplexUnitType.Px ? textSize : textSize * (textSizeUnit == ComplexUnitType.Sp ? m.ScaledDensity : m.Density);
+            string[] lines = text.Split('\n');
+            int longest = 0;
+            foreach (string line in lines) longest = Math.Max(longest, line.Length);
+            SetMeasuredDimension(ResolveSize((int)(longest * px * 0.5f) + PaddingLeft + PaddingRight, widthMeasureSpec),
+                ResolveSize((int)(lines.Length * px * 1.25f) + PaddingTop + PaddingBottom, heightMeasureSpec));
+        }
     }
 
     public class Button : TextView
@@ -164,7 +176,12 @@ namespace Android.Widget
         public ImageView(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public ImageView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 
-        public virtual void SetImageBitmap(Bitmap bm) { imageBitmap = bm; }
+        public virtual void SetImageBitmap(Bitmap bm) { imageBitmap = bm; RequestLayout(); }
+
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            SetMeasuredDimension(ResolveSize(imageBitmap == null ? 0 : imageBitmap.Width, widthMeasureSpec), ResolveSize(imageBitmap == null ? 0 : imageBitmap.Height, heightMeasureSpec));
+        }
 
         public void SetColorFilter(Color color) { colorFilter = color; }
     }
@@ -181,6 +198,12 @@ namespace Android.Widget
         public virtual Orientation Orientation { get { return orientation; } set { orientation = value; } }
 
         public virtual void SetGravity(GravityFlags gravity) { this.gravity = gravity; }
+
+        public override ViewGroup.LayoutParams GenerateLayoutParams(IAttributeSet attrs)
+        {
+            ViewGroup.LayoutParams p = base.GenerateLayoutParams(attrs);
+            return new LayoutParams(p.Width, p.Height);
+        }
 
         protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams()
         {
@@ -210,6 +233,12 @@ namespace Android.Widget
             return new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent);
         }
 
+        public override ViewGroup.LayoutParams GenerateLayoutParams(IAttributeSet attrs)
+        {
+            ViewGroup.LayoutParams p = base.GenerateLayoutParams(attrs);
+            return new LayoutParams(p.Width, p.Height);
+        }
+
         protected override void OnLayout(bool changed, int l, int t, int r, int b) { }
 
         public new class LayoutParams : ViewGroup.MarginLayoutParams
@@ -222,6 +251,8 @@ namespace Android.Widget
             public void AddRule(LayoutRules verb) { rules[(int)verb] = True; }
 
             public void AddRule(LayoutRules verb, int subject) { rules[(int)verb] = subject; }
+
+            public int GetRule(LayoutRules verb) { return rules[(int)verb]; }
         }
     }
 
@@ -488,6 +519,32 @@ namespace Android.Widget
         public virtual int DividerHeight { get { return dividerHeight; } set { dividerHeight = value; } }
 
         public override void SetSelection(int position) { selection = position; }
+
+        // Every row comes from the adapter at layout time (no recycling of rows off screen).
+        private IListAdapter filledFrom;
+
+        internal void FillRows()
+        {
+            int count = adapter == null ? 0 : adapter.Count;
+            if (filledFrom == adapter && ChildCount == count) return;
+            filledFrom = adapter;
+            List<View> old = new List<View>();
+            for (int i = 0; i < ChildCount; i++) old.Add(GetChildAt(i));
+            RemoveAllViews();
+            for (int i = 0; i < count; i++) AddView(adapter.GetView(i, i < old.Count ? old[i] : null, this));
+        }
+
+        // A tap on a row clicks its item.
+        public override bool OnTouchEvent(MotionEvent e)
+        {
+            if (!Enabled || e.Action != MotionEventActions.Up) return true;
+            for (int i = 0; i < ChildCount; i++)
+            {
+                View row = GetChildAt(i);
+                if (e.GetY() + ScrollY >= row.Top && e.GetY() + ScrollY < row.Bottom) { PerformItemClick(row, i, adapter.GetItemId(i)); break; }
+            }
+            return true;
+        }
     }
 
     public class RemoteViews : Java.Lang.Object

@@ -1,0 +1,33 @@
+using System;
+
+namespace ActivityTracker.Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public void FirstLaunchShowsTutorialThenMainScreenWithTodaysData()
+        {
+            DateTime now = DateTime.Now.Date.AddHours(DateTime.Now.Hour);
+            Android.Host.Device device = TestDevice.Start(folder => TestDevice.WriteData(folder,
+                TestDevice.Hour(now, 1200, 12), TestDevice.Hour(now.AddDays(-1), 2500, 25)));
+
+            Assert.StartsWith("ActivityTutorial", device.Screen());
+            string main = device.Command("tap buttonClose");
+            Assert.StartsWith("ActivityMain", main);
+            Assert.Contains("labelCurrentDay TextView \"today\"", main);
+            Assert.Contains("labelStepsValue TextView \"1,200\"", main);
+            Assert.Contains("labelTimeVal TextView \"12\"", main);
+            Assert.Contains("\"SUN\"", main);
+
+            string yesterday = device.Command("tap buttonPrevDay");
+            Assert.Contains("labelCurrentDay TextView \"yesterday\"", yesterday);
+            Assert.Contains("labelStepsValue TextView \"2,500\"", yesterday);
+            Assert.Contains("\"today\"", device.Command("swipe MainActivityLayout left"));
+
+            device.Shutdown();
+            var again = TestDevice.Start(dir: device.DataDir);
+            Assert.StartsWith("ActivityMain", again.Screen());
+            Assert.Contains("labelStepsValue TextView \"1,200\"", again.Screen());
+        }
+    }
+}
