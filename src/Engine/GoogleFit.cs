@@ -348,11 +348,11 @@ namespace ActivityTracker.Engine
 							{
 								alertDialog.SetMessage(Resources.GetString (Resource.String.ImportingBatch));
 							});
-							timer.Stop ();
 							allDataReceived = true;
 							// apiCallsCount accumulates over all batches, so this finalizes only
 							// once every issued call has answered.
 							if (responseList.Count >= apiCallsCount) {
+								timer.Stop ();
 								FinalizeImport (true);
 							}
 						}

@@ -48,7 +48,7 @@ namespace ActivityTracker.Interface
         float castleCornerRadius;
 
         /// <summary>
-        /// 1 shows steps, 2 calories, anything else distance.
+        /// 1 shows steps, 2 distance, anything else calories.
         /// </summary>
         int castleLabelTopType = 1;
         int castleLabelHeight;
@@ -201,8 +201,8 @@ namespace ActivityTracker.Interface
 
         string GetTopLabelText(int index)
         {
-            // Top label type 1 selects steps, 2 selects calories; every other value falls through
-            // to distance.
+            // Top label type 1 selects steps, 2 selects distance; every other value falls through
+            // to calories.
             if (castleLabelTopType == 1)
             {
                 return castleDataSteps[index];
@@ -210,10 +210,10 @@ namespace ActivityTracker.Interface
 
             if (castleLabelTopType == 2)
             {
-                return castleDataCalories[index];
+                return castleDataDistance[index];
             }
 
-            return castleDataDistance[index];
+            return castleDataCalories[index];
         }
 
         /// <summary>

@@ -10,7 +10,8 @@ namespace DeviceProgram
         public static int Main(string[] args)
         {
             Device device = Device.Boot(null, typeof(ActivityTracker.AppState).Assembly);
-            device.Launch();
+            // "--no-launch": the phone boots and the app is not started (e.g. to send it BOOT_COMPLETED).
+            if (Array.IndexOf(args, "--no-launch") < 0) device.Launch();
             device.Pump();
             Console.WriteLine(device.Screen());
             string line;

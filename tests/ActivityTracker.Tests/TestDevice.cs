@@ -18,6 +18,8 @@ namespace ActivityTracker.Tests
             prepareFiles?.Invoke(Path.Combine(dir, "home", "Documents"));
             Device device = Device.Boot(dir, typeof(AppState).Assembly);
             typeof(AppState).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            // A new app process: MotionService has not seen a step counter reading yet.
+            typeof(Engine.MotionService).GetField("baseStepCount", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, -1);
             return device;
         }
 

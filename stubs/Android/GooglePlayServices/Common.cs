@@ -157,7 +157,25 @@ namespace Android.Gms.Common.Apis
         public bool IsConnected { get { lock (sync) { return connected; } } }
         public bool IsConnecting { get { lock (sync) { return connecting; } } }
 
-        public void Connect() { }
+        /// <summary>Sign-in stand-in: the user is signed in, so the connection succeeds; the callbacks run from the main thread's queue.</summary>
+        public void Connect()
+        {
+            lock (sync)
+            {
+                if (connected || connecting) return;
+                connecting = true;
+            }
+            Android.Host.Device.Current.Post(() =>
+            {
+                lock (sync)
+                {
+                    if (!connecting) return;
+                    connecting = false;
+                    connected = true;
+                }
+                foreach (IConnectionCallbacks callbacks in ConnectionCallbacks) callbacks.OnConnected(null);
+            });
+        }
         public void Disconnect() { lock (sync) { connected = false; connecting = false; } }
 
         public interface IConnectionCallbacks : IJavaObject

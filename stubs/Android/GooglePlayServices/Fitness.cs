@@ -30,7 +30,12 @@ namespace Android.Gms.Fitness
 
         private sealed class HistoryApiImpl : Java.Lang.Object, IHistoryApi
         {
-            public PendingResult ReadData(GoogleApiClient client, DataReadRequest request) { return new PendingResult(); }
+            public PendingResult ReadData(GoogleApiClient client, DataReadRequest request)
+            {
+                PendingResult pending = new PendingResult();
+                pending.SetResult(FitnessHistory.Read(request));
+                return pending;
+            }
         }
 
         private sealed class RecordingApiImpl : Java.Lang.Object, IRecordingApi
@@ -333,12 +338,15 @@ namespace Android.Gms.Fitness.Request
             BucketType = builder.bucketType;
             AggregatedDataTypes = builder.aggregatedDataTypes.AsReadOnly();
             AggregatedDataSources = builder.aggregatedDataSources.AsReadOnly();
+            OutputDataTypes = builder.outputDataTypes.AsReadOnly();
         }
 
         public int BucketType { get; }
         public IList<DataType> AggregatedDataTypes { get; }
         public IList<DataSource> AggregatedDataSources { get; }
         internal bool ServerQueriesEnabled { get { return serverQueriesEnabled; } }
+        /// <summary>The aggregate data types asked for, in the order of the Aggregate calls (each bucket's data sets follow it).</summary>
+        internal IList<DataType> OutputDataTypes { get; }
 
         public long GetStartTime(TimeUnit timeUnit) { return timeUnit.Convert(startTimeMillis, TimeUnit.Milliseconds); }
         public long GetEndTime(TimeUnit timeUnit) { return timeUnit.Convert(endTimeMillis, TimeUnit.Milliseconds); }
@@ -358,18 +366,21 @@ namespace Android.Gms.Fitness.Request
             internal bool serverQueriesEnabled;
             internal readonly List<DataType> aggregatedDataTypes = new List<DataType>();
             internal readonly List<DataSource> aggregatedDataSources = new List<DataSource>();
+            internal readonly List<DataType> outputDataTypes = new List<DataType>();
 
             public Builder() { }
 
             public Builder Aggregate(DataSource dataSource, DataType outputDataType)
             {
                 if (!aggregatedDataSources.Contains(dataSource)) aggregatedDataSources.Add(dataSource);
+                if (!outputDataTypes.Contains(outputDataType)) outputDataTypes.Add(outputDataType);
                 return this;
             }
 
             public Builder Aggregate(DataType inputDataType, DataType outputDataType)
             {
                 if (!aggregatedDataTypes.Contains(inputDataType)) aggregatedDataTypes.Add(inputDataType);
+                if (!outputDataTypes.Contains(outputDataType)) outputDataTypes.Add(outputDataType);
                 return this;
             }
 

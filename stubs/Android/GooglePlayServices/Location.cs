@@ -82,21 +82,17 @@ namespace Android.Gms.Location
     public class ActivityRecognitionClient : GoogleApi
     {
         private readonly object sync = new object();
-        private PendingIntent pendingIntent;
         private long detectionIntervalMillis;
 
         public ActivityRecognitionClient(Context context) : base(context) { }
 
-        internal PendingIntent PendingIntent { get { lock (sync) { return pendingIntent; } } }
         internal long DetectionIntervalMillis { get { lock (sync) { return detectionIntervalMillis; } } }
 
+        // The registration is Play services' (one per device, by PendingIntent), not this client object's.
         public virtual Task RequestActivityUpdates(long detectionIntervalMillis, PendingIntent callbackIntent)
         {
-            lock (sync)
-            {
-                this.detectionIntervalMillis = detectionIntervalMillis;
-                pendingIntent = callbackIntent;
-            }
+            lock (sync) this.detectionIntervalMillis = detectionIntervalMillis;
+            Android.Host.Device.Current?.RequestActivityUpdates(callbackIntent);
             var source = new TaskCompletionSource();
             source.SetResult(null);
             return source.Task;
@@ -104,10 +100,7 @@ namespace Android.Gms.Location
 
         public virtual Task RemoveActivityUpdates(PendingIntent callbackIntent)
         {
-            lock (sync)
-            {
-                if (pendingIntent != null && pendingIntent.Equals(callbackIntent)) pendingIntent = null;
-            }
+            Android.Host.Device.Current?.RemoveActivityUpdates(callbackIntent);
             var source = new TaskCompletionSource();
             source.SetResult(null);
             return source.Task;

@@ -370,7 +370,7 @@ namespace Android.Host
                     case Android.Content.Context.LayoutInflaterService: service = LayoutInflater.From(Context); break;
                     case Android.Content.Context.NotificationService: service = new NotificationManager(); break;
                     case Android.Content.Context.AlarmService: service = new AlarmManager(); break;
-                    case Android.Content.Context.SensorService: service = new SensorManager(new[] { new Sensor(SensorType.StepCounter, "Step Counter"), new Sensor(SensorType.Accelerometer, "Accelerometer") }); break;
+                    case Android.Content.Context.SensorService: service = NewSensorManager(); break;
                     case Android.Content.Context.ActivityService: service = new ActivityManager(); break;
                     case Android.Content.Context.AppwidgetService: service = new AppWidgetManager(); break;
                     default: return null;
@@ -396,6 +396,10 @@ namespace Android.Host
                     if (a.Length < 2) return "usage: broadcast ACTION";
                     SendBroadcast(new Intent(a[1]));
                     return "";
+                case "steps":
+                case "activity":
+                case "notifications":
+                    return CommandSensors(a);
                 case "intents":
                     lock (ImplicitIntents) return ImplicitIntents.Count == 0 ? "no intents" : string.Join("\n", ImplicitIntents.Select(Describe));
                 default:

@@ -223,7 +223,7 @@ namespace Android.Host
             }
             else
             {
-                bool vertical = g is LinearLayout l && l.Orientation == Orientation.Vertical, horizontal = g is LinearLayout && !vertical;
+                bool vertical = g is LinearLayout l && l.Orientation == Orientation.Vertical || g is Android.Support.V7.Widget.RecyclerView, horizontal = g is LinearLayout && !vertical;
                 foreach (View c in Children(g))
                 {
                     var m = Margins(c);
@@ -267,14 +267,20 @@ namespace Android.Host
             }
         }
 
+        // The children are placed first, so that LayoutChange listeners see them laid out, as
+        // Android's layout() runs onLayout before them.
         private void Place(View v, int l, int t, int w, int h)
         {
+            if (v is ViewGroup g) PlaceChildren(g, w, h);
             if (v.Left != l || v.Top != t || v.Width != w || v.Height != h)
             {
                 framesChanged = true;
                 v.Layout(l, t, l + w, t + h);
             }
-            if (!(v is ViewGroup g)) return;
+        }
+
+        private void PlaceChildren(ViewGroup g, int w, int h)
+        {
             Prepare(g);
             int iw = Math.Max(0, w - g.PaddingLeft - g.PaddingRight), ih = Math.Max(0, h - g.PaddingTop - g.PaddingBottom);
             if (g is RelativeLayout)
@@ -283,7 +289,8 @@ namespace Android.Host
                 return;
             }
             int used = 0;
-            bool vertical = g is LinearLayout ll && ll.Orientation == Orientation.Vertical, horizontal = g is LinearLayout && !vertical;
+            // A RecyclerView stacks its rows as a vertical LinearLayoutManager does.
+            bool vertical = g is LinearLayout ll && ll.Orientation == Orientation.Vertical || g is Android.Support.V7.Widget.RecyclerView, horizontal = g is LinearLayout && !vertical;
             bool scrollH = g is HorizontalScrollView, scrollV = g is ScrollView;
             foreach (View c in Children(g).ToList())
             {
@@ -339,19 +346,19 @@ namespace Android.Host
 
         public void Tap(View v)
         {
-            var f = Frame(v);
+            var f = VisibleFrame(v);
             Gesture(f.x + f.w / 2f, f.y + f.h / 2f, 50);
         }
 
         public void LongPress(View v, float x, float y)
         {
-            var f = Frame(v);
+            var f = VisibleFrame(v);
             Gesture(f.x + x, f.y + y, 700, (f.x + x, f.y + y));
         }
 
         public void Swipe(View v, bool left)
         {
-            var f = Frame(v);
+            var f = VisibleFrame(v);
             float cx = f.x + f.w / 2f, cy = f.y + f.h / 2f, d = left ? -100 : 100;
             Gesture(cx - 2 * d, cy, 25, (cx - d, cy), (cx, cy), (cx + d, cy), (cx + 2 * d, cy));
         }
@@ -404,14 +411,16 @@ namespace Android.Host
             var (owner, root) = Windows().LastOrDefault();
             if (root == null) return "(no window)";
             StringBuilder sb = new StringBuilder(owner.GetType().Name);
+            if (owner is AlertDialog alert) sb.Append(" \"").Append(alert.Title).Append("\" \"").Append(alert.Message?.Replace("\n", "\\n")).Append('"');
             foreach (var (name, v) in ShownViews())
             {
-                string text = (v as TextView)?.Text ?? "";
+                string text = (v as TextView)?.Text ?? "", drawn = DrawnText(v);
                 bool named = !name.Contains('#');
-                if (text.Length == 0 && (!named || (v.Id == View.NoId || ResourceName("Id", v.Id) == null) && v is ViewGroup)) continue;
+                if (text.Length == 0 && drawn == null && !(v is CompoundButton || v is NumberPicker) && (!named || (v.Id == View.NoId || ResourceName("Id", v.Id) == null) && v is ViewGroup)) continue;
                 sb.Append('\n').Append(name);
                 if (named) sb.Append(' ').Append(v.GetType().Name);
                 if (text.Length > 0) sb.Append(" \"").Append(text.Replace("\n", "\\n")).Append('"');
+                if (drawn != null) sb.Append(" drawn ").Append(drawn);
                 if (!v.Enabled) sb.Append(" disabled");
                 if (v is CompoundButton cb) sb.Append(cb.Checked ? " checked" : " unchecked");
                 if (v is NumberPicker np) sb.Append(" value=").Append(np.Value);
@@ -433,8 +442,10 @@ namespace Android.Host
         {
             if (!new[] { "tap", "longpress", "swipe", "set", "item" }.Contains(a[0])) return null;
             if (a.Length < (a[0] == "tap" ? 2 : a[0] == "longpress" ? 4 : 3)) return "usage: tap VIEW | longpress VIEW X Y | swipe VIEW left|right | set VIEW VALUE | item VIEW N";
-            View v = FindShown(a[1]);
-            if (v == null) return "no view " + a[1] + " on the screen";
+            // A tap's view may be named by a text with spaces: the rest of the line.
+            string name = a[0] == "tap" ? string.Join(" ", a.Skip(1)) : a[1];
+            View v = FindShown(name);
+            if (v == null) return "no view " + name + " on the screen";
             switch (a[0])
             {
                 case "tap": Tap(v); break;

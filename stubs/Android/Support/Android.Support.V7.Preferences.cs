@@ -31,6 +31,9 @@ namespace Android.Support.V7.Preferences
         }
 
         protected virtual void OnClick() { }
+
+        // What a tap on the preference's row does (Preference.performClick).
+        internal void PerformClick() { OnClick(); }
     }
 
     public abstract class PreferenceGroup : Preference
@@ -122,6 +125,30 @@ namespace Android.Support.V7.Preferences
         }
 
         public abstract void OnCreatePreferences(Bundle savedInstanceState, string rootKey);
+
+        // The list: a row per preference of the screen, a group's row followed by its children's;
+        // each row inflated from the preference's LayoutResource (a category's default row is its
+        // title view) and bound; a tap on a row that is not a group reaches the preference's OnClick.
+        public override View OnCreateView(LayoutInflater inflater, ViewGroup container, Bundle savedInstanceState)
+        {
+            RecyclerView list = new RecyclerView(Context);
+            list.LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
+            if (PreferenceScreen != null) AddRows(LayoutInflater.From(Context), list, PreferenceScreen);
+            return list;
+        }
+
+        private void AddRows(LayoutInflater inflater, RecyclerView list, PreferenceGroup group)
+        {
+            for (int i = 0; i < group.PreferenceCount; i++)
+            {
+                Preference preference = group.GetPreference(i);
+                View row = preference.LayoutResource != 0 ? inflater.Inflate(preference.LayoutResource, list, false) : new TextView(Context) { Id = Android.Resource.Id.Title };
+                if (!(preference is PreferenceGroup)) row.Click += (sender, e) => preference.PerformClick();
+                preference.OnBindViewHolder(new PreferenceViewHolder(row));
+                list.AddView(row);
+                if (preference is PreferenceGroup inner) AddRows(inflater, list, inner);
+            }
+        }
 
         public virtual void SetDivider(Drawable divider) { }
     }

@@ -174,6 +174,8 @@ namespace Android.App
 
         public virtual void Dismiss()
         {
+            // From another thread Android posts the dismiss to the dialog's thread.
+            if (!Android.Host.Device.Current.IsUiThread) { Android.Host.Device.Current.Post(Dismiss); return; }
             if (!IsShowing) return;
             IsShowing = false;
             Android.Host.Device.Current.DismissDialog(this);

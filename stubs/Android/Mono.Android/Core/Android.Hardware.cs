@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android: Android.Hardware (SensorManager, Sensor, SensorEvent, ISensorEventListener) - members the app calls, plain.
+// Stand-in for Mono.Android: Android.Hardware (SensorManager, Sensor, SensorEvent, ISensorEventListener) - members the app calls, plain; sensors report their values through the device (HOST.md 11).
 using System;
 using System.Collections.Generic;
 using Android.Runtime;
@@ -29,11 +29,18 @@ namespace Android.Hardware
         AccuracyHigh = 3,
     }
 
+    public enum SensorReportingMode
+    {
+        Continuous = 0,
+        OnChange = 1,
+    }
+
     public sealed class Sensor : Java.Lang.Object
     {
         public Sensor(SensorType type, string name) { Type = type; Name = name; }
         public SensorType Type { get; }
         public string Name { get; }
+        public SensorReportingMode ReportingMode { get { return Type == SensorType.StepCounter ? SensorReportingMode.OnChange : SensorReportingMode.Continuous; } }
     }
 
     public class SensorEvent : Java.Lang.Object
@@ -77,7 +84,26 @@ namespace Android.Hardware
                 if (registrations.Exists(r => r.Listener == listener && r.Sensor == sensor)) return true;
                 registrations.Add(new Registration { Listener = listener, Sensor = sensor, Delay = samplingPeriod });
             }
+            // An on-change sensor reports its current value as soon as a listener is registered, on the main thread.
+            float[] last;
+            lock (lastValues) lastValues.TryGetValue(sensor, out last);
+            if (sensor.ReportingMode == SensorReportingMode.OnChange && last != null)
+                Android.Host.Device.Current?.Post(() => { if (Registered(listener, sensor)) listener.OnSensorChanged(new SensorEvent(sensor, Timestamp(), last)); });
             return true;
+        }
+
+        private readonly Dictionary<Sensor, float[]> lastValues = new Dictionary<Sensor, float[]>();
+        private static long Timestamp() { return Environment.TickCount64 * 1000000L; }
+        private bool Registered(ISensorEventListener listener, Sensor sensor) { lock (registrations) return registrations.Exists(r => r.Listener == listener && r.Sensor == sensor); }
+
+        /// <summary>What the sensor hardware reports: kept as its last value and delivered to each listener registered on it.</summary>
+        internal void Report(Sensor sensor, params float[] values)
+        {
+            lock (lastValues) lastValues[sensor] = values;
+            List<ISensorEventListener> listeners;
+            lock (registrations) listeners = registrations.FindAll(r => r.Sensor == sensor).ConvertAll(r => r.Listener);
+            foreach (ISensorEventListener l in listeners)
+                l.OnSensorChanged(new SensorEvent(sensor, Timestamp(), values));
         }
 
         public void UnregisterListener(ISensorEventListener listener)

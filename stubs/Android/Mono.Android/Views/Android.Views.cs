@@ -305,8 +305,12 @@ namespace Android.Views
         public virtual void Draw(Canvas canvas)
         {
             OnDraw(canvas);
+            DrawnTexts = canvas.Texts;
             DispatchDraw(canvas);
         }
+
+        // The texts the last OnDraw drew on its canvas (HOST.md point 8: the screen lists them).
+        internal System.Collections.Generic.List<(string text, float x, float y)> DrawnTexts { get; private set; }
 
         protected virtual void OnDraw(Canvas canvas) { }
 

@@ -162,6 +162,14 @@ namespace Android.Widget
         public Switch(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public Switch(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 
+        // The track's size, 2 thumbs wide, when no text makes it bigger.
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            float density = Resources.DisplayMetrics.Density;
+            base.OnMeasure(widthMeasureSpec, heightMeasureSpec);
+            SetMeasuredDimension(ResolveSize(Math.Max(MeasuredWidth, (int)(48 * density)), widthMeasureSpec), ResolveSize(Math.Max(MeasuredHeight, (int)(24 * density)), heightMeasureSpec));
+        }
+
         public virtual ColorStateList TrackTintList { get; set; }
         public virtual ColorStateList ThumbTintList { get; set; }
         public virtual PorterDuff.Mode TrackTintMode { get; set; }
@@ -236,7 +244,15 @@ namespace Android.Widget
         public override ViewGroup.LayoutParams GenerateLayoutParams(IAttributeSet attrs)
         {
             ViewGroup.LayoutParams p = base.GenerateLayoutParams(attrs);
-            return new LayoutParams(p.Width, p.Height);
+            LayoutParams lp = new LayoutParams(p.Width, p.Height);
+            // The rules of the layout_* attributes: "true" for the parent, "@id/name" for a sibling.
+            foreach (LayoutRules rule in Enum.GetValues(typeof(LayoutRules)))
+            {
+                string name = rule.ToString(), v = attrs.GetAttributeValue("http://schemas.android.com/apk/res/android", "layout_" + (name.EndsWith("Of") ? "to" + name : char.ToLowerInvariant(name[0]) + name.Substring(1)));
+                if (v == "true") lp.AddRule(rule);
+                else if (v != null && v.Contains('/')) lp.AddRule(rule, Android.Host.Device.Current.ResourceId("Id", v.Substring(v.IndexOf('/') + 1)));
+            }
+            return lp;
         }
 
         protected override void OnLayout(bool changed, int l, int t, int r, int b) { }
@@ -297,6 +313,29 @@ namespace Android.Widget
             if (my >= child || n < 0) return 0;
             if (my + n > child) return child - my;
             return n;
+        }
+
+        // As Android's: a sideways move past the touch slop is taken from the children and drags the content.
+        private float lastMotionX;
+        private bool beingDragged;
+
+        public override bool OnInterceptTouchEvent(MotionEvent ev)
+        {
+            if (ev.Action == MotionEventActions.Down) { lastMotionX = ev.GetX(); beingDragged = false; }
+            else if (ev.Action == MotionEventActions.Move && Math.Abs(ev.GetX() - lastMotionX) > 8 * Resources.DisplayMetrics.Density) { beingDragged = true; lastMotionX = ev.GetX(); }
+            else if (ev.Action == MotionEventActions.Up || ev.Action == MotionEventActions.Cancel) beingDragged = false;
+            return beingDragged;
+        }
+
+        public override bool OnTouchEvent(MotionEvent ev)
+        {
+            if (ev.Action == MotionEventActions.Down) lastMotionX = ev.GetX();
+            else if (ev.Action == MotionEventActions.Move)
+            {
+                ScrollTo(ScrollX + (int)(lastMotionX - ev.GetX()), ScrollY);
+                lastMotionX = ev.GetX();
+            }
+            return true;
         }
     }
 
@@ -379,10 +418,22 @@ namespace Android.Widget
         private int value;
         private string[] displayedValues;
         private bool wrapSelectorWheel;
+        // The picker's input field, showing the selected value as Android's does.
+        private readonly TextView input;
 
-        public NumberPicker(Context context) : base(context) { }
-        public NumberPicker(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public NumberPicker(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        public NumberPicker(Context context) : this(context, null) { }
+        public NumberPicker(Context context, IAttributeSet attrs) : this(context, attrs, 0) { }
+        public NumberPicker(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
+        {
+            Orientation = Orientation.Vertical;
+            AddView(input = new TextView(context));
+            ShowValue();
+        }
+
+        private void ShowValue()
+        {
+            input.Text = displayedValues == null ? value.ToString() : displayedValues[value - minValue];
+        }
 
         public virtual int MinValue
         {
@@ -392,6 +443,7 @@ namespace Android.Widget
                 if (value < 0) throw new ArgumentException("minValue must be >= 0");
                 minValue = value;
                 if (minValue > this.value) this.value = minValue;
+                ShowValue();
             }
         }
 
@@ -403,18 +455,25 @@ namespace Android.Widget
                 if (value < 0) throw new ArgumentException("maxValue must be >= 0");
                 maxValue = value;
                 if (maxValue < this.value) this.value = maxValue;
+                ShowValue();
             }
         }
 
         public virtual int Value
         {
             get { return value; }
-            set { this.value = Math.Max(minValue, Math.Min(maxValue, value)); }
+            set { this.value = Math.Max(minValue, Math.Min(maxValue, value)); ShowValue(); }
         }
 
         public virtual bool WrapSelectorWheel { get { return wrapSelectorWheel; } set { wrapSelectorWheel = value; } }
 
-        public virtual void SetDisplayedValues(string[] displayedValues) { this.displayedValues = displayedValues; }
+        public virtual void SetDisplayedValues(string[] displayedValues)
+        {
+            if (displayedValues != null && displayedValues.Length < maxValue - minValue + 1)
+                throw new ArgumentException("The length of the displayed values array must be >= " + (maxValue - minValue + 1));
+            this.displayedValues = displayedValues;
+            ShowValue();
+        }
     }
 
     public interface IAdapter : IJavaObject
@@ -595,6 +654,15 @@ namespace Android.Widget
                 addedViews[viewId] = list;
             }
             list.Add(nestedView);
+        }
+
+        /// <summary>Inflates the layout and applies the texts and bitmaps set; an id not in the layout is skipped, as Android does.</summary>
+        public View Apply(Context context, ViewGroup parent)
+        {
+            View root = LayoutInflater.From(context).Inflate(layoutId, parent, false);
+            foreach (var t in texts) if (root.FindViewById(t.Key) is TextView tv) tv.Text = t.Value;
+            foreach (var b in bitmaps) if (root.FindViewById(b.Key) is ImageView iv) iv.SetImageBitmap(b.Value);
+            return root;
         }
     }
 

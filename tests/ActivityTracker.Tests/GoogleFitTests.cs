@@ -1,0 +1,79 @@
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using Android.Gms.Fitness;
+using Android.Host;
+
+namespace ActivityTracker.Tests
+{
+    public class GoogleFitTests
+    {
+        /// <summary>A step store line. The app's hour buckets start at the minute and second the import
+        /// runs, so a record at the end of an hour (HH:59:59) lands in that hour's bucket.</summary>
+        private static string Record(DateTime hour, int secondsBeforeEnd, int steps, int minutes)
+        {
+            return string.Format(CultureInfo.InvariantCulture, "{0:yyyy-MM-dd HH:mm:ss} {1} {2}", hour.AddSeconds(3600 - secondsBeforeEnd), steps, minutes);
+        }
+
+        /// <summary>Pumps the device until the screen shows the text (the import ends 5 s after the last answer).</summary>
+        private static string WaitFor(Device device, string text)
+        {
+            string screen = device.Screen();
+            for (int i = 0; i < 40 && !screen.Contains(text); i++) screen = device.Command("wait 500");
+            return screen;
+        }
+
+        [Fact]
+        public void ImportFromSettingsReplacesTheHoursWithTheStoresHourlySums()
+        {
+            DateTime yesterday = DateTime.Today.AddDays(-1), twoDaysAgo = DateTime.Today.AddDays(-2);
+            Device device = TestDevice.Start(folder => TestDevice.WriteData(folder, TestDevice.Hour(yesterday.AddHours(9), 777, 7)));
+            File.WriteAllLines(Path.Combine(device.DataDir, FitnessHistory.StoreFile), new[]
+            {
+                Record(yesterday.AddHours(9), 1, 1000, 10),
+                Record(yesterday.AddHours(9), 2, 500, 5),
+                Record(yesterday.AddHours(17), 1, 3000, 30),
+                Record(twoDaysAgo.AddHours(12), 1, 2500, 25),
+            });
+            device.Command("tap buttonClose");
+            device.Command("tap buttonSettings");
+            device.Command("tap Import from Google Fit");
+            Assert.StartsWith("AlertDialog \"Please wait\"", device.Command("tap Continue"));
+
+            string alert = WaitFor(device, "\"Import complete\"");
+            Assert.StartsWith("CustomAlert", alert);
+            Assert.Contains("titleLabel TextView \"Import complete\"", alert);
+            device.Command("tap OK");
+            device.Command("back");
+            string main = device.Command("tap buttonPrevDay");
+            Assert.Contains("labelCurrentDay TextView \"yesterday\"", main);
+            Assert.Contains("labelStepsValue TextView \"4,500\"", main);
+            Assert.Contains("labelTimeVal TextView \"45\"", main);
+
+            string[] hours = File.ReadAllLines(Path.Combine(device.FilesDir, "Data.xml")).Select(l => l.Trim()).Where(l => l.StartsWith("<hour ")).ToArray();
+            Assert.Equal(new[]
+            {
+                TestDevice.Hour(yesterday.AddHours(17), 3000, 30),
+                TestDevice.Hour(yesterday.AddHours(9), 1500, 15),
+                TestDevice.Hour(twoDaysAgo.AddHours(12), 2500, 25),
+            }, hours.Where(h => !h.Contains("steps=\"0\"")));
+        }
+
+        [Fact]
+        public void EmptyStoreFromTheTutorialStillReportsSuccessAndLeavesNoHours()
+        {
+            Device device = TestDevice.Start(folder => TestDevice.WriteData(folder, TestDevice.Hour(DateTime.Today.AddDays(-1).AddHours(9), 777, 7)));
+            for (int i = 0; i < 5; i++) device.Command("swipe viewPager left");
+            device.Command("tap pageButton");
+            device.Command("tap Continue");
+
+            string alert = WaitFor(device, "\"Import successful\"");
+            Assert.Contains("titleLabel TextView \"Import successful\"", alert);
+            Assert.Contains("pageButton Button \"Continue\"", device.Command("tap OK"));
+            Assert.DoesNotContain(AppState.Get.HoursArray, h => h.steps > 0);
+            Assert.DoesNotContain("steps=\"777\"", File.ReadAllText(Path.Combine(device.FilesDir, "Data.xml")));
+            Assert.StartsWith("ActivityMain", device.Command("tap pageButton"));
+        }
+    }
+}
