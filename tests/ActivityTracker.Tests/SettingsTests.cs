@@ -135,13 +135,11 @@ namespace ActivityTracker.Tests
             Assert.Equal(0, AppState.Get.MainNotifLeftStat);
 
             // Text only: stored, and the ongoing notification is posted again without its custom view.
-            NotificationManager manager = (NotificationManager)device.GetSystemService(Context.NotificationService);
-            var active = (IDictionary<int, Notification>)typeof(NotificationManager).GetProperty("Active", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(manager);
-            Assert.NotNull(active[1].ContentView);
+            Assert.NotNull(device.Notifications[1].ContentView);
             device.Command("tap Switch#1");
             Assert.True(AppState.Get.MainNotifTextOnly);
             Assert.Contains("AppMainNotificationSetting", receiver.Actions);
-            Assert.Null(active[1].ContentView);
+            Assert.Null(device.Notifications[1].ContentView);
         }
     }
 }
