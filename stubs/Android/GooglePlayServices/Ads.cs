@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.GooglePlayServices.Ads: Android.Gms.Ads (AdView, AdRequest, AdListener) - members the app calls, plain.
+// Stand-in for Xamarin.GooglePlayServices.Ads: Android.Gms.Ads (AdView, AdRequest, AdListener) - members the app calls; a requested ad loads blank (HOST.md point 12).
 using System;
 using Android.Content;
 using Android.Util;
@@ -36,7 +36,12 @@ namespace Android.Gms.Ads
         public string AdUnitId { get; set; }
         internal AdRequest Request { get { return request; } }
 
-        public void LoadAd(AdRequest adRequest) { request = adRequest; }
+        // A blank ad loads: the listener hears of it from the UI queue, as the SDK answers later on the main thread.
+        public void LoadAd(AdRequest adRequest)
+        {
+            request = adRequest;
+            Android.Host.Device.Current.Post(() => AdListener?.OnAdLoaded());
+        }
         public void Pause() { }
         public void Resume() { }
         public void Destroy() { }

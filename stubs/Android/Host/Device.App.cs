@@ -400,6 +400,11 @@ namespace Android.Host
                 case "activity":
                 case "notifications":
                     return CommandSensors(a);
+                case "alarms":
+                case "fire":
+                case "widget":
+                case "widgets":
+                    return CommandAlarms(a);
                 case "intents":
                     lock (ImplicitIntents) return ImplicitIntents.Count == 0 ? "no intents" : string.Join("\n", ImplicitIntents.Select(Describe));
                 default:

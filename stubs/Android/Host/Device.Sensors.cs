@@ -55,12 +55,7 @@ namespace Android.Host
             if ((n.Flags & NotificationFlags.OngoingEvent) != 0) s.Append(" ongoing");
             foreach (string text in new[] { n.Extras.GetString(Notification.ExtraTitle), n.Extras.GetString(Notification.ExtraText) })
                 if (!string.IsNullOrEmpty(text)) s.Append(" \"").Append(text).Append('"');
-            if (n.ContentView != null)
-            {
-                foreach (View v in Tree(n.ContentView.Apply(Context, null)))
-                    if (v is TextView t && !string.IsNullOrEmpty(t.Text))
-                        s.Append("\n  ").Append(ResourceName("Id", v.Id) ?? v.GetType().Name).Append(" \"").Append(t.Text).Append('"');
-            }
+            if (n.ContentView != null) s.Append(ViewTexts(n.ContentView));
             return s.ToString();
         }
 

@@ -11,6 +11,7 @@ namespace Android.Appwidget
         public const string ActionAppwidgetUpdate = "android.appwidget.action.APPWIDGET_UPDATE";
         public const string ActionAppwidgetEnabled = "android.appwidget.action.APPWIDGET_ENABLED";
         public const string ExtraAppwidgetIds = "appWidgetIds";
+        public const string MetaDataAppwidgetProvider = "android.appwidget.provider";
 
         private readonly Dictionary<int, ComponentName> providers = new Dictionary<int, ComponentName>();
         private readonly Dictionary<int, RemoteViews> views = new Dictionary<int, RemoteViews>();
@@ -33,9 +34,10 @@ namespace Android.Appwidget
             return ids.ToArray();
         }
 
+        // The views are parcelled to the home screen: later changes by the app do not reach it.
         public void UpdateAppWidget(int appWidgetId, RemoteViews views)
         {
-            lock (providers) this.views[appWidgetId] = views;
+            lock (providers) this.views[appWidgetId] = views.Parcel();
         }
 
         public void UpdateAppWidget(int[] appWidgetIds, RemoteViews views)

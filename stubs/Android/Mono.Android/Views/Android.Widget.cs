@@ -185,6 +185,7 @@ namespace Android.Widget
         public ImageView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 
         public virtual void SetImageBitmap(Bitmap bm) { imageBitmap = bm; RequestLayout(); }
+        internal Bitmap ImageBitmap { get { return imageBitmap; } }
 
         protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {
@@ -656,14 +657,34 @@ namespace Android.Widget
             list.Add(nestedView);
         }
 
-        /// <summary>Inflates the layout and applies the texts and bitmaps set; an id not in the layout is skipped, as Android does.</summary>
+        /// <summary>Inflates the layout and applies the texts, bitmaps and added views set; an id not in the layout is skipped, as Android does.</summary>
         public View Apply(Context context, ViewGroup parent)
         {
             View root = LayoutInflater.From(context).Inflate(layoutId, parent, false);
             foreach (var t in texts) if (root.FindViewById(t.Key) is TextView tv) tv.Text = t.Value;
             foreach (var b in bitmaps) if (root.FindViewById(b.Key) is ImageView iv) iv.SetImageBitmap(b.Value);
+            foreach (var a in addedViews)
+                if (root.FindViewById(a.Key) is ViewGroup group)
+                    foreach (RemoteViews nested in a.Value) group.AddView(nested.Apply(context, group));
             return root;
         }
+
+        /// <summary>The copy another process gets, as the RemoteViews is parcelled (bitmaps with it).</summary>
+        internal RemoteViews Parcel()
+        {
+            RemoteViews copy = new RemoteViews(packageName, layoutId);
+            foreach (var t in texts) copy.texts[t.Key] = t.Value;
+            foreach (var t in textSizes) copy.textSizes[t.Key] = t.Value;
+            foreach (var t in textColors) copy.textColors[t.Key] = t.Value;
+            foreach (var b in bitmaps) copy.bitmaps[b.Key] = b.Value?.Copy(Bitmap.Config.Argb8888, false);
+            foreach (var c in intCalls) copy.intCalls[c.Key] = new Dictionary<string, int>(c.Value);
+            foreach (var a in addedViews) copy.addedViews[a.Key] = a.Value.ConvertAll(v => v.Parcel());
+            foreach (var c in clickIntents) copy.clickIntents[c.Key] = c.Value;
+            return copy;
+        }
+
+        /// <summary>The click PendingIntents set, by view id.</summary>
+        internal IDictionary<int, PendingIntent> ClickIntents { get { return clickIntents; } }
     }
 
     public class Toast : Java.Lang.Object

@@ -1,0 +1,157 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using Android.Host;
+using ActivityTracker.Engine;
+
+namespace ActivityTracker.Tests
+{
+    public class AlarmsTests
+    {
+        /// <summary>The app reads the first day of the week from the current culture: this one starts the week on the given day.</summary>
+        private sealed class WeekStarts : IDisposable
+        {
+            private readonly CultureInfo saved = CultureInfo.CurrentCulture;
+
+            public WeekStarts(DayOfWeek day)
+            {
+                CultureInfo culture = (CultureInfo)saved.Clone();
+                culture.DateTimeFormat.FirstDayOfWeek = day;
+                CultureInfo.CurrentCulture = culture;
+            }
+
+            public void Dispose() { CultureInfo.CurrentCulture = saved; }
+        }
+
+        /// <summary>Data.xml hours: the current hour of each of the last n days (today included), with these steps.</summary>
+        private static Action<string> Days(int n, int steps)
+        {
+            DateTime hour = DateTime.Now.Date.AddHours(DateTime.Now.Hour);
+            return folder => TestDevice.WriteData(folder, Enumerable.Range(0, n).Select(d => TestDevice.Hour(hour.AddDays(-d), steps, 10)).ToArray());
+        }
+
+        private static (DateTime time, TimeSpan interval) Alarm(Device device, string action)
+        {
+            var alarm = device.Alarms.Single(a => a.intent.Action == action);
+            Assert.Equal("broadcast", alarm.kind);
+            return (alarm.time, alarm.interval);
+        }
+
+        [Fact]
+        public void AlarmsGoOffAsDailyReminderWeeklyNoticeAndWeeklyOverviewThatOpensTheWeeks()
+        {
+            // The week started yesterday, so last week's overview is due whatever the time of day.
+            using (new WeekStarts(DateTime.Today.AddDays(-1).DayOfWeek))
+            {
+                Device device = TestDevice.Start(Days(20, 1000));
+                string overview = device.Command("tap buttonClose");
+                Assert.StartsWith("CustomAlert", overview);
+                Assert.Contains("titleLabel TextView \"Last week's overview\"", overview);
+                Assert.Contains("\"STEPS LAST WEEK\"", overview);
+                Assert.StartsWith("ActivityMain", device.Command("tap Not now"));
+
+                string alarms = device.Command("alarms");
+                Assert.Contains(": broadcast DailyNotificationsAlarm", alarms);
+                Assert.Contains(": broadcast MidnightNotificationsAlarm", alarms);
+                Assert.Contains(": broadcast WeeklyNotificationAlarm", alarms);
+
+                Assert.StartsWith("alarm DailyNotificationsAlarm went off", device.Command("fire DailyNotificationsAlarm"));
+                Assert.Contains("notification 2 \"Here are your stats for today\"", device.Command("notifications"));
+
+                // A week on, the weekly alarm posts its notice and brings the overview up on the main screen.
+                AppState.Get.WeeklyOverviewLastShownDate = DateTime.Now.AddDays(-7).ToString("yyyy-MM-dd HH:00", CultureInfo.InvariantCulture);
+                Assert.Contains("titleLabel TextView \"Last week's overview\"", device.Command("fire WeeklyNotificationAlarm"));
+                Assert.Contains("notification 2 \"Here are your stats for this week\"", device.Command("notifications"));
+                Assert.StartsWith("ActivityWeeks", device.Command("tap See more"));
+            }
+        }
+
+        [Fact]
+        public void AlarmsAreSetForEightPmMidnightAndTheFirstWeekdayAtTenAndStaySet()
+        {
+            using (new WeekStarts(DateTime.Today.DayOfWeek))
+            {
+                Device device = TestDevice.Start();
+                device.Command("tap buttonClose");
+
+                // Hourly repeats from the next 20:00 (the code drops the part of a second).
+                DateTime eightPm = DateTime.Today.AddHours(DateTime.Now.Hour >= 20 ? 44 : 20);
+                var daily = Alarm(device, "DailyNotificationsAlarm");
+                Assert.InRange(daily.time, eightPm.AddSeconds(-1), eightPm);
+                Assert.Equal(TimeSpan.FromHours(1), daily.interval);
+
+                // Today is the first day of the week: 10:00 today, or a week on once 10:00 has passed.
+                DateTime tenAm = DateTime.Today.AddDays(DateTime.Now.Hour >= 10 ? 7 : 0).AddHours(10);
+                var weekly = Alarm(device, "WeeklyNotificationAlarm");
+                Assert.InRange(weekly.time, tenAm.AddSeconds(-1), tenAm);
+                Assert.Equal(TimeSpan.FromHours(1), weekly.interval);
+
+                // Midnight is exact and once; going off, its handler sets the next one.
+                Assert.Equal((DateTime.Today.AddDays(1), TimeSpan.Zero), Alarm(device, "MidnightNotificationsAlarm"));
+                device.Command("fire MidnightNotificationsAlarm");
+                Assert.Equal((DateTime.Today.AddDays(1), TimeSpan.Zero), Alarm(device, "MidnightNotificationsAlarm"));
+                Assert.Equal(3, device.Alarms.Count);
+            }
+        }
+
+        [Fact]
+        public void RemindersSwitchCancelsAndSetsTheDailyAlarmAndWeeklyOffSetsNoWeeklyAlarm()
+        {
+            Device device = TestDevice.Boot();
+            AppState.Get.WeeklyOverviewNotification = false;
+            device.Launch();
+            device.Pump();
+            device.Command("tap buttonClose");
+            Assert.False(device.Fire("WeeklyNotificationAlarm"));
+
+            device.Command("tap buttonSettings");
+            device.Command("tap Reminders");
+            device.Command("tap Switch#2");
+            Assert.Equal(new[] { "MidnightNotificationsAlarm" }, device.Alarms.Select(a => a.intent.Action));
+            Assert.Equal("no alarm for DailyNotificationsAlarm", device.Command("fire DailyNotificationsAlarm").Split('\n')[0]);
+
+            device.Command("tap Switch#2");
+            Assert.Contains("DailyNotificationsAlarm", device.Command("alarms"));
+        }
+
+        [Fact]
+        public void WeeklyOverviewNeedsFourteenDaysAndShowsOnceAWeek()
+        {
+            using (new WeekStarts(DateTime.Today.AddDays(-1).DayOfWeek))
+            {
+                Device device = TestDevice.Start(Days(13, 1000));
+                Assert.StartsWith("ActivityMain", device.Command("tap buttonClose"));
+                Assert.StartsWith("ActivityMain", device.Command("fire WeeklyNotificationAlarm").Split('\n')[1]);
+                Assert.Contains("notification 2 \"Here are your stats for this week\"", device.Command("notifications"));
+                device.Shutdown();
+
+                device = TestDevice.Start(Days(14, 1000));
+                Assert.StartsWith("CustomAlert", device.Command("tap buttonClose"));
+                device.Command("tap Not now");
+                Assert.StartsWith("ActivityMain", device.Command("fire WeeklyNotificationAlarm").Split('\n')[1]);
+            }
+        }
+
+        [Fact]
+        public void MidnightAlarmStartsTheNewDayWhenTheLatestHourIsYesterdays()
+        {
+            DateTime yesterday = DateTime.Today.AddHours(-1);
+            Device device = TestDevice.Start(folder => TestDevice.WriteData(folder, TestDevice.Hour(yesterday, 800)));
+            device.Command("tap buttonClose");
+
+            // Going off on a day that already has its hour, the alarm changes nothing.
+            int hours = AppState.Get.HoursArray.Count;
+            device.Command("fire MidnightNotificationsAlarm");
+            Assert.Equal(hours, AppState.Get.HoursArray.Count);
+
+            // As it was just before midnight: yesterday's hour is the latest and holds today's count.
+            AppState.Get.HoursArray.RemoveAt(0);
+            AppState.Get.TodayStepsCount = 800;
+            string main = device.Command("fire MidnightNotificationsAlarm");
+            Assert.Contains("labelStepsValue TextView \"0\"", main);
+            Assert.Equal(0, AppState.Get.TodayStepsCount);
+            Assert.Equal((0, DateTime.Today.Day), (AppState.Get.HoursArray[0].steps, AppState.Get.HoursArray[0].day));
+            Assert.Contains("notification 1 ongoing \"Today: 0 steps\" \"yesterday: 800 steps\"", device.Command("notifications"));
+        }
+    }
+}

@@ -1,0 +1,189 @@
+using System;
+using System.IO;
+using System.Reflection;
+using Android.Host;
+using ActivityTracker.Business;
+using ActivityTracker.Interface;
+using Plugin.InAppBilling;
+
+namespace ActivityTracker.Tests
+{
+    /// <summary>Jobs 14 to 18: purchase / restore Pro, review request, tutorial, about, drawer menu.</summary>
+    public class MiscJobsTests
+    {
+        private static Device StartMain(Action<string> prepareFiles = null, string dir = null)
+        {
+            Device device = TestDevice.Start(prepareFiles, dir);
+            if (device.Screen().StartsWith("ActivityTutorial")) device.Command("tap buttonClose");
+            return device;
+        }
+
+        [Fact]
+        public void AFreeUserGetsTheAdAreaWhosePurchaseIsCancelledAndRestoreFindsNothing()
+        {
+            Device device = StartMain();
+            Assert.Contains("buttonAdRemove PlaceholderAd drawn \"Advertisement\"", device.Screen());
+
+            device.Command("tap buttonAdRemove");
+            string bought = device.Command("tap Buy");
+            Assert.Contains("titleLabel TextView \"Purchase problem\"", bought);
+            Assert.Contains("messageLabel TextView \"The purchase was cancelled.\"", bought);
+            device.Command("tap OK");
+
+            Assert.Contains("titleLabel TextView \"Upgrade to Pro\"", device.Command("tap buttonAdMain"));
+            Assert.Contains("messageLabel TextView \"No previous purchase was found.\"", device.Command("tap Restore purchase"));
+            string main = device.Command("tap OK");
+            Assert.StartsWith("ActivityMain", main);
+            Assert.Contains("buttonAdRemove PlaceholderAd", main);
+            Assert.False(AppState.Get.ProVersion);
+            // The chart screens request their banner at once: it loads (blank) and shows.
+            Assert.Contains("ad_view AdView", device.Command("tap customWheel"));
+        }
+
+        [Fact]
+        public void AnOwnedProductIsRefusedByThePlaceholderLicenceKey()
+        {
+            Device device = StartMain();
+            try
+            {
+                ((InAppBillingImplementation)CrossInAppBilling.Current).MarkOwned("activitytracker.unlock_pro");
+                device.Command("tap buttonAdRemove");
+                string restored = device.Command("tap Restore purchase");
+                Assert.Contains("titleLabel TextView \"Error\"", restored);
+                Assert.Contains("messageLabel TextView \"bad base-64\"", restored);
+                Assert.Contains("buttonAdRemove PlaceholderAd", device.Command("tap OK"));
+                Assert.False(AppState.Get.ProVersion);
+            }
+            finally
+            {
+                CrossInAppBilling.Dispose();
+            }
+        }
+
+        [Fact]
+        public void ProVersionCollapsesTheAdArea()
+        {
+            Device device = TestDevice.Boot();
+            AppState.Get.ProVersion = true;
+            device.Launch();
+            device.Pump();
+            string main = device.Command("tap buttonClose");
+            Assert.StartsWith("ActivityMain", main);
+            Assert.DoesNotContain("ATHeader", main);
+            Assert.DoesNotContain("buttonAdRemove", main);
+        }
+
+        // The default goal is 21,000 steps a week: 3,000 a day, so 130 % is 3,900 steps.
+        private static Action<string> Today(int steps)
+        {
+            return folder => TestDevice.WriteData(folder, TestDevice.Hour(DateTime.Now, steps));
+        }
+
+        [Fact]
+        public void AfterTenLaunchesADayOver130PercentAsksForARatingThatOpensTheMarket()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "at-tests", Guid.NewGuid().ToString("N"));
+            Device device = StartMain(Today(5000), dir);
+            Assert.StartsWith("ActivityMain", device.Command("wait 6000"));
+            device.Shutdown();
+            for (int launch = 2; launch < 10; launch++) TestDevice.Start(dir: dir).Shutdown();
+
+            device = StartMain(dir: dir);
+            string ask = device.Command("wait 6000");
+            Assert.Contains("messageLabel TextView \"Enjoying ActivityTracker? Please take a moment to rate it. Thank you for your support!\"", ask);
+            Assert.Contains("Button#2 \"Remind me later\"", ask);
+            Assert.Contains("Button#3 \"Don't ask again\"", ask);
+            Assert.StartsWith("ActivityMain", device.Command("tap Button#1"));
+            Assert.Equal("android.intent.action.VIEW market://details?id=com.zenmezo.ActivityTracker", Device.Describe(Assert.Single(device.ImplicitIntents)));
+        }
+
+        [Fact]
+        public void TheReviewRequestIsArmedOver130PercentAndShownFromTheTenthLaunchUntilDeclined()
+        {
+            Device device = StartMain(Today(3899));
+            ActivityMain main = (ActivityMain)device.TopActivity;
+            ReviewRequest review = (ReviewRequest)typeof(ActivityMain).GetField("reviewRequest", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main);
+            Assert.False(review.ShouldShowRequest);
+            device.Command("steps 2");
+            Assert.True(review.ShouldShowRequest);
+
+            // What the request's timer does 5 s after: the first request of a version only starts its count.
+            string Fire(bool armed) { review.ShouldShowRequest = armed; review.Ping(main); device.Pump(); return device.Screen(); }
+            Assert.StartsWith("ActivityMain", Fire(true));
+            for (int launch = 2; launch < 10; launch++) review.SignalLaunch();
+            Assert.StartsWith("ActivityMain", Fire(true));
+            review.SignalLaunch();
+            Assert.StartsWith("ActivityMain", Fire(false));
+            Assert.Contains("titleLabel TextView \"Rate the app\"", Fire(true));
+            device.Command("tap Remind me later");
+            Assert.Contains("titleLabel TextView \"Rate the app\"", Fire(true));
+            device.Command("tap Don't ask again");
+            Assert.StartsWith("ActivityMain", Fire(true));
+            Assert.Empty(device.ImplicitIntents);
+            device.Shutdown();
+        }
+
+        [Fact]
+        public void TheTutorialShowsSixPagesAndClosesToTheMainScreen()
+        {
+            Device device = TestDevice.Start();
+            string page = device.Screen();
+            Assert.StartsWith("ActivityTutorial", page);
+            Assert.Contains("viewPager ViewPager page=0/6", page);
+            Assert.Contains("pageLabelTitle TextView \"Welcome!\"", page);
+            // The manifest declares both permissions, so the device has granted them.
+            Assert.Contains("pageButton Button \"Access granted\" disabled", page);
+            Assert.Contains("pageButton Button \"Access granted\" disabled", device.Command("swipe viewPager left"));
+            for (int n = 2; n < 6; n++) page = device.Command("swipe viewPager left");
+            Assert.Contains("viewPager ViewPager page=5/6", page);
+            Assert.Contains("titleLabel TextView \"Import from Google Fit\"", device.Command("tap Import from Google Fit"));
+            Assert.Contains("page=5/6", device.Command("tap Cancel"));
+            Assert.StartsWith("ActivityMain", device.Command("tap buttonClose"));
+
+            device.Command("tap buttonMenu");
+            Assert.Contains("page=0/6", device.Command("item listMenu 1"));
+            Assert.StartsWith("ActivityMain", device.Command("tap buttonClose"));
+        }
+
+        [Fact]
+        public void AboutShowsTheVersionAndOpensTheWebsiteAndEmail()
+        {
+            Device device = StartMain();
+            device.Command("tap buttonMenu");
+            string about = device.Command("item listMenu 9");
+            Assert.StartsWith("ActivityAbout", about);
+            Assert.Contains("tvVersion TextView \"ActivityTracker 1.0.1\"", about);
+            device.Command("tap tvWebsite");
+            device.Command("tap tvEmail");
+            Assert.StartsWith("ActivityMain", device.Command("tap ivCloseBtnAboutActivity"));
+            Assert.Equal("android.intent.action.VIEW https://fitness-app.example", Device.Describe(device.ImplicitIntents[0]));
+            Assert.StartsWith("android.intent.action.CHOOSER android.intent.extra.INTENT=[android.intent.action.SENDTO mailto:contact@fitness-app.example?", Device.Describe(device.ImplicitIntents[1]));
+        }
+
+        [Fact]
+        public void TheDrawerSharesAScreenshotAndOpensLinksEmailAndSettings()
+        {
+            Device device = StartMain();
+            string screenshot = Path.Combine(device.ExternalDir, "ActivityTracker", "ActivityTracker-Screenshot.jpg");
+            for (int item = 0; item < 8; item++)
+            {
+                if (item == 1) continue;
+                device.Command("tap buttonMenu");
+                Assert.StartsWith("ActivityMain", device.Command("item listMenu " + item));
+                if (item == 0) Assert.Equal(new byte[] { 0xFF, 0xD8, 0xFF }, File.ReadAllBytes(screenshot)[..3]);
+            }
+            string[] intents = device.Command("intents").Split('\n');
+            Assert.Equal("android.intent.action.CHOOSER android.intent.extra.INTENT=[android.intent.action.SEND type=image/jpeg android.intent.extra.STREAM=content://com.zenmezo.ActivityTracker.fileprovider" + screenshot + "] android.intent.extra.TITLE=Share", intents[0]);
+            Assert.Equal("android.intent.action.VIEW https://app-site.example/help-android.html", intents[1]);
+            Assert.Equal("android.intent.action.VIEW https://app-site.example/privacy-policy.html", intents[2]);
+            Assert.StartsWith("android.intent.action.CHOOSER android.intent.extra.INTENT=[android.intent.action.SENDTO mailto:support@app-site.example?", intents[3]);
+            // No Twitter, Facebook or Instagram app is installed: their web pages open instead.
+            Assert.Equal("android.intent.action.VIEW https://twitter.com/SampleAppAccount", intents[4]);
+            Assert.Equal("android.intent.action.VIEW https://www.facebook.com/100000000000000", intents[5]);
+            Assert.Equal("android.intent.action.VIEW https://www.instagram.com/sampleappaccount/", intents[6]);
+
+            device.Command("tap buttonMenu");
+            Assert.Contains("settingsTitle TextView \"Settings\"", device.Command("item listMenu 8"));
+        }
+    }
+}
