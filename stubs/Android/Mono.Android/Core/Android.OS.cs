@@ -85,7 +85,7 @@ namespace Android.OS
     public static class Build
     {
         public static string Brand { get { return "standin"; } }
-        public static string Model { get { return "ActivityTracker stand-in"; } }
+        public static string Model { get { return "Device stand-in"; } }
         public static string Fingerprint { get { return "standin/device/device:9/PQ3A.190801.002/1:user/release-keys"; } }
 
         public static class VERSION
