@@ -87,20 +87,33 @@ namespace Android.Host
                 strings[(string)e.Attribute("name")] = e.Value.Replace("\\'", "'").Replace("\\\"", "\"").Replace("\\n", "\n");
         }
 
+        private readonly Dictionary<string, Dictionary<string, int>> resourceIds = new Dictionary<string, Dictionary<string, int>>();
+
+        /// <summary>The constants of one class of the app's R class (Resource.Id, .Layout, ...), by name; read once.</summary>
+        private Dictionary<string, int> ResourceIds(string kind)
+        {
+            lock (resourceIds)
+            {
+                if (!resourceIds.TryGetValue(kind, out Dictionary<string, int> ids))
+                {
+                    Type type = App.GetTypes().FirstOrDefault(t => t.Name == kind && t.DeclaringType != null && t.DeclaringType.Name == "Resource");
+                    resourceIds[kind] = ids = type == null ? new Dictionary<string, int>()
+                        : type.GetFields().Where(f => f.IsLiteral).ToDictionary(f => f.Name, f => (int)f.GetRawConstantValue());
+                }
+                return ids;
+            }
+        }
+
         /// <summary>The name of a resource id in the app's R class (Resource.Id, .Layout, ...), or null.</summary>
         public string ResourceName(string kind, int id)
         {
-            Type type = App.GetTypes().FirstOrDefault(t => t.Name == kind && t.DeclaringType != null && t.DeclaringType.Name == "Resource");
-            FieldInfo field = type?.GetFields().FirstOrDefault(f => f.IsLiteral && (int)f.GetRawConstantValue() == id);
-            return field?.Name;
+            return ResourceIds(kind).FirstOrDefault(kv => kv.Value == id).Key;
         }
 
         /// <summary>The id of a named resource in the app's R class, or 0.</summary>
         public int ResourceId(string kind, string name)
         {
-            Type type = App.GetTypes().FirstOrDefault(t => t.Name == kind && t.DeclaringType != null && t.DeclaringType.Name == "Resource");
-            FieldInfo field = type?.GetField(name);
-            return field == null ? 0 : (int)field.GetRawConstantValue();
+            return ResourceIds(kind).TryGetValue(name, out int id) ? id : 0;
         }
 
         public string GetString(int id)
