@@ -29,13 +29,17 @@ namespace ActivityTracker.Tests
         {
             DateTime yesterday = DateTime.Today.AddDays(-1), twoDaysAgo = DateTime.Today.AddDays(-2);
             Device device = TestDevice.Start(folder => TestDevice.WriteData(folder, TestDevice.Hour(yesterday.AddHours(9), 777, 7)));
+            // A record every 7 days for a year, so the 14-day windows of the first year's batch have data:
+            // the import stops at the sixth empty answer of a batch, and answers come in any order. The
+            // last record stays out of the 13 days that the next year's batch asks for again.
+            DateTime[] weekly = Enumerable.Range(0, 52).Select(w => yesterday.AddDays(-7 * w).AddHours(6)).ToArray();
             File.WriteAllLines(Path.Combine(device.DataDir, FitnessHistory.StoreFile), new[]
             {
                 Record(yesterday.AddHours(9), 1, 1000, 10),
                 Record(yesterday.AddHours(9), 2, 500, 5),
                 Record(yesterday.AddHours(17), 1, 3000, 30),
                 Record(twoDaysAgo.AddHours(12), 1, 2500, 25),
-            });
+            }.Concat(weekly.Select(h => Record(h, 1, 100, 1))));
             device.Command("tap buttonClose");
             device.Command("tap buttonSettings");
             device.Command("tap Import from Google Fit");
@@ -45,19 +49,22 @@ namespace ActivityTracker.Tests
             Assert.StartsWith("CustomAlert", alert);
             Assert.Contains("titleLabel TextView \"Import complete\"", alert);
             device.Command("tap OK");
-            device.Command("back");
+            // With more than 14 days of data, the main screen opens on last week's overview.
+            Assert.Contains("\"Last week's overview\"", device.Command("back"));
+            device.Command("tap Not now");
             string main = device.Command("tap buttonPrevDay");
             Assert.Contains("labelCurrentDay TextView \"yesterday\"", main);
-            Assert.Contains("labelStepsValue TextView \"4,500\"", main);
-            Assert.Contains("labelTimeVal TextView \"45\"", main);
+            Assert.Contains("labelStepsValue TextView \"4,600\"", main);
+            Assert.Contains("labelTimeVal TextView \"46\"", main);
 
             string[] hours = File.ReadAllLines(Path.Combine(device.FilesDir, "Data.xml")).Select(l => l.Trim()).Where(l => l.StartsWith("<hour ")).ToArray();
             Assert.Equal(new[]
             {
                 TestDevice.Hour(yesterday.AddHours(17), 3000, 30),
                 TestDevice.Hour(yesterday.AddHours(9), 1500, 15),
+                TestDevice.Hour(yesterday.AddHours(6), 100, 1),
                 TestDevice.Hour(twoDaysAgo.AddHours(12), 2500, 25),
-            }, hours.Where(h => !h.Contains("steps=\"0\"")));
+            }.Concat(weekly.Skip(1).Select(h => TestDevice.Hour(h, 100, 1))), hours.Where(h => !h.Contains("steps=\"0\"")));
         }
 
         [Fact]
