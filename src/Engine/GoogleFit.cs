@@ -270,10 +270,10 @@ namespace ActivityTracker.Engine
 				// Windows walk backwards and stay contiguous. Ending one ms before the previous
 				// start keeps the boundary millisecond out of both windows.
 				endTime = startTime - 1;
-				// The oldest window is clamped to the launch date, so no request reaches before
-				// it.
-				if (startTime > googleFitLaunchMillis && (startTime - dataRequestInterval) < googleFitLaunchMillis) {
-					startTime = googleFitLaunchMillis;
+				// The oldest window is clamped to the batch start (the launch date on the last
+				// batch), so no request reaches into the next batch's year or before launch.
+				if (startTime > startTimeMillis && (startTime - dataRequestInterval) < startTimeMillis) {
+					startTime = startTimeMillis;
 				} else {
 					startTime -= dataRequestInterval;
 				}

@@ -16,11 +16,11 @@ namespace ActivityTracker.Tests
             return string.Format(CultureInfo.InvariantCulture, "{0:yyyy-MM-dd HH:mm:ss} {1} {2}", hour.AddSeconds(3600 - secondsBeforeEnd), steps, minutes);
         }
 
-        /// <summary>Pumps the device until the screen shows the text (the import ends 5 s after the last answer).</summary>
+        /// <summary>Pumps the device until the screen shows the text (each year's batch ends 5 s after its last answer).</summary>
         private static string WaitFor(Device device, string text)
         {
             string screen = device.Screen();
-            for (int i = 0; i < 40 && !screen.Contains(text); i++) screen = device.Command("wait 500");
+            for (int i = 0; i < 80 && !screen.Contains(text); i++) screen = device.Command("wait 500");
             return screen;
         }
 
@@ -29,10 +29,10 @@ namespace ActivityTracker.Tests
         {
             DateTime yesterday = DateTime.Today.AddDays(-1), twoDaysAgo = DateTime.Today.AddDays(-2);
             Device device = TestDevice.Start(folder => TestDevice.WriteData(folder, TestDevice.Hour(yesterday.AddHours(9), 777, 7)));
-            // A record every 7 days for a year, so the 14-day windows of the first year's batch have data:
-            // the import stops at the sixth empty answer of a batch, and answers come in any order. The
-            // last record stays out of the 13 days that the next year's batch asks for again.
-            DateTime[] weekly = Enumerable.Range(0, 52).Select(w => yesterday.AddDays(-7 * w).AddHours(6)).ToArray();
+            // A record every 7 days for two years, so the 14-day windows of both years' batches have data
+            // (the import stops at the sixth empty answer of a batch, and answers come in any order), and
+            // the second year's batch must not ask again for the end of the first's.
+            DateTime[] weekly = Enumerable.Range(0, 105).Select(w => yesterday.AddDays(-7 * w).AddHours(6)).ToArray();
             File.WriteAllLines(Path.Combine(device.DataDir, FitnessHistory.StoreFile), new[]
             {
                 Record(yesterday.AddHours(9), 1, 1000, 10),
