@@ -107,26 +107,26 @@ namespace Android.Gms.Fitness.Data
 
         public int AsInt()
         {
-            if (Format != Field.FormatInt32) throw new Java.Lang.IllegalStateException("Value is not in int format");
+            if (Format != Field.FormatInt32) throw new Java.Lang.IllegalStateException("Field does not hold an int");
             return intValue;
         }
 
         public float AsFloat()
         {
-            if (Format != Field.FormatFloat) throw new Java.Lang.IllegalStateException("Value is not in float format");
+            if (Format != Field.FormatFloat) throw new Java.Lang.IllegalStateException("Field does not hold a float");
             return floatValue;
         }
 
         public void SetInt(int value)
         {
-            if (Format != Field.FormatInt32) throw new Java.Lang.IllegalStateException("Attempting to set an int value to a field that is not in INT32 format.  Please check the data type definition and use the right format.");
+            if (Format != Field.FormatInt32) throw new Java.Lang.IllegalStateException("Field does not hold an int");
             intValue = value;
             IsSet = true;
         }
 
         public void SetFloat(float value)
         {
-            if (Format != Field.FormatFloat) throw new Java.Lang.IllegalStateException("Attempting to set an float value to a field that is not in FLOAT format.  Please check the data type definition and use the right format.");
+            if (Format != Field.FormatFloat) throw new Java.Lang.IllegalStateException("Field does not hold a float");
             floatValue = value;
             IsSet = true;
         }
@@ -187,8 +187,8 @@ namespace Android.Gms.Fitness.Data
 
             public DataSource Build()
             {
-                if (dataType == null) throw new Java.Lang.IllegalStateException("Must set data type");
-                if (type < 0) throw new Java.Lang.IllegalStateException("Must set data source type");
+                if (dataType == null) throw new Java.Lang.IllegalStateException("No data type given");
+                if (type < 0) throw new Java.Lang.IllegalStateException("No data source type given");
                 return new DataSource(this);
             }
         }
@@ -255,7 +255,7 @@ namespace Android.Gms.Fitness.Data
 
         public void Add(DataPoint dataPoint)
         {
-            if (!dataPoint.DataSource.Equals(DataSource)) throw new Java.Lang.IllegalArgumentException("Conflicting data sources found " + dataPoint.DataSource + " vs " + DataSource);
+            if (!dataPoint.DataSource.Equals(DataSource)) throw new Java.Lang.IllegalArgumentException("Data point from another source: " + dataPoint.DataSource);
             dataPoints.Add(dataPoint);
         }
 
@@ -386,7 +386,7 @@ namespace Android.Gms.Fitness.Request
 
             public Builder BucketByTime(int duration, TimeUnit timeUnit)
             {
-                if (duration <= 0) throw new Java.Lang.IllegalArgumentException("Must specify a valid minimum duration for an activity segment: " + duration);
+                if (duration <= 0) throw new Java.Lang.IllegalArgumentException("Segment duration is not positive: " + duration);
                 bucketType = Bucket.TypeTime;
                 bucketDurationMillis = timeUnit.ToMillis(duration);
                 return this;
@@ -403,10 +403,10 @@ namespace Android.Gms.Fitness.Request
 
             public DataReadRequest Build()
             {
-                if (aggregatedDataTypes.Count == 0 && aggregatedDataSources.Count == 0) throw new Java.Lang.IllegalStateException("Must add at least one data source (aggregated or detailed)");
-                if (startTimeMillis <= 0) throw new Java.Lang.IllegalStateException("Invalid start time: " + startTimeMillis);
-                if (endTimeMillis <= 0 || endTimeMillis <= startTimeMillis) throw new Java.Lang.IllegalStateException("Invalid end time: " + endTimeMillis);
-                if (bucketType == 0) throw new Java.Lang.IllegalStateException("Must specify a valid bucketing strategy while requesting aggregation");
+                if (aggregatedDataTypes.Count == 0 && aggregatedDataSources.Count == 0) throw new Java.Lang.IllegalStateException("No data type or source to read");
+                if (startTimeMillis <= 0) throw new Java.Lang.IllegalStateException("Start time is not positive: " + startTimeMillis);
+                if (endTimeMillis <= 0 || endTimeMillis <= startTimeMillis) throw new Java.Lang.IllegalStateException("End time is not after the start: " + endTimeMillis);
+                if (bucketType == 0) throw new Java.Lang.IllegalStateException("Aggregate read without buckets");
                 return new DataReadRequest(this);
             }
         }

@@ -38,8 +38,8 @@ namespace Android.Gms.Location
 
         public ActivityRecognitionResult(IList<DetectedActivity> probableActivities, long time, long elapsedRealtimeMillis)
         {
-            if (probableActivities == null || probableActivities.Count == 0) throw new Java.Lang.IllegalArgumentException("Must have at least 1 detected activity");
-            if (time <= 0 || elapsedRealtimeMillis <= 0) throw new Java.Lang.IllegalArgumentException("Must set times");
+            if (probableActivities == null || probableActivities.Count == 0) throw new Java.Lang.IllegalArgumentException("No detected activity given");
+            if (time <= 0 || elapsedRealtimeMillis <= 0) throw new Java.Lang.IllegalArgumentException("Times are not positive");
             ProbableActivities = new ReadOnlyCollection<DetectedActivity>(new List<DetectedActivity>(probableActivities));
             Time = time;
             ElapsedRealtimeMillis = elapsedRealtimeMillis;

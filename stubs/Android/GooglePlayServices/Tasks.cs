@@ -87,9 +87,9 @@ namespace Android.Gms.Tasks
     {
         public TaskCompletionSource() { Task = new Task(); }
         public Task Task { get; }
-        public void SetResult(Java.Lang.Object result) { if (!Task.TryComplete(result, null)) throw new Java.Lang.IllegalStateException("Task is already complete"); }
+        public void SetResult(Java.Lang.Object result) { if (!Task.TryComplete(result, null)) throw new Java.Lang.IllegalStateException("Task has ended already"); }
         public bool TrySetResult(Java.Lang.Object result) { return Task.TryComplete(result, null); }
-        public void SetException(Java.Lang.Exception e) { if (!Task.TryComplete(null, e)) throw new Java.Lang.IllegalStateException("Task is already complete"); }
+        public void SetException(Java.Lang.Exception e) { if (!Task.TryComplete(null, e)) throw new Java.Lang.IllegalStateException("Task has ended already"); }
         public bool TrySetException(Java.Lang.Exception e) { return Task.TryComplete(null, e); }
     }
 }

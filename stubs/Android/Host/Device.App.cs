@@ -62,7 +62,7 @@ namespace Android.Host
         public void Launch()
         {
             Type main = TypesWith<ActivityAttribute>().FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>().MainLauncher);
-            if (main == null) throw new ActivityNotFoundException("No activity with MainLauncher = true in " + App.GetName().Name);
+            if (main == null) throw new ActivityNotFoundException("No MainLauncher activity in " + App.GetName().Name);
             Intent intent = new Intent(Intent.ActionMain).AddCategory(Intent.CategoryLauncher);
             intent.Component = NameOf(main);
             intent.Flags = ActivityFlags.NewTask;
@@ -81,13 +81,13 @@ namespace Android.Host
             if (intent.Component == null)
             {
                 if (intent.Package != null && intent.Package != PackageName)
-                    throw new ActivityNotFoundException("No Activity found to handle " + intent);
+                    throw new ActivityNotFoundException("No app takes " + intent);
                 lock (ImplicitIntents) ImplicitIntents.Add(new Intent(intent));
                 return;
             }
             Type type = ComponentType(intent.Component);
             if (type == null || !typeof(Activity).IsAssignableFrom(type) || type.GetCustomAttribute<ActivityAttribute>() == null)
-                throw new ActivityNotFoundException("Unable to find explicit activity class " + intent.Component + "; have you declared this activity in your AndroidManifest.xml?");
+                throw new ActivityNotFoundException("No such activity: " + intent.Component);
             Intent copy = new Intent(intent);
             Post(() => LaunchActivity(caller, type, copy, requestCode));
         }
@@ -214,7 +214,7 @@ namespace Android.Host
 
         private Type ServiceType(Intent service)
         {
-            if (service.Component == null) throw new Java.Lang.IllegalArgumentException("Service Intent must be explicit: " + service);
+            if (service.Component == null) throw new Java.Lang.IllegalArgumentException("Service intent names no component: " + service);
             Type type = ComponentType(service.Component);
             return type != null && typeof(Service).IsAssignableFrom(type) && type.GetCustomAttribute<ServiceAttribute>() != null ? type : null;
         }
@@ -288,7 +288,7 @@ namespace Android.Host
         public void UnbindService(IServiceConnection conn)
         {
             List<Service> bound = connections.Where(c => c.Key == conn).Select(c => c.Value).ToList();
-            if (bound.Count == 0) throw new Java.Lang.IllegalArgumentException("Service not registered: " + conn);
+            if (bound.Count == 0) throw new Java.Lang.IllegalArgumentException("Connection is not bound: " + conn);
             connections.RemoveAll(c => c.Key == conn);
             foreach (Service s in bound)
                 if (!startedServices.Contains(s) && !connections.Any(c => c.Value == s)) DestroyService(s);
@@ -309,7 +309,7 @@ namespace Android.Host
             lock (receivers)
             {
                 if (receivers.RemoveAll(r => r.Item2 == receiver) == 0)
-                    throw new Java.Lang.IllegalArgumentException("Receiver not registered: " + receiver);
+                    throw new Java.Lang.IllegalArgumentException("Receiver was never registered: " + receiver);
             }
         }
 

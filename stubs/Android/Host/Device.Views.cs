@@ -44,7 +44,7 @@ namespace Android.Host
         {
             string name = ResourceName("Layout", layoutId);
             string path = name == null ? null : System.IO.Path.Combine(ResourcesDir, "layout", name + ".xml");
-            if (path == null || !File.Exists(path)) throw new Resources.NotFoundException("Resource ID #0x" + layoutId.ToString("x"));
+            if (path == null || !File.Exists(path)) throw new Resources.NotFoundException("No resource 0x" + layoutId.ToString("x"));
             XElement e = XDocument.Load(path).Root;
             View view = CreateView(context, e);
             if (root == null) return view;
@@ -93,7 +93,7 @@ namespace Android.Host
                 }
             }
             if (viewTypes.TryGetValue(name, out Type type)) return type;
-            throw new Java.Lang.RuntimeException("Binary XML file: Error inflating class " + name);
+            throw new Java.Lang.RuntimeException("Layout names an unknown view class: " + name);
         }
 
         /// <summary>layout_width / layout_height of an inflated view: match_parent, wrap_content, NNdp, NNsp or NNpx.</summary>

@@ -120,7 +120,7 @@ namespace Android.Host
         {
             string name = ResourceName("String", id);
             if (name == null || !strings.TryGetValue(name, out string text))
-                throw new Resources.NotFoundException("String resource ID #0x" + id.ToString("x"));
+                throw new Resources.NotFoundException("No string resource 0x" + id.ToString("x"));
             return text;
         }
 

@@ -219,7 +219,7 @@ namespace Plugin.InAppBilling
                 catch (CryptographicException)
                 {
                     key.Dispose();
-                    throw new Java.Lang.IllegalArgumentException("Invalid key specification.");
+                    throw new Java.Lang.IllegalArgumentException("Key is not a public key");
                 }
                 return key;
             }

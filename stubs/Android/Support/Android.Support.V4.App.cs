@@ -26,7 +26,7 @@ namespace Android.Support.V4.App
         {
             get
             {
-                if (host == null) throw new Java.Lang.IllegalStateException("Fragment " + this + " not attached to a context.");
+                if (host == null) throw new Java.Lang.IllegalStateException("Fragment is not attached: " + this);
                 return host.Resources;
             }
         }
@@ -51,7 +51,7 @@ namespace Android.Support.V4.App
                 if (ContainerId != 0)
                 {
                     container = host.FindViewById(ContainerId) as ViewGroup;
-                    if (container == null) throw new Java.Lang.IllegalArgumentException("No view found for id 0x" + ContainerId.ToString("x") + " for fragment " + this);
+                    if (container == null) throw new Java.Lang.IllegalArgumentException("No container view 0x" + ContainerId.ToString("x") + " for " + this);
                 }
                 View = OnCreateView(host.LayoutInflater, container, null);
                 if (View != null)
@@ -94,7 +94,7 @@ namespace Android.Support.V4.App
 
         public void StartActivityForResult(Intent intent, int requestCode)
         {
-            if (host == null) throw new Java.Lang.IllegalStateException("Fragment " + this + " not attached to Activity");
+            if (host == null) throw new Java.Lang.IllegalStateException("Fragment is not attached: " + this);
             host.StartActivityFromFragment(this, intent, requestCode);
         }
     }
@@ -134,7 +134,7 @@ namespace Android.Support.V4.App
                 StartActivityForResult(intent, -1);
                 return;
             }
-            if ((requestCode & unchecked((int)0xffff0000)) != 0) throw new Java.Lang.IllegalArgumentException("Can only use lower 16 bits for requestCode");
+            if ((requestCode & unchecked((int)0xffff0000)) != 0) throw new Java.Lang.IllegalArgumentException("Request code does not fit in 16 bits");
             int index = ++nextRequestIndex;
             fragmentRequests[index] = fragment;
             StartActivityForResult(intent, (index << 16) + (requestCode & 0xffff));
@@ -215,7 +215,7 @@ namespace Android.Support.V4.App
 
         public int Commit()
         {
-            if (committed) throw new Java.Lang.IllegalStateException("commit already called");
+            if (committed) throw new Java.Lang.IllegalStateException("Transaction committed twice");
             committed = true;
             foreach (Action op in ops) op();
             return -1;

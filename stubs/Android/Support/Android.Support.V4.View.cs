@@ -25,11 +25,11 @@ namespace Android.Support.V4.View
         public virtual void StartUpdate(ViewGroup container) { }
         public virtual Java.Lang.Object InstantiateItem(ViewGroup container, int position)
         {
-            throw new NotSupportedException("Required method instantiateItem was not overridden");
+            throw new NotSupportedException("InstantiateItem is not overridden");
         }
         public virtual void DestroyItem(ViewGroup container, int position, Java.Lang.Object @object)
         {
-            throw new NotSupportedException("Required method destroyItem was not overridden");
+            throw new NotSupportedException("DestroyItem is not overridden");
         }
         public virtual void FinishUpdate(ViewGroup container) { }
     }

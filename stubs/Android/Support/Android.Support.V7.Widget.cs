@@ -20,7 +20,7 @@ namespace Android.Support.V7.Widget
         {
             protected ViewHolder(View itemView)
             {
-                if (itemView == null) throw new Java.Lang.IllegalArgumentException("itemView may not be null");
+                if (itemView == null) throw new Java.Lang.IllegalArgumentException("No item view given");
                 ItemView = itemView;
             }
 

@@ -27,7 +27,7 @@ namespace Android.Runtime
         {
             if (instance == null) return null;
             TResult result = instance as TResult;
-            if (result == null) throw new InvalidCastException("Unable to convert instance of type '" + instance.GetType().FullName + "' to type '" + typeof(TResult).FullName + "'.");
+            if (result == null) throw new InvalidCastException("Cannot cast " + instance.GetType().FullName + " to " + typeof(TResult).FullName);
             return result;
         }
     }

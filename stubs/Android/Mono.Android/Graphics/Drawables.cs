@@ -82,7 +82,7 @@ namespace Android.Graphics.Drawables
         {
             if (layers == null)
             {
-                throw new Java.Lang.IllegalArgumentException("layers must be non-null");
+                throw new Java.Lang.IllegalArgumentException("No layers given");
             }
             this.layers = (Drawable[])layers.Clone();
         }

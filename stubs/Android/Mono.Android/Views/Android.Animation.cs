@@ -45,7 +45,7 @@ namespace Android.Animation
 
         public override ValueAnimator SetDuration(long duration)
         {
-            if (duration < 0) throw new ArgumentException("Animators cannot have negative duration: " + duration);
+            if (duration < 0) throw new ArgumentException("Duration is negative: " + duration);
             this.duration = duration;
             return this;
         }
@@ -134,7 +134,7 @@ namespace Android.Animation
 
         public override AnimatorSet SetDuration(long duration)
         {
-            if (duration < 0) throw new ArgumentException("duration must be a value of zero or greater");
+            if (duration < 0) throw new ArgumentException("Duration is negative");
             this.duration = duration;
             return this;
         }

@@ -381,8 +381,8 @@ namespace Android.Views
 
         public virtual void AddView(View child)
         {
-            if (child == null) throw new ArgumentException("Cannot add a null child view to a ViewGroup");
-            if (child.Parent != null) throw new Java.Lang.IllegalStateException("The specified child already has a parent. You must call removeView() on the child's parent first.");
+            if (child == null) throw new ArgumentException("No child view given");
+            if (child.Parent != null) throw new Java.Lang.IllegalStateException("Child view has a parent already");
             if (child.LayoutParameters == null) child.LayoutParameters = GenerateDefaultLayoutParams();
             children.Add(child);
             child.AssignParent(this);
@@ -709,7 +709,7 @@ namespace Android.Views
 
         public void AddOnGlobalLayoutListener(IOnGlobalLayoutListener victim)
         {
-            if (victim == null) throw new ArgumentException("The listener may not be null");
+            if (victim == null) throw new ArgumentException("No listener given");
             globalLayoutListeners.Add(victim);
         }
 

@@ -441,7 +441,7 @@ namespace Android.Widget
             get { return minValue; }
             set
             {
-                if (value < 0) throw new ArgumentException("minValue must be >= 0");
+                if (value < 0) throw new ArgumentException("Minimum is negative");
                 minValue = value;
                 if (minValue > this.value) this.value = minValue;
                 ShowValue();
@@ -453,7 +453,7 @@ namespace Android.Widget
             get { return maxValue; }
             set
             {
-                if (value < 0) throw new ArgumentException("maxValue must be >= 0");
+                if (value < 0) throw new ArgumentException("Maximum is negative");
                 maxValue = value;
                 if (maxValue < this.value) this.value = maxValue;
                 ShowValue();
@@ -471,7 +471,7 @@ namespace Android.Widget
         public virtual void SetDisplayedValues(string[] displayedValues)
         {
             if (displayedValues != null && displayedValues.Length < maxValue - minValue + 1)
-                throw new ArgumentException("The length of the displayed values array must be >= " + (maxValue - minValue + 1));
+                throw new ArgumentException("Fewer displayed values than " + (maxValue - minValue + 1));
             this.displayedValues = displayedValues;
             ShowValue();
         }
