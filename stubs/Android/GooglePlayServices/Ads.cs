@@ -33,7 +33,6 @@ namespace Android.Gms.Ads
         public BaseAdView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
 
         public AdListener AdListener { get; set; }
-        public string AdUnitId { get; set; }
         internal AdRequest Request { get { return request; } }
 
         // A blank ad loads: the listener hears of it from the UI queue, as the SDK answers later on the main thread.

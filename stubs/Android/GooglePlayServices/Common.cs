@@ -10,38 +10,12 @@ namespace Android.Gms.Common
 {
     public sealed class ConnectionResult : Java.Lang.Object
     {
-        public const int Success = 0;
-        public const int ServiceMissing = 1;
-        public const int ServiceVersionUpdateRequired = 2;
-        public const int ServiceDisabled = 3;
-        public const int SignInRequired = 4;
-        public const int InvalidAccount = 5;
-        public const int ResolutionRequired = 6;
-        public const int NetworkError = 7;
-        public const int InternalError = 8;
-        public const int Canceled = 13;
-
-        public ConnectionResult(int statusCode) : this(statusCode, null, null) { }
-        public ConnectionResult(int statusCode, PendingIntent pendingIntent) : this(statusCode, pendingIntent, null) { }
-        public ConnectionResult(int statusCode, PendingIntent pendingIntent, string message)
-        {
-            ErrorCode = statusCode;
-            Resolution = pendingIntent;
-            ErrorMessage = message;
-        }
+        private ConnectionResult() { }
 
         public int ErrorCode { get; }
-        public PendingIntent Resolution { get; }
-        public string ErrorMessage { get; }
-        public bool HasResolution { get { return ErrorCode != Success && Resolution != null; } }
-        public bool IsSuccess { get { return ErrorCode == Success; } }
+        public bool HasResolution { get; }
 
         public void StartResolutionForResult(Activity activity, int requestCode) { }
-
-        public override string ToString()
-        {
-            return "ConnectionResult{statusCode=" + ErrorCode + ", resolution=" + Resolution + ", message=" + ErrorMessage + "}";
-        }
     }
 
     public class GoogleApiAvailability : Java.Lang.Object
@@ -60,32 +34,12 @@ namespace Android.Gms.Common.Apis
 {
     public sealed class Api : Java.Lang.Object
     {
-        internal Api(string name) { Name = name; }
-        public string Name { get; }
-        public override string ToString() { return Name; }
+        internal Api() { }
     }
 
     public sealed class Scope : Java.Lang.Object
     {
-        public Scope(string scopeUri) { ScopeUri = scopeUri; }
-        public string ScopeUri { get; }
-        public override bool Equals(object obj) { return obj is Scope s && s.ScopeUri == ScopeUri; }
-        public override int GetHashCode() { return ScopeUri == null ? 0 : ScopeUri.GetHashCode(); }
-        public override string ToString() { return ScopeUri; }
-    }
-
-    public sealed class Statuses : Java.Lang.Object
-    {
-        public Statuses(int statusCode) : this(statusCode, null) { }
-        public Statuses(int statusCode, string statusMessage) { StatusCode = statusCode; StatusMessage = statusMessage; }
-        public int StatusCode { get; }
-        public string StatusMessage { get; }
-        public bool IsSuccess { get { return StatusCode <= 0; } }
-    }
-
-    public interface IResult : IJavaObject
-    {
-        Statuses Status { get; }
+        public Scope(string scopeUri) { }
     }
 
     public interface IResultCallback : IJavaObject
@@ -141,18 +95,10 @@ namespace Android.Gms.Common.Apis
 
         internal GoogleApiClient(Builder builder)
         {
-            Context = builder.context;
-            Apis = builder.apis.AsReadOnly();
-            Scopes = builder.scopes.AsReadOnly();
             ConnectionCallbacks = builder.connectionCallbacks.AsReadOnly();
-            ConnectionFailedListeners = builder.failedListeners.AsReadOnly();
         }
 
-        internal Context Context { get; }
-        internal IList<Api> Apis { get; }
-        internal IList<Scope> Scopes { get; }
         internal IList<IConnectionCallbacks> ConnectionCallbacks { get; }
-        internal IList<IOnConnectionFailedListener> ConnectionFailedListeners { get; }
 
         public bool IsConnected { get { lock (sync) { return connected; } } }
         public bool IsConnecting { get { lock (sync) { return connecting; } } }
@@ -191,28 +137,21 @@ namespace Android.Gms.Common.Apis
 
         public sealed class Builder : Java.Lang.Object
         {
-            internal readonly Context context;
-            internal readonly List<Api> apis = new List<Api>();
-            internal readonly List<Scope> scopes = new List<Scope>();
             internal readonly List<IConnectionCallbacks> connectionCallbacks = new List<IConnectionCallbacks>();
-            internal readonly List<IOnConnectionFailedListener> failedListeners = new List<IOnConnectionFailedListener>();
 
-            public Builder(Context context) { this.context = context; }
+            public Builder(Context context) { }
 
-            public Builder AddApi(Api api) { apis.Add(api); return this; }
-            public Builder AddScope(Scope scope) { scopes.Add(scope); return this; }
+            // Signed in already: the apis, scopes and failure listeners are not needed.
+            public Builder AddApi(Api api) { return this; }
+            public Builder AddScope(Scope scope) { return this; }
             public Builder AddConnectionCallbacks(IConnectionCallbacks listener) { connectionCallbacks.Add(listener); return this; }
             public Builder AddConnectionCallbacks(Action<Bundle> onConnected, Action<int> onConnectionSuspended)
             {
                 connectionCallbacks.Add(new ConnectionCallbacksImpl(onConnected, onConnectionSuspended));
                 return this;
             }
-            public Builder AddOnConnectionFailedListener(IOnConnectionFailedListener listener) { failedListeners.Add(listener); return this; }
-            public Builder AddOnConnectionFailedListener(Action<ConnectionResult> onConnectionFailed)
-            {
-                failedListeners.Add(new ConnectionFailedImpl(onConnectionFailed));
-                return this;
-            }
+            public Builder AddOnConnectionFailedListener(IOnConnectionFailedListener listener) { return this; }
+            public Builder AddOnConnectionFailedListener(Action<ConnectionResult> onConnectionFailed) { return this; }
             public GoogleApiClient Build() { return new GoogleApiClient(this); }
         }
 
@@ -223,13 +162,6 @@ namespace Android.Gms.Common.Apis
             public ConnectionCallbacksImpl(Action<Bundle> connected, Action<int> suspended) { this.connected = connected; this.suspended = suspended; }
             public void OnConnected(Bundle connectionHint) { connected?.Invoke(connectionHint); }
             public void OnConnectionSuspended(int cause) { suspended?.Invoke(cause); }
-        }
-
-        private sealed class ConnectionFailedImpl : Java.Lang.Object, IOnConnectionFailedListener
-        {
-            private readonly Action<ConnectionResult> failed;
-            public ConnectionFailedImpl(Action<ConnectionResult> failed) { this.failed = failed; }
-            public void OnConnectionFailed(ConnectionResult result) { failed?.Invoke(result); }
         }
     }
 }

@@ -22,8 +22,8 @@ namespace Android.Gms.Fitness
 
     public static class FitnessClass
     {
-        public static readonly Api HISTORY_API = new Api("Fitness.HISTORY_API");
-        public static readonly Api RECORDING_API = new Api("Fitness.RECORDING_API");
+        public static readonly Api HISTORY_API = new Api();
+        public static readonly Api RECORDING_API = new Api();
         public static readonly Scope ScopeActivityRead = new Scope("https://www.googleapis.com/auth/fitness.activity.read");
         public static readonly IHistoryApi HistoryApi = new HistoryApiImpl();
         public static readonly IRecordingApi RecordingApi = new RecordingApiImpl();
@@ -50,9 +50,6 @@ namespace Android.Gms.Fitness.Data
     public sealed class Field : Java.Lang.Object
     {
         public const int FormatInt32 = 1;
-        public const int FormatFloat = 2;
-        public const int FormatString = 3;
-        public const int FormatMap = 4;
 
         public static readonly Field FieldSteps = new Field("steps", FormatInt32);
         public static readonly Field FieldActivity = new Field("activity", FormatInt32);
@@ -66,7 +63,7 @@ namespace Android.Gms.Fitness.Data
 
         public override bool Equals(object obj) { return obj is Field f && f.Name == Name && f.Format == Format; }
         public override int GetHashCode() { return Name.GetHashCode(); }
-        public override string ToString() { return Name + "(" + (Format == FormatInt32 ? "i" : "f") + ")"; }
+        public override string ToString() { return Name + "(i)"; }
     }
 
     public sealed class DataType : Java.Lang.Object
@@ -98,7 +95,6 @@ namespace Android.Gms.Fitness.Data
     public sealed class Value : Java.Lang.Object
     {
         private int intValue;
-        private float floatValue;
 
         internal Value(int format) { Format = format; }
 
@@ -111,12 +107,6 @@ namespace Android.Gms.Fitness.Data
             return intValue;
         }
 
-        public float AsFloat()
-        {
-            if (Format != Field.FormatFloat) throw new Java.Lang.IllegalStateException("Field does not hold a float");
-            return floatValue;
-        }
-
         public void SetInt(int value)
         {
             if (Format != Field.FormatInt32) throw new Java.Lang.IllegalStateException("Field does not hold an int");
@@ -124,17 +114,10 @@ namespace Android.Gms.Fitness.Data
             IsSet = true;
         }
 
-        public void SetFloat(float value)
-        {
-            if (Format != Field.FormatFloat) throw new Java.Lang.IllegalStateException("Field does not hold a float");
-            floatValue = value;
-            IsSet = true;
-        }
-
         public override string ToString()
         {
             if (!IsSet) return "unset";
-            return Format == Field.FormatInt32 ? intValue.ToString() : floatValue.ToString(System.Globalization.CultureInfo.InvariantCulture);
+            return intValue.ToString();
         }
     }
 
@@ -217,18 +200,11 @@ namespace Android.Gms.Fitness.Data
 
         public long GetStartTime(TimeUnit timeUnit) { return timeUnit.Convert(startTimeNanos, TimeUnit.Nanoseconds); }
         public long GetEndTime(TimeUnit timeUnit) { return timeUnit.Convert(endTimeNanos, TimeUnit.Nanoseconds); }
-        public long GetTimestamp(TimeUnit timeUnit) { return timeUnit.Convert(endTimeNanos, TimeUnit.Nanoseconds); }
 
         public DataPoint SetTimeInterval(long startTime, long endTime, TimeUnit timeUnit)
         {
             startTimeNanos = timeUnit.ToNanos(startTime);
             endTimeNanos = timeUnit.ToNanos(endTime);
-            return this;
-        }
-
-        public DataPoint SetTimestamp(long timestamp, TimeUnit timeUnit)
-        {
-            endTimeNanos = timeUnit.ToNanos(timestamp);
             return this;
         }
 
@@ -249,7 +225,6 @@ namespace Android.Gms.Fitness.Data
         public DataSource DataSource { get; }
         public DataType DataType { get { return DataSource.DataType; } }
         public IList<DataPoint> DataPoints { get { return dataPoints.AsReadOnly(); } }
-        public bool IsEmpty { get { return dataPoints.Count == 0; } }
 
         public DataPoint CreateDataPoint() { return DataPoint.Create(DataSource); }
 
@@ -265,8 +240,6 @@ namespace Android.Gms.Fitness.Data
     public sealed class Bucket : Java.Lang.Object
     {
         public const int TypeTime = 1;
-        public const int TypeSession = 2;
-        public const int TypeActivityType = 3;
         public const int TypeActivitySegment = 4;
 
         private readonly long startTimeMillis;
@@ -286,32 +259,14 @@ namespace Android.Gms.Fitness.Data
         public long GetStartTime(TimeUnit timeUnit) { return timeUnit.Convert(startTimeMillis, TimeUnit.Milliseconds); }
         public long GetEndTime(TimeUnit timeUnit) { return timeUnit.Convert(endTimeMillis, TimeUnit.Milliseconds); }
 
-        public DataSet GetDataSet(DataType dataType)
-        {
-            foreach (DataSet set in DataSets)
-            {
-                if (set.DataType.Equals(dataType)) return set;
-            }
-            return null;
-        }
-
         public override string ToString() { return "Bucket{" + startTimeMillis + "-" + endTimeMillis + ", " + DataSets.Count + " data sets}"; }
     }
 
     public sealed class Subscription : Java.Lang.Object
     {
-        internal Subscription(DataSource dataSource, DataType dataType)
-        {
-            DataSource = dataSource;
-            this.dataType = dataType;
-        }
+        private Subscription() { }
 
-        private readonly DataType dataType;
-
-        public DataSource DataSource { get; }
-        public DataType DataType { get { return dataType ?? DataSource?.DataType; } }
-
-        public override string ToString() { return "Subscription{" + (DataSource != null ? DataSource.ToString() : DataType.Name) + "}"; }
+        public DataType DataType { get; }
     }
 }
 
@@ -327,14 +282,12 @@ namespace Android.Gms.Fitness.Request
         private readonly long startTimeMillis;
         private readonly long endTimeMillis;
         private readonly long bucketDurationMillis;
-        private readonly bool serverQueriesEnabled;
 
         private DataReadRequest(Builder builder)
         {
             startTimeMillis = builder.startTimeMillis;
             endTimeMillis = builder.endTimeMillis;
             bucketDurationMillis = builder.bucketDurationMillis;
-            serverQueriesEnabled = builder.serverQueriesEnabled;
             BucketType = builder.bucketType;
             AggregatedDataTypes = builder.aggregatedDataTypes.AsReadOnly();
             AggregatedDataSources = builder.aggregatedDataSources.AsReadOnly();
@@ -344,7 +297,6 @@ namespace Android.Gms.Fitness.Request
         public int BucketType { get; }
         public IList<DataType> AggregatedDataTypes { get; }
         public IList<DataSource> AggregatedDataSources { get; }
-        internal bool ServerQueriesEnabled { get { return serverQueriesEnabled; } }
         /// <summary>The aggregate data types asked for, in the order of the Aggregate calls (each bucket's data sets follow it).</summary>
         internal IList<DataType> OutputDataTypes { get; }
 
@@ -363,7 +315,6 @@ namespace Android.Gms.Fitness.Request
             internal long endTimeMillis;
             internal long bucketDurationMillis;
             internal int bucketType;
-            internal bool serverQueriesEnabled;
             internal readonly List<DataType> aggregatedDataTypes = new List<DataType>();
             internal readonly List<DataSource> aggregatedDataSources = new List<DataSource>();
             internal readonly List<DataType> outputDataTypes = new List<DataType>();
@@ -399,7 +350,7 @@ namespace Android.Gms.Fitness.Request
                 return this;
             }
 
-            public Builder EnableServerQueries() { serverQueriesEnabled = true; return this; }
+            public Builder EnableServerQueries() { return this; }
 
             public DataReadRequest Build()
             {
@@ -415,38 +366,21 @@ namespace Android.Gms.Fitness.Request
 
 namespace Android.Gms.Fitness.Result
 {
-    public sealed class DataReadResult : Java.Lang.Object, IResult
+    public sealed class DataReadResult : Java.Lang.Object
     {
-        internal DataReadResult(IList<Bucket> buckets, IList<DataSet> dataSets, Statuses status)
+        internal DataReadResult(IList<Bucket> buckets)
         {
             Buckets = new ReadOnlyCollection<Bucket>(new List<Bucket>(buckets));
-            DataSets = new ReadOnlyCollection<DataSet>(new List<DataSet>(dataSets));
-            Status = status;
         }
 
         public IList<Bucket> Buckets { get; }
-        public IList<DataSet> DataSets { get; }
-        public Statuses Status { get; }
-
-        public DataSet GetDataSet(DataType dataType)
-        {
-            foreach (DataSet set in DataSets)
-            {
-                if (set.DataType.Equals(dataType)) return set;
-            }
-            return null;
-        }
     }
 
-    public sealed class ListSubscriptionsResult : Java.Lang.Object, IResult
+    // The recording api's list never answers here: nothing makes this result.
+    public sealed class ListSubscriptionsResult : Java.Lang.Object
     {
-        internal ListSubscriptionsResult(IList<Subscription> subscriptions, Statuses status)
-        {
-            Subscriptions = new ReadOnlyCollection<Subscription>(new List<Subscription>(subscriptions));
-            Status = status;
-        }
+        private ListSubscriptionsResult() { }
 
         public IList<Subscription> Subscriptions { get; }
-        public Statuses Status { get; }
     }
 }

@@ -87,7 +87,7 @@ namespace Android.Gms.Fitness
                 }
                 buckets.Add(new Bucket(from, to, Bucket.TypeTime, sets));
             }
-            return new DataReadResult(buckets, new List<DataSet>(), new Statuses(0));
+            return new DataReadResult(buckets);
         }
     }
 }

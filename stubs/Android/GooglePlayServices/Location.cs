@@ -46,18 +46,8 @@ namespace Android.Gms.Location
         }
 
         public IList<DetectedActivity> ProbableActivities { get; }
-        public DetectedActivity MostProbableActivity { get { return ProbableActivities[0]; } }
         public long Time { get; }
         public long ElapsedRealtimeMillis { get; }
-
-        public int GetActivityConfidence(int activityType)
-        {
-            foreach (DetectedActivity a in ProbableActivities)
-            {
-                if (a.Type == activityType) return a.Confidence;
-            }
-            return 0;
-        }
 
         public static bool HasResult(Intent intent)
         {
@@ -70,9 +60,6 @@ namespace Android.Gms.Location
             return intent.GetParcelableExtra(ExtraActivityResult) as ActivityRecognitionResult;
         }
 
-        public int DescribeContents() { return 0; }
-        public void WriteToParcel(Parcel dest, ParcelableWriteFlags flags) { }
-
         public override string ToString()
         {
             return "ActivityRecognitionResult [probableActivities=[" + string.Join(", ", ProbableActivities) + "], timeMillis=" + Time + ", elapsedRealtimeMillis=" + ElapsedRealtimeMillis + "]";
@@ -81,17 +68,11 @@ namespace Android.Gms.Location
 
     public class ActivityRecognitionClient : GoogleApi
     {
-        private readonly object sync = new object();
-        private long detectionIntervalMillis;
-
         public ActivityRecognitionClient(Context context) : base(context) { }
-
-        internal long DetectionIntervalMillis { get { lock (sync) { return detectionIntervalMillis; } } }
 
         // The registration is Play services' (one per device, by PendingIntent), not this client object's.
         public virtual Task RequestActivityUpdates(long detectionIntervalMillis, PendingIntent callbackIntent)
         {
-            lock (sync) this.detectionIntervalMillis = detectionIntervalMillis;
             Android.Host.Device.Current?.RequestActivityUpdates(callbackIntent);
             var source = new TaskCompletionSource();
             source.SetResult(null);

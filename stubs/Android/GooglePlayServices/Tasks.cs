@@ -26,9 +26,6 @@ namespace Android.Gms.Tasks
 
         internal Task() { }
 
-        public bool IsComplete { get { lock (sync) { return complete; } } }
-        public bool IsSuccessful { get { lock (sync) { return complete && exception == null; } } }
-        public bool IsCanceled { get { return false; } }
         public Java.Lang.Object Result { get { lock (sync) { return result; } } }
         public Java.Lang.Exception Exception { get { lock (sync) { return exception; } } }
 
@@ -88,8 +85,5 @@ namespace Android.Gms.Tasks
         public TaskCompletionSource() { Task = new Task(); }
         public Task Task { get; }
         public void SetResult(Java.Lang.Object result) { if (!Task.TryComplete(result, null)) throw new Java.Lang.IllegalStateException("Task has ended already"); }
-        public bool TrySetResult(Java.Lang.Object result) { return Task.TryComplete(result, null); }
-        public void SetException(Java.Lang.Exception e) { if (!Task.TryComplete(null, e)) throw new Java.Lang.IllegalStateException("Task has ended already"); }
-        public bool TrySetException(Java.Lang.Exception e) { return Task.TryComplete(null, e); }
     }
 }

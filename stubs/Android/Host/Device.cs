@@ -206,14 +206,12 @@ namespace Android.Host
             public bool GetBoolean(string key, bool defValue) { lock (values) return values.TryGetValue(key, out object v) ? (bool)v : defValue; }
             public float GetFloat(string key, float defValue) { lock (values) return values.TryGetValue(key, out object v) ? (float)v : defValue; }
             public int GetInt(string key, int defValue) { lock (values) return values.TryGetValue(key, out object v) ? (int)v : defValue; }
-            public long GetLong(string key, long defValue) { lock (values) return values.TryGetValue(key, out object v) ? (long)v : defValue; }
             public string GetString(string key, string defValue) { lock (values) return values.TryGetValue(key, out object v) ? (string)v : defValue; }
 
             private ISharedPreferencesEditor Put(string key, object value) { lock (values) values[key] = value; return this; }
             public ISharedPreferencesEditor PutBoolean(string key, bool value) { return Put(key, value); }
             public ISharedPreferencesEditor PutFloat(string key, float value) { return Put(key, value); }
             public ISharedPreferencesEditor PutInt(string key, int value) { return Put(key, value); }
-            public ISharedPreferencesEditor PutLong(string key, long value) { return Put(key, value); }
             public ISharedPreferencesEditor PutString(string key, string value) { return value == null ? Remove(key) : Put(key, value); }
             public ISharedPreferencesEditor Remove(string key) { lock (values) values.Remove(key); return this; }
             public ISharedPreferencesEditor Clear() { lock (values) values.Clear(); return this; }

@@ -15,7 +15,6 @@ namespace Plugin.InAppBilling.Abstractions
     public enum ItemType
     {
         InAppPurchase,
-        Subscription
     }
 
     public enum PurchaseError
@@ -97,9 +96,6 @@ namespace Plugin.InAppBilling
         public InAppBillingImplementation() { }
 
         public static void HandleActivityResult(int requestCode, Result resultCode, Intent data) { }
-
-        // Base64 X.509 public key matching the signatures this store puts on purchase data.
-        public string StorePublicKey { get { return Convert.ToBase64String(storeKey.ExportSubjectPublicKeyInfo()); } }
 
         // For tests only: records productId as bought by this device's account.
         public void MarkOwned(string productId)

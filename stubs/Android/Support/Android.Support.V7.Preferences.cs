@@ -95,8 +95,6 @@ namespace Android.Support.V7.Preferences
     {
         internal PreferenceViewHolder(View itemView) : base(itemView) { }
 
-        public static PreferenceViewHolder CreateInstanceForTests(View itemView) { return new PreferenceViewHolder(itemView); }
-
         public View FindViewById(int id) { return ItemView.FindViewById<View>(id); }
     }
 

@@ -11,9 +11,7 @@ namespace Android.App
 {
     public enum Result
     {
-        Canceled = 0,
         Ok = -1,
-        FirstUser = 1,
     }
 
     public class Activity : ContextThemeWrapper
@@ -120,17 +118,13 @@ namespace Android.App
 
     public enum StartCommandResult
     {
-        StickyCompatibility = 0,
         Sticky = 1,
         NotSticky = 2,
-        RedeliverIntent = 3,
     }
 
     [Flags]
     public enum StartCommandFlags
     {
-        Redelivery = 1,
-        Retry = 2,
     }
 
     public abstract class ActionBar : Java.Lang.Object
@@ -219,11 +213,7 @@ namespace Android.App
     [Flags]
     public enum PendingIntentFlags
     {
-        OneShot = 1073741824,
-        NoCreate = 536870912,
-        CancelCurrent = 268435456,
         UpdateCurrent = 134217728,
-        Immutable = 67108864,
     }
 
     public sealed class PendingIntent : Java.Lang.Object, IParcelable
@@ -285,56 +275,37 @@ namespace Android.App
     [Flags]
     public enum NotificationFlags
     {
-        ShowLights = 1,
         OngoingEvent = 2,
-        Insistent = 4,
-        OnlyAlertOnce = 8,
-        AutoCancel = 16,
-        NoClear = 32,
-        ForegroundService = 64,
     }
 
     public enum NotificationImportance
     {
-        Unspecified = -1000,
-        None = 0,
-        Min = 1,
         Low = 2,
-        Default = 3,
         High = 4,
-        Max = 5,
     }
 
     public enum NotificationVisibility
     {
-        Secret = -1,
-        Private = 0,
         Public = 1,
     }
 
     public sealed class NotificationChannel : Java.Lang.Object, IParcelable
     {
-        public NotificationChannel(string id, string name, NotificationImportance importance) { Id = id; Name = name; Importance = importance; }
-        public string Id { get; }
-        public string Name { get; set; }
+        // The shade here lists what is posted, whatever its channel: a channel's settings are not kept.
+        public NotificationChannel(string id, string name, NotificationImportance importance) { }
         public NotificationImportance Importance { get; set; }
         public NotificationVisibility LockscreenVisibility { get; set; }
-        internal Android.Net.Uri Sound { get; private set; }
-        internal Android.Media.AudioAttributes AudioAttributes { get; private set; }
-        internal bool ShowBadge { get; private set; } = true;
-        public void SetShowBadge(bool showBadge) { ShowBadge = showBadge; }
-        public void SetSound(Android.Net.Uri sound, Android.Media.AudioAttributes audioAttributes) { Sound = sound; AudioAttributes = audioAttributes; }
+        public void SetShowBadge(bool showBadge) { }
+        public void SetSound(Android.Net.Uri sound, Android.Media.AudioAttributes audioAttributes) { }
     }
 
     public class NotificationManager : Java.Lang.Object
     {
         private readonly Dictionary<int, Notification> notifications = new Dictionary<int, Notification>();
-        private readonly Dictionary<string, NotificationChannel> channels = new Dictionary<string, NotificationChannel>();
 
         public NotificationManager() { }
         public void Notify(int id, Notification notification) { lock (notifications) notifications[id] = notification; }
-        public void CreateNotificationChannel(NotificationChannel channel) { lock (channels) if (!channels.ContainsKey(channel.Id)) channels[channel.Id] = channel; }
-        internal IDictionary<string, NotificationChannel> Channels { get { return channels; } }
+        public void CreateNotificationChannel(NotificationChannel channel) { }
         internal IDictionary<int, Notification> Active { get { return notifications; } }
     }
 
@@ -342,8 +313,6 @@ namespace Android.App
     {
         RtcWakeup = 0,
         Rtc = 1,
-        ElapsedRealtimeWakeup = 2,
-        ElapsedRealtime = 3,
     }
 
     public class AlarmManager : Java.Lang.Object

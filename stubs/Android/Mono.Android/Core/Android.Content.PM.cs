@@ -11,25 +11,17 @@ namespace Android.Content.PM
 
     public enum ScreenOrientation
     {
-        Unspecified = -1,
-        Landscape = 0,
         Portrait = 1,
     }
 
     public enum LaunchMode
     {
-        Multiple = 0,
         SingleTop = 1,
-        SingleTask = 2,
-        SingleInstance = 3,
     }
 
     [Flags]
     public enum PackageInfoFlags
     {
-        Activities = 1,
-        Services = 4,
-        MetaData = 128,
     }
 
     public class PackageInfo : Java.Lang.Object

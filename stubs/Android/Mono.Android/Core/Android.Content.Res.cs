@@ -17,7 +17,7 @@ namespace Android.Content.Res
         public class Theme : Java.Lang.Object
         {
             public virtual bool ResolveAttribute(int resid, TypedValue outValue, bool resolveRefs) { return false; }
-            public virtual TypedArray ObtainStyledAttributes(int resid, int[] attrs) { return new TypedArray(attrs.Length); }
+            public virtual TypedArray ObtainStyledAttributes(int resid, int[] attrs) { return new TypedArray(); }
         }
     }
 
@@ -27,11 +27,8 @@ namespace Android.Content.Res
 
     public class TypedArray : Java.Lang.Object
     {
-        private readonly int[] colors;
-        private readonly bool[] present;
-        public TypedArray(int length) { colors = new int[length]; present = new bool[length]; }
-        internal void SetColor(int index, int color) { colors[index] = color; present[index] = true; }
-        public int GetColor(int index, int defValue) { return present[index] ? colors[index] : defValue; }
+        // No theme attributes are defined: each one reads as its default.
+        public int GetColor(int index, int defValue) { return defValue; }
     }
 
     public class ColorStateList : Java.Lang.Object

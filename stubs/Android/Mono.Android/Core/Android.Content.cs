@@ -87,7 +87,6 @@ namespace Android.Content
         NoHistory = 1073741824,
         SingleTop = 536870912,
         NewTask = 268435456,
-        ClearTop = 67108864,
     }
 
     public enum IntentFilterPriority
@@ -142,7 +141,6 @@ namespace Android.Content
         public string Package { get; set; }
         public ComponentName Component { get; set; }
         public ActivityFlags Flags { get; set; }
-        public ICollection<string> Categories { get { return categories.Count == 0 ? null : categories; } }
         public Bundle Extras { get { return extras == null ? null : new Bundle(extras); } }
         public bool HasExtra(string name) { return extras != null && extras.ContainsKey(name); }
 

@@ -16,17 +16,11 @@ namespace Android.Hardware
     {
         Fastest = 0,
         Game = 1,
-        Ui = 2,
         Normal = 3,
     }
 
     public enum SensorStatus
     {
-        NoContact = -1,
-        Unreliable = 0,
-        AccuracyLow = 1,
-        AccuracyMedium = 2,
-        AccuracyHigh = 3,
     }
 
     public enum SensorReportingMode
@@ -110,8 +104,6 @@ namespace Android.Hardware
         {
             lock (registrations) registrations.RemoveAll(r => r.Listener == listener);
         }
-
-        internal IList<Registration> Registrations { get { return registrations; } }
 
         public static float GetAltitude(float p0, float p)
         {

@@ -9,18 +9,6 @@ namespace Android.OS
     {
     }
 
-    public sealed class Parcel : Java.Lang.Object
-    {
-        private Parcel() { }
-    }
-
-    [Flags]
-    public enum ParcelableWriteFlags
-    {
-        None = 0,
-        ReturnValue = 1,
-    }
-
     public sealed class Bundle : Java.Lang.Object, IParcelable
     {
         private readonly Dictionary<string, object> values = new Dictionary<string, object>();

@@ -9,12 +9,6 @@ namespace Android.Graphics.Drawables
         private readonly Rect bounds = new Rect();
         private ColorFilter colorFilter;
 
-        public Rect Bounds
-        {
-            get { return bounds; }
-            set { bounds.Set(value.Left, value.Top, value.Right, value.Bottom); }
-        }
-
         public ColorFilter ColorFilter { get { return colorFilter; } }
 
         public void SetBounds(int left, int top, int right, int bottom) { bounds.Set(left, top, right, bottom); }
@@ -87,8 +81,6 @@ namespace Android.Graphics.Drawables
             this.layers = (Drawable[])layers.Clone();
         }
 
-        public int NumberOfLayers { get { return layers.Length; } }
-        public Drawable GetDrawable(int index) { return layers[index]; }
 
         // Nested padding mode (Android's default): the layers' paddings add up.
         public override bool GetPadding(Rect padding)

@@ -83,7 +83,7 @@ namespace Android.Views
         private Color backgroundColor;
         private int left, top, right, bottom;
         private int measuredWidth, measuredHeight;
-        private int minimumWidth, minimumHeight;
+        private int minimumHeight;
         private int paddingLeft, paddingTop, paddingRight, paddingBottom;
         private int scrollX, scrollY;
         private bool verticalFadingEdgeEnabled;
@@ -266,7 +266,7 @@ namespace Android.Views
 
         protected virtual void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {
-            SetMeasuredDimension(DefaultSize(minimumWidth, widthMeasureSpec), DefaultSize(minimumHeight, heightMeasureSpec));
+            SetMeasuredDimension(DefaultSize(0, widthMeasureSpec), DefaultSize(minimumHeight, heightMeasureSpec));
         }
 
         protected void SetMeasuredDimension(int measuredWidth, int measuredHeight)
@@ -536,14 +536,11 @@ namespace Android.Views
         }
 
         public MotionEventActions Action { get; set; }
-        public MotionEventActions ActionMasked { get { return Action; } }
         public long DownTime { get; private set; }
         public long EventTime { get; private set; }
 
         public float GetX() { return x; }
         public float GetY() { return y; }
-        public float RawX { get { return x - rawDx; } }
-        public float RawY { get { return y - rawDy; } }
 
         public void SetLocation(float x, float y) { this.x = x; this.y = y; }
         public void OffsetLocation(float deltaX, float deltaY) { x += deltaX; y += deltaY; rawDx += deltaX; rawDy += deltaY; }

@@ -37,7 +37,6 @@ namespace Android.Widget
     public enum ToastLength
     {
         Short = 0,
-        Long = 1
     }
 
     public class TextView : View
@@ -689,19 +688,10 @@ namespace Android.Widget
 
     public class Toast : Java.Lang.Object
     {
-        private readonly Context context;
-        private string text;
-        private ToastLength duration;
+        private Toast() { }
 
-        public Toast(Context context) { this.context = context; }
-
-        public static Toast MakeText(Context context, string text, ToastLength duration)
-        {
-            Toast toast = new Toast(context);
-            toast.text = text;
-            toast.duration = duration;
-            return toast;
-        }
+        // The device shows no toasts.
+        public static Toast MakeText(Context context, string text, ToastLength duration) { return new Toast(); }
 
         public virtual void Show() { }
     }
