@@ -168,7 +168,7 @@ namespace ActivityTracker.Engine
             float monthTime = 0;
             int yearSteps = 0;
             float yearTime = 0;
-            int firstWeekDeterminer = 0;
+            int firstWeekDeterminer = todayYear;
 
             // Changes of week, month and year are checked separately, so one day can close a week
             // and a month at the same time.

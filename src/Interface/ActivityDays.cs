@@ -250,11 +250,10 @@ namespace ActivityTracker.Interface
                     currentSteps = AppState.Get.TodayStepsCount;
                 }
 
-                // Sums only the last DayOfWeek + 1 slots, which are the days from Sunday through
-                // today. The rule uses .NET numbering, where Sunday is 0, and ignores the
-                // culture's first weekday. Example: with 30 days on a Wednesday (3), the slots i =
-                // 26..29 are summed, which is four days.
-                if (i >= AppState.Get.DaysArray.Count - (int)System.DateTime.Now.DayOfWeek - 1)
+                // Sums only the days from the culture's first weekday through today. Example: with
+                // 30 days on a Wednesday (3) and a Sunday-first culture (0), the slots i = 26..29
+                // are summed, which is four days; with a Monday-first culture, three.
+                if (i >= AppState.Get.DaysArray.Count - ((int)System.DateTime.Now.DayOfWeek - (int)System.Threading.Thread.CurrentThread.CurrentCulture.DateTimeFormat.FirstDayOfWeek + 7) % 7 - 1)
                 {
                     progressPercentage += currentSteps;
                 }
@@ -373,6 +372,9 @@ namespace ActivityTracker.Interface
             // The bar is found from the touch X alone. The coordinate is taken from the view that
             // received the touch.
             int index = customCastles.GetCastleIdex(e.GetX());
+            // A press where no bar is does nothing.
+            if (index < 0 || index >= AppState.Get.DaysArray.Count)
+                return;
 
             Intent intent = new Intent();
             intent.PutExtra("ActivityType", 1);

@@ -673,7 +673,7 @@ namespace ActivityTracker.Interface
             var notifications = new Notifications(this);
             notifications.ShowLastWeekOverview(new Action(()=> {
                 Intent intent = new Intent(this, typeof(ActivityWeeks));
-                StartActivity(intent);
+                StartActivityForResult(intent, 3);
             }));
         }
         private void CreateActivityRecognitionSubscription()
@@ -1031,11 +1031,11 @@ namespace ActivityTracker.Interface
                     steps = AppState.Get.TodayStepsCount;
                 }
 
-                // Weekdays are shifted so slot 0 is the culture's first day. For a Monday-first
-                // week, Sunday (0) minus 1 gives -1 and wraps to slot 6.
+                // Weekdays are shifted so slot 0 is the culture's first day. A weekday before it
+                // wraps round: for a Monday-first week, Sunday (0) minus 1 gives -1, slot 6.
                 weekday = weekday - (int)firstDayOfTheWeek;
-                if (weekday == -1)
-                    weekday = 6;
+                if (weekday < 0)
+                    weekday += 7;
 
                 // Progress is capped at a full circle. For example, 12000 steps against 10000
                 // gives 1.2, which is stored as 1.0.

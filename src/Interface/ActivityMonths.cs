@@ -256,6 +256,9 @@ namespace ActivityTracker.Interface
 			// The chart's index is used directly on MonthsArray, which is stored newest first,
 			// while the chart draws oldest first.
 			int castleIndex = customCastles.GetCastleIdex(e.GetX());
+			// A press where no bar is does nothing.
+			if (castleIndex < 0 || castleIndex >= AppState.Get.MonthsArray.Count)
+				return;
 
 			int monthNumber = AppState.Get.MonthsArray[castleIndex].month;
 			int yearNumber = AppState.Get.MonthsArray[castleIndex].year;
@@ -391,6 +394,10 @@ namespace ActivityTracker.Interface
 				previousContentWidth = customCastles.Width;
 
 				rowView = inflater.Inflate(Resource.Layout.ActivityMonth, null);
+
+				// The rebuilt chart starts on steps again, so the header label is reset to match.
+				castleLabelTopType = 1;
+				UpdateInfoType();
 
 				GenerateScrollView();
 

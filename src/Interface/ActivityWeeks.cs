@@ -333,6 +333,9 @@ namespace ActivityTracker.Interface
 		{	
 			//Locate item
 			int tappedCastleIndex = customCastles.GetCastleIdex(e.GetX());
+			// A press where no bar is does nothing.
+			if (tappedCastleIndex < 0 || tappedCastleIndex >= AppState.Get.WeeksArray.Count)
+				return;
 
 			int weekNumber = AppState.Get.WeeksArray[tappedCastleIndex].week;
 			int yearNumber = AppState.Get.WeeksArray[tappedCastleIndex].year;
@@ -514,6 +517,11 @@ namespace ActivityTracker.Interface
 				previousContentWidth = customCastles.Width;
 
 				rowView = inflater.Inflate(Activitytracker.Android.Resource.Layout.customcastles_section, null);
+
+				// The rebuilt chart starts on steps again, so the header label is reset to match.
+				castleLabelTopType = 1;
+				UpdateInfoType();
+
 				GenerateScrollView();
 
 				// Rebuilds with every week and no animation. Because firstDataBatch is then false,

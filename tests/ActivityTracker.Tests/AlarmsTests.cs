@@ -63,6 +63,8 @@ namespace ActivityTracker.Tests
                 Assert.Contains("titleLabel TextView \"Last week's overview\"", device.Command("fire WeeklyNotificationAlarm"));
                 Assert.Contains("notification 2 \"Here are your stats for this week\"", device.Command("notifications"));
                 Assert.StartsWith("ActivityWeeks", device.Command("tap See more"));
+                // The weeks screen answers the main screen: a long press on the oldest week opens its days.
+                Assert.StartsWith("ActivityDays", device.Command("longpress castle 60 300"));
             }
         }
 

@@ -17,10 +17,10 @@ namespace ActivityTracker.Tests
         private static int Steps(int daysBack, int hour) { return 200 + 13 * daysBack + 7 * hour; }
         private static int DaySum(int daysBack) { return daysBack == 0 ? Steps(0, 0) : Hours.Sum(h => Steps(daysBack, h)); }
 
-        private static Device Start()
+        private static Device Start(int days = Days)
         {
             var hours = new List<string> { TestDevice.Hour(DateTime.Today, Steps(0, 0), 5) };
-            for (int d = 1; d < Days; d++)
+            for (int d = 1; d < days; d++)
                 foreach (int h in Hours.Reverse()) hours.Add(TestDevice.Hour(DateTime.Today.AddDays(-d).AddHours(h), Steps(d, h), 10));
             Device device = TestDevice.Start(folder => TestDevice.WriteData(folder, hours.ToArray()));
             string screen = device.Command("tap buttonClose");
@@ -167,9 +167,23 @@ namespace ActivityTracker.Tests
         }
 
         [Fact]
-        public void DraggingTheDaysChartToItsLeftEndLoadsTheOlderDays()
+        public void ALongPressWhereNoBarIsDoesNothing()
         {
-            Device device = Start();
+            // A new user: fewer days, weeks and months than the charts show, so their right part is empty.
+            Device device = Start(5);
+            device.Command("tap customCircles");
+            Assert.StartsWith("ActivityDays", device.Command("longpress customCastles 1000 300"));
+            device.Command("tap labelProgress");
+            Assert.StartsWith("ActivityWeeks", device.Command("longpress castle 1000 300"));
+            device.Command("tap labelProgressTitle");
+            Assert.StartsWith("ActivityMonths", device.Command("longpress CustomCastles 1000 300"));
+        }
+
+        [Fact]
+        public void DraggingEachChartToItsLeftEndLoadsTheOlderBarsOnSteps()
+        {
+            // More days, weeks and months than each chart's first batch of 14.
+            Device device = Start(460);
             device.Command("tap customCircles");
             // The first batch holds 14 days; the 15th comes only once the left end is reached.
             string days = "";
@@ -179,6 +193,16 @@ namespace ActivityTracker.Tests
             int at = bars.bottom.IndexOf(DayLabel(14));
             Assert.True(at >= 0, days);
             Assert.Equal(Fmt(DaySum(14)), bars.top[at]);
+
+            // Weeks and months shown as distance are rebuilt on steps, and their header follows.
+            foreach (var (open, chart, header) in new[] { ("labelProgress", "castle", "labelInformationType"), ("labelProgressTitle", "CustomCastles", "LabelInformationType") })
+            {
+                device.Command("tap " + open);
+                Assert.DoesNotContain(header + " TextView \"Steps\"", device.Command("tap " + chart));
+                string screen = "";
+                for (int i = 0; i < 8; i++) screen = device.Command("swipe " + chart + " right");
+                Assert.Contains(header + " TextView \"Steps\"", screen);
+            }
         }
     }
 }

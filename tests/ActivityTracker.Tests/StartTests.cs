@@ -7,6 +7,8 @@ namespace ActivityTracker.Tests
         [Fact]
         public void FirstLaunchShowsTutorialThenMainScreenWithTodaysData()
         {
+            // A culture whose week starts on Saturday: the week circles wrap each earlier weekday round.
+            using var culture = new TestDevice.Culture("en-AE");
             DateTime now = DateTime.Now.Date.AddHours(DateTime.Now.Hour);
             Android.Host.Device device = TestDevice.Start(folder => TestDevice.WriteData(folder,
                 TestDevice.Hour(now, 1200, 12), TestDevice.Hour(now.AddDays(-1), 2500, 25)));
@@ -17,7 +19,7 @@ namespace ActivityTracker.Tests
             Assert.Contains("labelCurrentDay TextView \"today\"", main);
             Assert.Contains("labelStepsValue TextView \"1,200\"", main);
             Assert.Contains("labelTimeVal TextView \"12\"", main);
-            Assert.Contains("\"SUN\"", main);
+            Assert.Contains("TextView#9 \"SAT\"", main);
 
             string yesterday = device.Command("tap buttonPrevDay");
             Assert.Contains("labelCurrentDay TextView \"yesterday\"", yesterday);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using Android.Host;
@@ -35,13 +36,23 @@ namespace ActivityTracker.Tests
         /// <summary>A Data.xml hour line, as DataIO writes it.</summary>
         public static string Hour(DateTime time, int steps, float minutes = 0)
         {
-            return string.Format(System.Globalization.CultureInfo.InvariantCulture,
+            return string.Format(CultureInfo.InvariantCulture,
                 "<hour date=\"{0:yyyy-MM-dd HH}:00\" steps=\"{1}\" time=\"{2}\" />", time, steps, minutes);
         }
 
         public static void WriteData(string folder, params string[] hours)
         {
             File.WriteAllText(Path.Combine(folder, "Data.xml"), "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<hours>\n" + string.Join("\n", hours) + "\n</hours>\n");
+        }
+
+        /// <summary>Sets the current culture, whose locale the app reads, until disposed.</summary>
+        public sealed class Culture : IDisposable
+        {
+            private readonly CultureInfo saved = CultureInfo.CurrentCulture, savedUi = CultureInfo.CurrentUICulture;
+
+            public Culture(string name) { CultureInfo.CurrentCulture = new CultureInfo(name); }
+
+            public void Dispose() { CultureInfo.CurrentCulture = saved; CultureInfo.CurrentUICulture = savedUi; }
         }
     }
 }
