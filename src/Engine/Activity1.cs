@@ -1153,14 +1153,15 @@ namespace ActivityTracker.Engine
                 }
             }
 
-            //// Confident IN_VEHICLE detection leaves step counting as it is
+            //// Confident IN_VEHICLE detection pauses step counting
             if (activeDetectedActivity == DetectedActivity.InVehicle)
             {
-                // A confident vehicle result returns before the resume below, so PauseStepCounting
-                // keeps its current value.
+                // A confident vehicle result returns before the resume below, so the pause stays
+                // until another known activity is detected.
                 if (highestConfidence >= 70)
                 {
                     Toolkit.Log("Pause step counting (InVehicle or OnBicycle)");
+                    AppState.Get.PauseStepCounting = true;
                     return;
                 }
             }

@@ -23,12 +23,13 @@ namespace ActivityTracker.Engine
         {
             Toolkit.Log("BootReceiver");
 
-            // On shutdown, the data is saved under XMLLock and the method returns, so the service
-            // is not restarted while the phone powers off.
+            // On shutdown, the data is saved under XMLLock, once it has been loaded, and the method
+            // returns, so the service is not restarted while the phone powers off.
             if (intent.Action.Equals(Intent.ActionShutdown))
             {
                 DataIO dataIO = new DataIO();
-                dataIO.WriteDataToFile(AppState.Get.XMLLock, false);
+                if (AppState.Get.DataFromStorageLoaded)
+                    dataIO.WriteDataToFile(AppState.Get.XMLLock, false);
 
                 return;
             }

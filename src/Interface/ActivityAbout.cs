@@ -18,11 +18,6 @@ namespace ActivityTracker.Interface
             base.OnCreate(savedInstanceState);
 
             SetContentView(Resource.Layout.ui_about_activity);
-        }
-
-        protected override void OnResume()
-        {
-            base.OnResume();
 
             BitmapFactory.Options options = new BitmapFactory.Options();
             // Loads the icon sheet at its stored pixel size so the slicing below uses exact pixel

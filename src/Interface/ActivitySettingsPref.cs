@@ -323,9 +323,9 @@ namespace ActivityTracker.Interface
           }
         }
 
-        // fieldValue holds 0 or 1 here, and every accepted click flips it. The callback receives
-        // "0" or "1".
-        fieldValue = 1 - fieldValue;
+        // Each button stores the value it stands for: 1 for the first option, 0 on the two rows
+        // that store their choice inverted. The callback receives "0" or "1".
+        fieldValue = (preferenceId == 5010 || preferenceId == 4060) ? 0 : 1;
         ToggleOptionButtons(buttonOption1);
         preferenceCallbackAction.Invoke(fieldValue.ToString());
       };
@@ -351,7 +351,7 @@ namespace ActivityTracker.Interface
           }
         }
 
-        fieldValue = 1 - fieldValue;
+        fieldValue = (preferenceId == 5010 || preferenceId == 4060) ? 1 : 0;
         ToggleOptionButtons(buttonOption2);
         preferenceCallbackAction.Invoke(fieldValue.ToString());
       };

@@ -85,6 +85,9 @@ namespace ActivityTracker.Interface
 
 				if (importSuccess)
 				{
+                    // The main screen below shows the imported days.
+                    SendBroadcast(new Intent("RefreshInterface"));
+
                     string alertMessage = Resources.GetString(Resource.String.v_backupImportSuccessfull);
                     string alertMessageType = Resources.GetString(Resource.String.v_successAlert);
 

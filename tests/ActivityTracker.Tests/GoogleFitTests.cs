@@ -68,9 +68,11 @@ namespace ActivityTracker.Tests
         }
 
         [Fact]
-        public void EmptyStoreFromTheTutorialStillReportsSuccessAndLeavesNoHours()
+        public void ImportFromTheTutorialReplacesTheHoursAndTheMainScreenShowsThem()
         {
+            DateTime hour = DateTime.Now.Date.AddHours(DateTime.Now.Hour);
             Device device = TestDevice.Start(folder => TestDevice.WriteData(folder, TestDevice.Hour(DateTime.Today.AddDays(-1).AddHours(9), 777, 7)));
+            File.WriteAllLines(Path.Combine(device.DataDir, FitnessHistory.StoreFile), new[] { Record(hour, 3600, 400, 4), Record(hour.AddDays(-1), 3600, 2800, 28) });
             for (int i = 0; i < 5; i++) device.Command("swipe viewPager left");
             device.Command("tap pageButton");
             device.Command("tap Continue");
@@ -78,9 +80,12 @@ namespace ActivityTracker.Tests
             string alert = WaitFor(device, "\"Import successful\"");
             Assert.Contains("titleLabel TextView \"Import successful\"", alert);
             Assert.Contains("pageButton Button \"Continue\"", device.Command("tap OK"));
-            Assert.DoesNotContain(AppState.Get.HoursArray, h => h.steps > 0);
             Assert.DoesNotContain("steps=\"777\"", File.ReadAllText(Path.Combine(device.FilesDir, "Data.xml")));
-            Assert.StartsWith("ActivityMain", device.Command("tap pageButton"));
+            // The main screen below already shows the imported days.
+            string main = device.Command("tap pageButton");
+            Assert.StartsWith("ActivityMain", main);
+            Assert.Contains("labelStepsValue TextView \"400\"", main);
+            Assert.Contains("labelStepsValue TextView \"2,800\"", device.Command("tap buttonPrevDay"));
         }
     }
 }

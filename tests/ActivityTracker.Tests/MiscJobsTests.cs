@@ -149,10 +149,14 @@ namespace ActivityTracker.Tests
         public void AboutShowsTheVersionAndOpensTheWebsiteAndEmail()
         {
             Device device = StartMain();
+            device.Command("widget add simple");
             device.Command("tap buttonMenu");
             string about = device.Command("item listMenu 9");
             Assert.StartsWith("ActivityAbout", about);
             Assert.Contains("tvVersion TextView \"ActivityTracker 1.0.1\"", about);
+            // Back on About after another screen, each link still sends one intent.
+            device.Command("widget tap 1");
+            device.Command("back");
             device.Command("tap tvWebsite");
             device.Command("tap tvEmail");
             Assert.StartsWith("ActivityMain", device.Command("tap ivCloseBtnAboutActivity"));

@@ -46,6 +46,9 @@ namespace ActivityTracker.Tests
 
             // Goal picker: index 2 is 3 x 3500 a week.
             Assert.Contains("\"10,500\"", Pick(device, "Daily step goal", 2));
+            // A tap on the segment already selected keeps its value.
+            Assert.Contains("ToggleButton#1 \"Metric\" checked", device.Command("tap Metric"));
+            Assert.True(AppState.Get.MetricSystem);
             Assert.Contains("ToggleButton#2 \"Imperial\" checked", device.Command("tap Imperial"));
 
             string main = device.Command("tap button_settings_close");

@@ -91,12 +91,21 @@ namespace ActivityTracker.Tests
             device.Command("wait 1000");
             device.Command("steps 20");
             Assert.True(AppState.Get.TodayActiveTime * 60 >= 0.9f, "on foot: the second counts");
+
+            // A confident vehicle detection pauses the step counting.
+            int steps = AppState.Get.TodayStepsCount;
+            device.Command("activity in_vehicle 90");
+            device.Command("steps 50");
+            Assert.Equal(steps, AppState.Get.TodayStepsCount);
         }
 
         [Fact]
         public void BootStartsTheServiceAndShutdownSavesTheData()
         {
             Device device = TestDevice.Boot(folder => TestDevice.WriteData(folder, TestDevice.Hour(DateTime.Now, 100)));
+            // A shutdown before the service has loaded the data leaves Data.xml as it is.
+            device.Command("broadcast android.intent.action.ACTION_SHUTDOWN");
+            Assert.Contains(HourOf(DateTime.Now, 100), Data(device));
             device.Command("steps 50");   // before the service runs: only the total since boot moves
             Assert.Contains("no notifications", device.Command("notifications"));
 
