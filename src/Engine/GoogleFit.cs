@@ -208,10 +208,12 @@ namespace ActivityTracker.Engine
 		}
 
 		void ReadSteps() {
-			// Batch n ends n years before now and starts n+1 years before now, e.g. batch 2 runs
-			// from three years ago to two years ago.
-			currentTimeMillis = (long)(System.DateTime.Now.AddYears (-1 * yearDataBatch) - unixEpoch).TotalMilliseconds;
-			long startTimeMillis = (long)(System.DateTime.Now.AddYears (-1 * (yearDataBatch + 1)) - unixEpoch).TotalMilliseconds;
+			// Batch n ends n years before the next whole local hour and starts n+1 years before it,
+			// e.g. batch 2 runs from three years ago to two years ago. Ending on a whole local hour
+			// makes each hourly bucket one local clock hour; the times are epoch milliseconds.
+			System.DateTime nextHour = new System.DateTime (System.DateTime.Now.AddHours (1).Ticks / TimeSpan.TicksPerHour * TimeSpan.TicksPerHour, DateTimeKind.Local);
+			currentTimeMillis = (long)(nextHour.AddYears (-1 * yearDataBatch).ToUniversalTime () - unixEpoch).TotalMilliseconds;
+			long startTimeMillis = (long)(nextHour.AddYears (-1 * (yearDataBatch + 1)).ToUniversalTime () - unixEpoch).TotalMilliseconds;
 			emptyBatchCount = 0;
 
 			if (startTimeMillis < googleFitLaunchMillis) {
@@ -363,7 +365,7 @@ namespace ActivityTracker.Engine
 							FinalizeImport (true);
 						}
 					}
-				}, cancelationTokenSource.Token);
+				});
 		}
 
 		void TimerEventHandler(object source, ElapsedEventArgs e) {
@@ -373,9 +375,9 @@ namespace ActivityTracker.Engine
 		}
 
 		void ExtractStepValue(Bucket bucket, ref long startTime, ref int steps, ref long activeTimeMillis) {
-			// Offset of local time from UTC now, in ms, applied to every bucket start. For UTC+2
-			// it is 7,200,001 ms.
-			long timeOffset = (long)(DateTime.Now.ToLocalTime () - DateTime.Now.ToUniversalTime ()).TotalMilliseconds + 1;
+			// Offset of local time from UTC at the bucket's start, in ms, added to that start. For
+			// UTC+2 it is 7,200,001 ms.
+			long timeOffset = (long)TimeZoneInfo.Local.GetUtcOffset (unixEpoch.AddMilliseconds (bucket.GetStartTime (Java.Util.Concurrent.TimeUnit.Milliseconds))).TotalMilliseconds + 1;
 			bool validEngineDataSet = false;
 			int fitSteps = 0;
 

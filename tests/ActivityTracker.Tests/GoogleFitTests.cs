@@ -9,11 +9,10 @@ namespace ActivityTracker.Tests
 {
     public class GoogleFitTests
     {
-        /// <summary>A step store line. The app's hour buckets start at the minute and second the import
-        /// runs, so a record at the end of an hour (HH:59:59) lands in that hour's bucket.</summary>
-        private static string Record(DateTime hour, int secondsBeforeEnd, int steps, int minutes)
+        /// <summary>A step store line: a record at that local time.</summary>
+        private static string Record(DateTime time, int steps, int minutes)
         {
-            return string.Format(CultureInfo.InvariantCulture, "{0:yyyy-MM-dd HH:mm:ss} {1} {2}", hour.AddSeconds(3600 - secondsBeforeEnd), steps, minutes);
+            return string.Format(CultureInfo.InvariantCulture, "{0:yyyy-MM-dd HH:mm} {1} {2}", time, steps, minutes);
         }
 
         /// <summary>Pumps the device until the screen shows the text (each year's batch ends 5 s after its last answer).</summary>
@@ -35,11 +34,12 @@ namespace ActivityTracker.Tests
             DateTime[] weekly = Enumerable.Range(0, 105).Select(w => yesterday.AddDays(-7 * w).AddHours(6)).ToArray();
             File.WriteAllLines(Path.Combine(device.DataDir, FitnessHistory.StoreFile), new[]
             {
-                Record(yesterday.AddHours(9), 1, 1000, 10),
-                Record(yesterday.AddHours(9), 2, 500, 5),
-                Record(yesterday.AddHours(17), 1, 3000, 30),
-                Record(twoDaysAgo.AddHours(12), 1, 2500, 25),
-            }.Concat(weekly.Select(h => Record(h, 1, 100, 1))));
+                // Each record goes to the local clock hour it falls in, from its first minute to its last.
+                Record(yesterday.AddHours(9), 1000, 10),
+                Record(yesterday.AddHours(9).AddMinutes(59), 500, 5),
+                Record(yesterday.AddHours(17).AddMinutes(30), 3000, 30),
+                Record(twoDaysAgo.AddHours(12), 2500, 25),
+            }.Concat(weekly.Select(h => Record(h, 100, 1))));
             device.Command("tap buttonClose");
             device.Command("tap buttonSettings");
             device.Command("tap Import from Google Fit");
@@ -72,7 +72,10 @@ namespace ActivityTracker.Tests
         {
             DateTime hour = DateTime.Now.Date.AddHours(DateTime.Now.Hour);
             Device device = TestDevice.Start(folder => TestDevice.WriteData(folder, TestDevice.Hour(DateTime.Today.AddDays(-1).AddHours(9), 777, 7)));
-            File.WriteAllLines(Path.Combine(device.DataDir, FitnessHistory.StoreFile), new[] { Record(hour, 3600, 400, 4), Record(hour.AddDays(-1), 3600, 2800, 28) });
+            // The last 24 weeks have a record each, the weeks before none: the import stops at the sixth
+            // empty window, and every answer that came back before is still imported.
+            File.WriteAllLines(Path.Combine(device.DataDir, FitnessHistory.StoreFile), new[] { Record(hour, 400, 4), Record(hour.AddDays(-1), 2800, 28) }
+                .Concat(Enumerable.Range(1, 24).Select(w => Record(hour.AddDays(-7 * w).AddHours(-1), 100, 1))));
             for (int i = 0; i < 5; i++) device.Command("swipe viewPager left");
             device.Command("tap pageButton");
             device.Command("tap Continue");
@@ -80,9 +83,12 @@ namespace ActivityTracker.Tests
             string alert = WaitFor(device, "\"Import successful\"");
             Assert.Contains("titleLabel TextView \"Import successful\"", alert);
             Assert.Contains("pageButton Button \"Continue\"", device.Command("tap OK"));
-            Assert.DoesNotContain("steps=\"777\"", File.ReadAllText(Path.Combine(device.FilesDir, "Data.xml")));
-            // The main screen below already shows the imported days.
-            string main = device.Command("tap pageButton");
+            string data = File.ReadAllText(Path.Combine(device.FilesDir, "Data.xml"));
+            Assert.DoesNotContain("steps=\"777\"", data);
+            Assert.Equal(24, data.Split('\n').Count(l => l.Contains("steps=\"100\"")));
+            // The main screen below already shows the imported days, behind last week's overview.
+            Assert.Contains("\"Last week's overview\"", device.Command("tap pageButton"));
+            string main = device.Command("tap Not now");
             Assert.StartsWith("ActivityMain", main);
             Assert.Contains("labelStepsValue TextView \"400\"", main);
             Assert.Contains("labelStepsValue TextView \"2,800\"", device.Command("tap buttonPrevDay"));
