@@ -26,19 +26,13 @@ namespace Android.Gms.Ads
 
     public class BaseAdView : ViewGroup
     {
-        private AdRequest request;
-
-        public BaseAdView(Context context) : base(context) { }
         public BaseAdView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public BaseAdView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
 
         public AdListener AdListener { get; set; }
-        internal AdRequest Request { get { return request; } }
 
         // A blank ad loads: the listener hears of it from the UI queue, as the SDK answers later on the main thread.
         public void LoadAd(AdRequest adRequest)
         {
-            request = adRequest;
             Android.Host.Device.Current.Post(() => AdListener?.OnAdLoaded());
         }
         public void Pause() { }
@@ -51,8 +45,6 @@ namespace Android.Gms.Ads
     [Android.Runtime.Register("com/google/android/gms/ads/AdView", DoNotGenerateAcw = true)]
     public sealed class AdView : BaseAdView
     {
-        public AdView(Context context) : base(context) { }
         public AdView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public AdView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
     }
 }

@@ -10,8 +10,6 @@ namespace Android.Gms.Common
 {
     public sealed class ConnectionResult : Java.Lang.Object
     {
-        private ConnectionResult() { }
-
         public int ErrorCode { get; }
         public bool HasResolution { get; }
 
@@ -83,8 +81,7 @@ namespace Android.Gms.Common.Apis
 
     public abstract class GoogleApi : Java.Lang.Object
     {
-        protected GoogleApi(Context context) { ApplicationContext = context; }
-        public Context ApplicationContext { get; }
+        protected GoogleApi(Context context) { }
     }
 
     public class GoogleApiClient : Java.Lang.Object
@@ -127,12 +124,10 @@ namespace Android.Gms.Common.Apis
         public interface IConnectionCallbacks : IJavaObject
         {
             void OnConnected(Bundle connectionHint);
-            void OnConnectionSuspended(int cause);
         }
 
         public interface IOnConnectionFailedListener : IJavaObject
         {
-            void OnConnectionFailed(ConnectionResult result);
         }
 
         public sealed class Builder : Java.Lang.Object
@@ -147,7 +142,7 @@ namespace Android.Gms.Common.Apis
             public Builder AddConnectionCallbacks(IConnectionCallbacks listener) { connectionCallbacks.Add(listener); return this; }
             public Builder AddConnectionCallbacks(Action<Bundle> onConnected, Action<int> onConnectionSuspended)
             {
-                connectionCallbacks.Add(new ConnectionCallbacksImpl(onConnected, onConnectionSuspended));
+                connectionCallbacks.Add(new ConnectionCallbacksImpl(onConnected));
                 return this;
             }
             public Builder AddOnConnectionFailedListener(IOnConnectionFailedListener listener) { return this; }
@@ -158,10 +153,8 @@ namespace Android.Gms.Common.Apis
         private sealed class ConnectionCallbacksImpl : Java.Lang.Object, IConnectionCallbacks
         {
             private readonly Action<Bundle> connected;
-            private readonly Action<int> suspended;
-            public ConnectionCallbacksImpl(Action<Bundle> connected, Action<int> suspended) { this.connected = connected; this.suspended = suspended; }
+            public ConnectionCallbacksImpl(Action<Bundle> connected) { this.connected = connected; }
             public void OnConnected(Bundle connectionHint) { connected?.Invoke(connectionHint); }
-            public void OnConnectionSuspended(int cause) { suspended?.Invoke(cause); }
         }
     }
 }

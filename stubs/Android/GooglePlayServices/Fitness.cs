@@ -99,7 +99,6 @@ namespace Android.Gms.Fitness.Data
         internal Value(int format) { Format = format; }
 
         public int Format { get; }
-        public bool IsSet { get; private set; }
 
         public int AsInt()
         {
@@ -111,13 +110,6 @@ namespace Android.Gms.Fitness.Data
         {
             if (Format != Field.FormatInt32) throw new Java.Lang.IllegalStateException("Field does not hold an int");
             intValue = value;
-            IsSet = true;
-        }
-
-        public override string ToString()
-        {
-            if (!IsSet) return "unset";
-            return intValue.ToString();
         }
     }
 
@@ -180,8 +172,6 @@ namespace Android.Gms.Fitness.Data
     public sealed class DataPoint : Java.Lang.Object
     {
         private readonly Value[] values;
-        private long startTimeNanos;
-        private long endTimeNanos;
 
         private DataPoint(DataSource dataSource)
         {
@@ -197,21 +187,6 @@ namespace Android.Gms.Fitness.Data
         public DataType DataType { get { return DataSource.DataType; } }
 
         public Value GetValue(Field field) { return values[DataType.IndexOf(field)]; }
-
-        public long GetStartTime(TimeUnit timeUnit) { return timeUnit.Convert(startTimeNanos, TimeUnit.Nanoseconds); }
-        public long GetEndTime(TimeUnit timeUnit) { return timeUnit.Convert(endTimeNanos, TimeUnit.Nanoseconds); }
-
-        public DataPoint SetTimeInterval(long startTime, long endTime, TimeUnit timeUnit)
-        {
-            startTimeNanos = timeUnit.ToNanos(startTime);
-            endTimeNanos = timeUnit.ToNanos(endTime);
-            return this;
-        }
-
-        public override string ToString()
-        {
-            return "DataPoint{" + string.Join<Value>(",", values) + "@[" + startTimeNanos + ", " + endTimeNanos + "](" + DataSource.StreamIdentifier + ")}";
-        }
     }
 
     public sealed class DataSet : Java.Lang.Object
@@ -223,7 +198,6 @@ namespace Android.Gms.Fitness.Data
         public static DataSet Create(DataSource dataSource) { return new DataSet(dataSource); }
 
         public DataSource DataSource { get; }
-        public DataType DataType { get { return DataSource.DataType; } }
         public IList<DataPoint> DataPoints { get { return dataPoints.AsReadOnly(); } }
 
         public DataPoint CreateDataPoint() { return DataPoint.Create(DataSource); }
@@ -233,39 +207,27 @@ namespace Android.Gms.Fitness.Data
             if (!dataPoint.DataSource.Equals(DataSource)) throw new Java.Lang.IllegalArgumentException("Data point from another source: " + dataPoint.DataSource);
             dataPoints.Add(dataPoint);
         }
-
-        public override string ToString() { return "DataSet{" + DataSource.StreamIdentifier + " " + dataPoints.Count + " points}"; }
     }
 
     public sealed class Bucket : Java.Lang.Object
     {
         public const int TypeTime = 1;
-        public const int TypeActivitySegment = 4;
 
         private readonly long startTimeMillis;
-        private readonly long endTimeMillis;
 
-        internal Bucket(long startTimeMillis, long endTimeMillis, int bucketType, IList<DataSet> dataSets)
+        internal Bucket(long startTimeMillis, IList<DataSet> dataSets)
         {
             this.startTimeMillis = startTimeMillis;
-            this.endTimeMillis = endTimeMillis;
-            BucketType = bucketType;
             DataSets = new ReadOnlyCollection<DataSet>(new List<DataSet>(dataSets));
         }
 
-        public int BucketType { get; }
         public IList<DataSet> DataSets { get; }
 
         public long GetStartTime(TimeUnit timeUnit) { return timeUnit.Convert(startTimeMillis, TimeUnit.Milliseconds); }
-        public long GetEndTime(TimeUnit timeUnit) { return timeUnit.Convert(endTimeMillis, TimeUnit.Milliseconds); }
-
-        public override string ToString() { return "Bucket{" + startTimeMillis + "-" + endTimeMillis + ", " + DataSets.Count + " data sets}"; }
     }
 
     public sealed class Subscription : Java.Lang.Object
     {
-        private Subscription() { }
-
         public DataType DataType { get; }
     }
 }
@@ -274,7 +236,6 @@ namespace Android.Gms.Fitness.Request
 {
     public interface IOnDataPointListener : IJavaObject
     {
-        void OnDataPoint(DataPoint dataPoint);
     }
 
     public sealed class DataReadRequest : Java.Lang.Object
@@ -288,26 +249,15 @@ namespace Android.Gms.Fitness.Request
             startTimeMillis = builder.startTimeMillis;
             endTimeMillis = builder.endTimeMillis;
             bucketDurationMillis = builder.bucketDurationMillis;
-            BucketType = builder.bucketType;
-            AggregatedDataTypes = builder.aggregatedDataTypes.AsReadOnly();
-            AggregatedDataSources = builder.aggregatedDataSources.AsReadOnly();
             OutputDataTypes = builder.outputDataTypes.AsReadOnly();
         }
 
-        public int BucketType { get; }
-        public IList<DataType> AggregatedDataTypes { get; }
-        public IList<DataSource> AggregatedDataSources { get; }
         /// <summary>The aggregate data types asked for, in the order of the Aggregate calls (each bucket's data sets follow it).</summary>
         internal IList<DataType> OutputDataTypes { get; }
 
         public long GetStartTime(TimeUnit timeUnit) { return timeUnit.Convert(startTimeMillis, TimeUnit.Milliseconds); }
         public long GetEndTime(TimeUnit timeUnit) { return timeUnit.Convert(endTimeMillis, TimeUnit.Milliseconds); }
         public long GetBucketDuration(TimeUnit timeUnit) { return timeUnit.Convert(bucketDurationMillis, TimeUnit.Milliseconds); }
-
-        public override string ToString()
-        {
-            return "DataReadRequest{" + startTimeMillis + "-" + endTimeMillis + ", bucket " + BucketType + "/" + bucketDurationMillis + "ms, " + AggregatedDataSources.Count + " sources, " + AggregatedDataTypes.Count + " types}";
-        }
 
         public sealed class Builder : Java.Lang.Object
         {
@@ -379,8 +329,6 @@ namespace Android.Gms.Fitness.Result
     // The recording api's list never answers here: nothing makes this result.
     public sealed class ListSubscriptionsResult : Java.Lang.Object
     {
-        private ListSubscriptionsResult() { }
-
         public IList<Subscription> Subscriptions { get; }
     }
 }

@@ -71,13 +71,13 @@ namespace Android.Gms.Fitness
                     DataSet set = DataSet.Create(Aggregated(type));
                     if (type == DataType.AggregateStepCountDelta && steps > 0)
                     {
-                        DataPoint point = set.CreateDataPoint().SetTimeInterval(from, to, TimeUnit.Milliseconds);
+                        DataPoint point = set.CreateDataPoint();
                         point.GetValue(Field.FieldSteps).SetInt(steps);
                         set.Add(point);
                     }
                     else if (type == DataType.AggregateActivitySummary && segments > 0)
                     {
-                        DataPoint point = set.CreateDataPoint().SetTimeInterval(from, to, TimeUnit.Milliseconds);
+                        DataPoint point = set.CreateDataPoint();
                         point.GetValue(Field.FieldActivity).SetInt(Walking);
                         point.GetValue(Field.FieldDuration).SetInt((int)Math.Round(minutes * 60000));
                         point.GetValue(Field.FieldNumSegments).SetInt(segments);
@@ -85,7 +85,7 @@ namespace Android.Gms.Fitness
                     }
                     sets.Add(set);
                 }
-                buckets.Add(new Bucket(from, to, Bucket.TypeTime, sets));
+                buckets.Add(new Bucket(from, sets));
             }
             return new DataReadResult(buckets);
         }

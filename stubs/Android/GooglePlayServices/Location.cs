@@ -25,8 +25,6 @@ namespace Android.Gms.Location
 
         public int Type { get; }
         public int Confidence { get; }
-
-        public override string ToString() { return "DetectedActivity [type=" + Type + ", confidence=" + Confidence + "]"; }
     }
 
     public class ActivityRecognitionResult : Java.Lang.Object, IParcelable
@@ -41,13 +39,9 @@ namespace Android.Gms.Location
             if (probableActivities == null || probableActivities.Count == 0) throw new Java.Lang.IllegalArgumentException("No detected activity given");
             if (time <= 0 || elapsedRealtimeMillis <= 0) throw new Java.Lang.IllegalArgumentException("Times are not positive");
             ProbableActivities = new ReadOnlyCollection<DetectedActivity>(new List<DetectedActivity>(probableActivities));
-            Time = time;
-            ElapsedRealtimeMillis = elapsedRealtimeMillis;
         }
 
         public IList<DetectedActivity> ProbableActivities { get; }
-        public long Time { get; }
-        public long ElapsedRealtimeMillis { get; }
 
         public static bool HasResult(Intent intent)
         {
@@ -58,11 +52,6 @@ namespace Android.Gms.Location
         {
             if (!HasResult(intent)) return null;
             return intent.GetParcelableExtra(ExtraActivityResult) as ActivityRecognitionResult;
-        }
-
-        public override string ToString()
-        {
-            return "ActivityRecognitionResult [probableActivities=[" + string.Join(", ", ProbableActivities) + "], timeMillis=" + Time + ", elapsedRealtimeMillis=" + ElapsedRealtimeMillis + "]";
         }
     }
 

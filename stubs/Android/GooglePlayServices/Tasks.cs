@@ -26,9 +26,6 @@ namespace Android.Gms.Tasks
 
         internal Task() { }
 
-        public Java.Lang.Object Result { get { lock (sync) { return result; } } }
-        public Java.Lang.Exception Exception { get { lock (sync) { return exception; } } }
-
         public Task AddOnSuccessListener(IOnSuccessListener listener)
         {
             bool callNow;

@@ -112,7 +112,6 @@ namespace Android.Host
             if (top != null && top.Resumed) top.PerformPause();
             Activity a = (Activity)Activator.CreateInstance(type);
             Attach(a);
-            a.Application = Application;
             a.Intent = intent;
             a.Window = new Window(a);
             a.Caller = caller;

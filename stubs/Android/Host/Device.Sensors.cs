@@ -22,7 +22,7 @@ namespace Android.Host
 
         private SensorManager NewSensorManager()
         {
-            var manager = new SensorManager(new[] { new Sensor(SensorType.StepCounter, "Step Counter"), new Sensor(SensorType.Accelerometer, "Accelerometer") });
+            var manager = new SensorManager(new[] { new Sensor(SensorType.StepCounter), new Sensor(SensorType.Accelerometer) });
             manager.Report(manager.GetDefaultSensor(SensorType.StepCounter), 0);
             return manager;
         }

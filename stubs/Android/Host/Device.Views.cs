@@ -111,9 +111,6 @@ namespace Android.Host
         {
             private readonly XAttribute[] attributes;
             public XmlAttributes(XElement e) { attributes = e.Attributes().Where(a => !a.IsNamespaceDeclaration).ToArray(); }
-            public int AttributeCount { get { return attributes.Length; } }
-            public string GetAttributeName(int index) { return attributes[index].Name.LocalName; }
-            public string GetAttributeValue(int index) { return attributes[index].Value; }
             public string GetAttributeValue(string namespaceUri, string name) { return attributes.FirstOrDefault(a => a.Name == XName.Get(name, namespaceUri ?? ""))?.Value; }
         }
 

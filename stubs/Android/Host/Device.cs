@@ -75,10 +75,7 @@ namespace Android.Host
             VersionName = (string)manifest.Attribute(android + "versionName");
             VersionCode = (int)manifest.Attribute(android + "versionCode");
             Permissions.AddRange(manifest.Elements("uses-permission").Select(e => (string)e.Attribute(android + "name")));
-            Authorities = manifest.Descendants("provider").Select(e => (string)e.Attribute(android + "authorities")).ToList();
         }
-
-        public List<string> Authorities { get; private set; }
 
         private void ReadStrings()
         {
@@ -214,8 +211,6 @@ namespace Android.Host
             public ISharedPreferencesEditor PutInt(string key, int value) { return Put(key, value); }
             public ISharedPreferencesEditor PutString(string key, string value) { return value == null ? Remove(key) : Put(key, value); }
             public ISharedPreferencesEditor Remove(string key) { lock (values) values.Remove(key); return this; }
-            public ISharedPreferencesEditor Clear() { lock (values) values.Clear(); return this; }
-            public void Apply() { Commit(); }
 
             public bool Commit()
             {

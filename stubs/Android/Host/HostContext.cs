@@ -60,7 +60,7 @@ namespace Android.Host
         {
             if (packageName != device.PackageName)
                 throw new NameNotFoundException(packageName);
-            return new PackageInfo { PackageName = device.PackageName, VersionName = device.VersionName, VersionCode = device.VersionCode };
+            return new PackageInfo { VersionName = device.VersionName, VersionCode = device.VersionCode };
         }
     }
 }

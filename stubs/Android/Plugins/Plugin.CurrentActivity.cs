@@ -7,17 +7,13 @@ namespace Plugin.CurrentActivity
 {
     public interface ICurrentActivity
     {
-        Activity Activity { get; set; }
         void Init(Activity activity, Bundle bundle);
     }
 
     public class CurrentActivityImplementation : ICurrentActivity
     {
-        public Activity Activity { get; set; }
-
         public void Init(Activity activity, Bundle bundle)
         {
-            Activity = activity;
         }
     }
 

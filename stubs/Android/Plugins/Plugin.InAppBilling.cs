@@ -27,9 +27,7 @@ namespace Plugin.InAppBilling.Abstractions
 
     public class InAppBillingPurchaseException : Exception
     {
-        public InAppBillingPurchaseException(PurchaseError error, Exception ex) : base("Unable to process purchase.", ex) { PurchaseError = error; }
         public InAppBillingPurchaseException(PurchaseError error, string message) : base(message) { PurchaseError = error; }
-        public InAppBillingPurchaseException(PurchaseError error) : base("Unable to process purchase.") { PurchaseError = error; }
 
         public PurchaseError PurchaseError { get; }
     }
@@ -45,10 +43,7 @@ namespace Plugin.InAppBilling.Abstractions
 
     public class InAppBillingPurchase
     {
-        public string Id { get; set; }
-        public DateTime TransactionDateUtc { get; set; }
         public string ProductId { get; set; }
-        public string PurchaseToken { get; set; }
     }
 
     public interface IInAppBillingVerifyPurchase
@@ -171,10 +166,7 @@ namespace Plugin.InAppBilling
                 JsonElement root = doc.RootElement;
                 return new InAppBillingPurchase
                 {
-                    Id = root.GetProperty("orderId").GetString(),
-                    ProductId = root.GetProperty("productId").GetString(),
-                    PurchaseToken = root.GetProperty("purchaseToken").GetString(),
-                    TransactionDateUtc = DateTimeOffset.FromUnixTimeMilliseconds(root.GetProperty("purchaseTime").GetInt64()).UtcDateTime
+                    ProductId = root.GetProperty("productId").GetString()
                 };
             }
         }

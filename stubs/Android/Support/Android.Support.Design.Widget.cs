@@ -10,8 +10,6 @@ namespace Android.Support.Design.Widget
     [Register("android/support/design/widget/NavigationView", DoNotGenerateAcw = true)]
     public class NavigationView : FrameLayout
     {
-        public NavigationView(Context context) : base(context) { }
         public NavigationView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public NavigationView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
     }
 }

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using Android.App;
 using Android.Content;
-using Android.Content.PM;
 using Android.Content.Res;
 using Android.OS;
 using Android.Runtime;
@@ -33,11 +32,9 @@ namespace Android.Support.V4.App
         public Bundle Arguments { get; set; }
         public Android.Views.View View { get; internal set; }
 
-        internal FragmentManager Manager { get; set; }
         internal int ContainerId { get; set; }
-        internal string FragmentTag { get; set; }
-        internal void Attach(FragmentManager manager, FragmentActivity activity) { Manager = manager; host = activity; }
-        internal void Detach() { Manager = null; host = null; }
+        internal void Attach(FragmentActivity activity) { host = activity; }
+        internal void Detach() { host = null; }
 
         // Lifecycle as the FragmentManager moves it: 0 none, 1 created (view made), 2 started, 3 resumed.
         internal int State;
@@ -90,7 +87,6 @@ namespace Android.Support.V4.App
         public virtual void OnDestroy() { }
         public virtual void OnDetach() { }
         public virtual void OnActivityResult(int requestCode, [GeneratedEnum] Result resultCode, Intent data) { }
-        public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults) { }
 
         public void StartActivityForResult(Intent intent, int requestCode)
         {
@@ -171,9 +167,8 @@ namespace Android.Support.V4.App
         internal void AddFragment(Fragment fragment, int containerViewId, string tag)
         {
             fragment.ContainerId = containerViewId;
-            fragment.FragmentTag = tag;
             if (added.Contains(fragment)) return;
-            fragment.Attach(this, host);
+            fragment.Attach(host);
             added.Add(fragment);
             // Up to the activity's state at once: the fragment's view goes into its container (HOST.md point 8).
             fragment.MoveTo(state);
@@ -243,13 +238,6 @@ namespace Android.Support.V4.App
             return fragment;
         }
 
-        public override void DestroyItem(ViewGroup container, int position, Java.Lang.Object @object)
-        {
-            if (curTransaction == null) curTransaction = fragmentManager.BeginTransaction();
-            if (position < fragments.Count) fragments[position] = null;
-            curTransaction.Remove((Fragment)@object);
-        }
-
         public override void FinishUpdate(ViewGroup container)
         {
             if (curTransaction != null)
@@ -267,8 +255,6 @@ namespace Android.Support.V4.App
 
     public class ActivityCompat : ContextCompat
     {
-        protected ActivityCompat() { }
-
         public static void RequestPermissions(Android.App.Activity activity, string[] permissions, int requestCode)
         {
             activity.RequestPermissions(permissions, requestCode);
@@ -276,7 +262,6 @@ namespace Android.Support.V4.App
 
         public interface IOnRequestPermissionsResultCallback : IJavaObject
         {
-            void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults);
         }
     }
 
@@ -284,33 +269,25 @@ namespace Android.Support.V4.App
     {
         public class Builder : Java.Lang.Object
         {
-            private readonly Context context;
-            private readonly string channelId;
             private string contentTitle;
             private string contentText;
-            private int smallIcon;
-            private PendingIntent contentIntent;
             private bool ongoing;
-            private string category;
-            private int number;
             private RemoteViews customContentView;
-            private Android.Net.Uri sound;
             private Style style;
-            private readonly long when;
 
             [Obsolete("Use Builder(Context, string) with a channel id.")]
             public Builder(Context context) : this(context, null) { }
-            public Builder(Context context, string channelId) { this.context = context; this.channelId = channelId; when = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds(); }
+            public Builder(Context context, string channelId) { }
 
             public Builder SetContentTitle(string title) { contentTitle = title; return this; }
             public Builder SetContentText(string text) { contentText = text; return this; }
-            public Builder SetSmallIcon(int icon) { smallIcon = icon; return this; }
-            public Builder SetContentIntent(PendingIntent intent) { contentIntent = intent; return this; }
+            public Builder SetSmallIcon(int icon) { return this; }
+            public Builder SetContentIntent(PendingIntent intent) { return this; }
             public Builder SetOngoing(bool ongoing) { this.ongoing = ongoing; return this; }
-            public Builder SetCategory(string category) { this.category = category; return this; }
-            public Builder SetNumber(int number) { this.number = number; return this; }
+            public Builder SetCategory(string category) { return this; }
+            public Builder SetNumber(int number) { return this; }
             public Builder SetCustomContentView(RemoteViews contentView) { customContentView = contentView; return this; }
-            public Builder SetSound(Android.Net.Uri sound) { this.sound = sound; return this; }
+            public Builder SetSound(Android.Net.Uri sound) { return this; }
             public Builder SetStyle(Style style)
             {
                 if (this.style != style)
@@ -324,12 +301,6 @@ namespace Android.Support.V4.App
             public Notification Build()
             {
                 Notification notification = new Notification();
-                notification.ChannelId = channelId;
-                notification.When = when;
-                notification.Icon = smallIcon;
-                notification.ContentIntent = contentIntent;
-                notification.Category = category;
-                notification.Number = number;
                 notification.ContentView = customContentView;
                 if (ongoing) notification.Flags |= NotificationFlags.OngoingEvent;
                 if (contentTitle != null) notification.Extras.PutString(Notification.ExtraTitle, contentTitle);

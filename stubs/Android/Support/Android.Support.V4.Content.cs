@@ -6,13 +6,10 @@ namespace Android.Support.V4.Content
 {
     public class ContextCompat : Java.Lang.Object
     {
-        protected ContextCompat() { }
     }
 
     public sealed class PermissionChecker : Java.Lang.Object
     {
-        private PermissionChecker() { }
-
         public static int CheckSelfPermission(Context context, string permission)
         {
             return (int)context.CheckSelfPermission(permission);
@@ -21,8 +18,6 @@ namespace Android.Support.V4.Content
 
     public class FileProvider : Java.Lang.Object
     {
-        public FileProvider() { }
-
         public static Android.Net.Uri GetUriForFile(Context context, string authority, Java.IO.File file)
         {
             return Android.Net.Uri.Parse("content://" + authority + file.AbsolutePath);

@@ -11,8 +11,6 @@ namespace Android.Support.V4.View
     public sealed class GravityCompat : Java.Lang.Object
     {
         public const int Start = 8388611;
-
-        private GravityCompat() { }
     }
 
     public abstract class PagerAdapter : Java.Lang.Object
@@ -27,10 +25,6 @@ namespace Android.Support.V4.View
         {
             throw new NotSupportedException("InstantiateItem is not overridden");
         }
-        public virtual void DestroyItem(ViewGroup container, int position, Java.Lang.Object @object)
-        {
-            throw new NotSupportedException("DestroyItem is not overridden");
-        }
         public virtual void FinishUpdate(ViewGroup container) { }
     }
 
@@ -43,7 +37,6 @@ namespace Android.Support.V4.View
         private int current;
         private float downX, downY;
 
-        public ViewPager(Context context) : base(context) { }
         public ViewPager(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
         public PagerAdapter Adapter { get { return adapter; } set { adapter = value; items.Clear(); current = 0; RequestLayout(); } }
@@ -102,8 +95,6 @@ namespace Android.Support.V4.View
 
         public interface IOnPageChangeListener : IJavaObject
         {
-            void OnPageScrollStateChanged(int state);
-            void OnPageScrolled(int position, float positionOffset, int positionOffsetPixels);
             void OnPageSelected(int position);
         }
     }

@@ -11,9 +11,7 @@ namespace Android.Support.V4.Widget
     [Register("android/support/v4/widget/DrawerLayout", DoNotGenerateAcw = true)]
     public class DrawerLayout : ViewGroup
     {
-        public DrawerLayout(Context context) : base(context) { }
         public DrawerLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public DrawerLayout(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
 
         // The first child is the content, the others are drawers: off screen until opened.
         internal bool Open { get; private set; }

@@ -13,14 +13,11 @@ namespace Android.Support.V7.Preferences
 {
     public class Preference : Java.Lang.Object
     {
-        private readonly Context context;
-
         public Preference(Context context) : this(context, null) { }
         public Preference(Context context, IAttributeSet attrs) : this(context, attrs, 0) { }
         public Preference(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs, defStyleAttr, 0) { }
-        public Preference(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) { this.context = context; }
+        public Preference(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) { }
 
-        public Context Context { get { return context; } }
         public string Title { get; set; }
         public int LayoutResource { get; set; }
 
@@ -42,7 +39,6 @@ namespace Android.Support.V7.Preferences
 
         public PreferenceGroup(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public PreferenceGroup(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
-        public PreferenceGroup(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { }
 
         public int PreferenceCount { get { return preferences.Count; } }
         public Preference GetPreference(int index) { return preferences[index]; }
@@ -60,7 +56,6 @@ namespace Android.Support.V7.Preferences
         public PreferenceCategory(Context context) : base(context, null) { }
         public PreferenceCategory(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public PreferenceCategory(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
-        public PreferenceCategory(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { }
     }
 
     public sealed class PreferenceScreen : PreferenceGroup
@@ -70,12 +65,10 @@ namespace Android.Support.V7.Preferences
 
     public class PreferenceManager : Java.Lang.Object
     {
-        private readonly Context context;
         private PreferenceScreen preferenceScreen;
 
-        public PreferenceManager(Context context) { this.context = context; }
+        public PreferenceManager(Context context) { }
 
-        public Context Context { get { return context; } }
         public PreferenceScreen PreferenceScreen { get { return preferenceScreen; } }
 
         public PreferenceScreen CreatePreferenceScreen(Context context)

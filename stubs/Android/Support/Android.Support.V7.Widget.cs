@@ -2,7 +2,6 @@
 using System;
 using Android.Content;
 using Android.Runtime;
-using Android.Util;
 using Android.Views;
 
 namespace Android.Support.V7.Widget
@@ -11,8 +10,6 @@ namespace Android.Support.V7.Widget
     public class RecyclerView : ViewGroup
     {
         public RecyclerView(Context context) : base(context) { }
-        public RecyclerView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public RecyclerView(Context context, IAttributeSet attrs, int defStyle) : base(context, attrs, defStyle) { }
 
         protected override void OnLayout(bool changed, int l, int t, int r, int b) { }
 

@@ -21,7 +21,6 @@ namespace Android.App
         public Activity() { }
 
         public virtual Intent Intent { get { return intent; } set { intent = value; } }
-        public Application Application { get; internal set; }
         public bool IsFinishing { get; internal set; }
         public virtual Window Window { get; internal set; }
         public virtual IWindowManager WindowManager { get { return GetSystemService(WindowService) as IWindowManager; } }
@@ -68,7 +67,6 @@ namespace Android.App
 
         public override void StartActivity(Intent intent) { Android.Host.Device.Current.StartActivity(this, intent, -1); }
         public virtual void StartActivityForResult(Intent intent, int requestCode) { Android.Host.Device.Current.StartActivity(this, intent, requestCode); }
-        public void SetResult(Result resultCode) { ResultCode = resultCode; ResultData = null; }
         public void SetResult(Result resultCode, Intent data) { ResultCode = resultCode; ResultData = data; }
         public virtual void Finish() { if (IsFinishing) return; IsFinishing = true; Android.Host.Device.Current.FinishActivity(this); }
         public virtual void RunOnUiThread(Action action) { Android.Host.Device.Current.RunOnUiThread(action); }
@@ -92,20 +90,14 @@ namespace Android.App
         public virtual void OnDestroy() { }
         public void StartForeground(int id, Notification notification)
         {
-            ForegroundNotificationId = id;
-            ForegroundNotification = notification;
             (GetSystemService(NotificationService) as NotificationManager)?.Notify(id, notification);
         }
         public void StopSelf() { Android.Host.Device.Current.StopService(this); }
-        internal int ForegroundNotificationId { get; private set; }
-        internal Notification ForegroundNotification { get; private set; }
     }
 
     public abstract class IntentService : Service
     {
         protected IntentService() { }
-        protected IntentService(string name) { Name = name; }
-        internal string Name { get; }
         public override IBinder OnBind(Intent intent) { return null; }
         protected abstract void OnHandleIntent(Intent intent);
         public override StartCommandResult OnStartCommand(Intent intent, [GeneratedEnum] StartCommandFlags flags, int startId)
@@ -142,7 +134,6 @@ namespace Android.App
         public virtual Window Window { get; internal set; }
         public bool IsShowing { get; private set; }
         internal bool Cancelable { get; private set; } = true;
-        internal bool CanceledOnTouchOutside { get; private set; } = true;
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnStart() { }
@@ -156,7 +147,7 @@ namespace Android.App
         public virtual View FindViewById(int id) { return contentView?.FindViewById(id); }
         public T FindViewById<T>(int id) where T : View { return FindViewById(id) as T; }
         public void SetCancelable(bool flag) { Cancelable = flag; }
-        public virtual void SetCanceledOnTouchOutside(bool cancel) { CanceledOnTouchOutside = cancel; }
+        public virtual void SetCanceledOnTouchOutside(bool cancel) { }
         public virtual void Show()
         {
             if (IsShowing) return;
@@ -183,10 +174,9 @@ namespace Android.App
         protected AlertDialog(Context context) : base(context) { }
         internal string Title { get; private set; }
         internal string Message { get; private set; }
-        internal View View { get; private set; }
         public void SetTitle(string title) { Title = title; }
         public void SetMessage(string message) { Message = message; }
-        public void SetView(View view) { View = view; }
+        public void SetView(View view) { }
 
         public class Builder : Java.Lang.Object
         {
@@ -220,24 +210,20 @@ namespace Android.App
     {
         internal enum Kind { Activity, Service, Broadcast }
 
-        private PendingIntent(Context context, Kind kind, int requestCode, Intent intent, PendingIntentFlags flags)
+        private PendingIntent(Kind kind, int requestCode, Intent intent)
         {
-            Context = context;
             TargetKind = kind;
             RequestCode = requestCode;
             Intent = intent == null ? null : new Intent(intent);
-            Flags = flags;
         }
 
-        internal Context Context { get; }
         internal Kind TargetKind { get; }
         internal int RequestCode { get; }
         internal Intent Intent { get; }
-        internal PendingIntentFlags Flags { get; }
 
-        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) { return new PendingIntent(context, Kind.Activity, requestCode, intent, flags); }
-        public static PendingIntent GetService(Context context, int requestCode, Intent intent, PendingIntentFlags flags) { return new PendingIntent(context, Kind.Service, requestCode, intent, flags); }
-        public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) { return new PendingIntent(context, Kind.Broadcast, requestCode, intent, flags); }
+        public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) { return new PendingIntent(Kind.Activity, requestCode, intent); }
+        public static PendingIntent GetService(Context context, int requestCode, Intent intent, PendingIntentFlags flags) { return new PendingIntent(Kind.Service, requestCode, intent); }
+        public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) { return new PendingIntent(Kind.Broadcast, requestCode, intent); }
 
         public override bool Equals(object obj)
         {
@@ -261,13 +247,7 @@ namespace Android.App
         public const string ExtraText = "android.text";
 
         public Notification() { }
-        public string ChannelId { get; set; }
-        public string Category { get; set; }
-        public int Icon { get; set; }
-        public int Number { get; set; }
-        public long When { get; set; }
         public NotificationFlags Flags { get; set; }
-        public PendingIntent ContentIntent { get; set; }
         public Android.Widget.RemoteViews ContentView { get; set; }
         public Bundle Extras { get; set; } = new Bundle();
     }

@@ -26,7 +26,6 @@ namespace Android.Content.PM
 
     public class PackageInfo : Java.Lang.Object
     {
-        public string PackageName { get; set; }
         public string VersionName { get; set; }
         public int VersionCode { get; set; }
     }

@@ -33,8 +33,6 @@ namespace Android.Content.Res
 
     public class ColorStateList : Java.Lang.Object
     {
-        public ColorStateList(int[][] states, int[] colors) { States = states; Colors = colors; }
-        internal int[][] States { get; }
-        internal int[] Colors { get; }
+        public ColorStateList(int[][] states, int[] colors) { }
     }
 }

@@ -159,7 +159,6 @@ namespace Android.Content
         }
         public Intent PutExtra(string name, bool value) { return Put(name, value); }
         public Intent PutExtra(string name, int value) { return Put(name, value); }
-        public Intent PutExtra(string name, float value) { return Put(name, value); }
         public Intent PutExtra(string name, string value) { return Put(name, value); }
         public Intent PutExtra(string name, int[] value) { return Put(name, value); }
         public Intent PutExtra(string name, IParcelable value) { return Put(name, value); }
@@ -189,7 +188,6 @@ namespace Android.Content
     public class IntentFilter : Java.Lang.Object
     {
         private readonly List<string> actions = new List<string>();
-        public IntentFilter() { }
         public IntentFilter(string action) { AddAction(action); }
         public void AddAction(string action) { if (!actions.Contains(action)) actions.Add(action); }
         public bool HasAction(string action) { return actions.Contains(action); }
@@ -225,7 +223,6 @@ namespace Android.Content
     public interface IServiceConnection : IJavaObject
     {
         void OnServiceConnected(ComponentName name, IBinder service);
-        void OnServiceDisconnected(ComponentName name);
     }
 
     public interface ISharedPreferences : IJavaObject
@@ -257,7 +254,6 @@ namespace Android.Content
 
     public class ActivityNotFoundException : Java.Lang.Exception
     {
-        public ActivityNotFoundException() { }
         public ActivityNotFoundException(string message) : base(message) { }
     }
 
@@ -265,21 +261,16 @@ namespace Android.Content
     {
         public class SendIntentException : Java.Lang.Exception
         {
-            public SendIntentException() { }
             public SendIntentException(string message) : base(message) { }
         }
     }
 
     public interface IDialogInterface : IJavaObject
     {
-        void Cancel();
-        void Dismiss();
     }
 
     public class DialogClickEventArgs : EventArgs
     {
-        public DialogClickEventArgs(int which) { Which = which; }
-        public int Which { get; }
     }
 }
 
@@ -288,8 +279,6 @@ namespace Android.Views
     public class ContextThemeWrapper : Android.Content.ContextWrapper
     {
         public ContextThemeWrapper() : base(null) { }
-        public ContextThemeWrapper(Android.Content.Context @base, int themeResId) : base(@base) { ThemeResId = themeResId; }
-        internal int ThemeResId { get; private set; }
         private LayoutInflater inflater;
         public override Java.Lang.Object GetSystemService(string name)
         {

@@ -31,9 +31,8 @@ namespace Android.Hardware
 
     public sealed class Sensor : Java.Lang.Object
     {
-        public Sensor(SensorType type, string name) { Type = type; Name = name; }
+        public Sensor(SensorType type) { Type = type; }
         public SensorType Type { get; }
-        public string Name { get; }
         public SensorReportingMode ReportingMode { get { return Type == SensorType.StepCounter ? SensorReportingMode.OnChange : SensorReportingMode.Continuous; } }
     }
 
@@ -59,13 +58,11 @@ namespace Android.Hardware
         {
             public ISensorEventListener Listener;
             public Sensor Sensor;
-            public SensorDelay Delay;
         }
 
         private readonly List<Sensor> sensors = new List<Sensor>();
         private readonly List<Registration> registrations = new List<Registration>();
 
-        public SensorManager() { }
         public SensorManager(IEnumerable<Sensor> sensors) { this.sensors.AddRange(sensors); }
 
         public Sensor GetDefaultSensor(SensorType type) { return sensors.Find(s => s.Type == type); }
@@ -76,7 +73,7 @@ namespace Android.Hardware
             lock (registrations)
             {
                 if (registrations.Exists(r => r.Listener == listener && r.Sensor == sensor)) return true;
-                registrations.Add(new Registration { Listener = listener, Sensor = sensor, Delay = samplingPeriod });
+                registrations.Add(new Registration { Listener = listener, Sensor = sensor });
             }
             // An on-change sensor reports its current value as soon as a listener is registered, on the main thread.
             float[] last;

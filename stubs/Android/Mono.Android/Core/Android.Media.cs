@@ -30,18 +30,14 @@ namespace Android.Media
 
     public sealed class AudioAttributes : Java.Lang.Object, IParcelable
     {
-        private AudioAttributes(AudioUsageKind usage, AudioContentType contentType) { Usage = usage; ContentType = contentType; }
-        internal AudioUsageKind Usage { get; }
-        internal AudioContentType ContentType { get; }
+        private AudioAttributes() { }
 
         public class Builder : Java.Lang.Object
         {
-            private AudioUsageKind usage;
-            private AudioContentType contentType;
             public Builder() { }
-            public Builder SetUsage(AudioUsageKind usage) { this.usage = usage; return this; }
-            public Builder SetContentType(AudioContentType contentType) { this.contentType = contentType; return this; }
-            public AudioAttributes Build() { return new AudioAttributes(usage, contentType); }
+            public Builder SetUsage(AudioUsageKind usage) { return this; }
+            public Builder SetContentType(AudioContentType contentType) { return this; }
+            public AudioAttributes Build() { return new AudioAttributes(); }
         }
     }
 }

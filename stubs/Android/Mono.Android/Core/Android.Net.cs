@@ -43,7 +43,6 @@ namespace Android.Provider
 {
     public sealed class Settings : Java.Lang.Object
     {
-        private Settings() { }
     }
 }
 

@@ -44,10 +44,7 @@ namespace Android.OS
                 case Java.IO.ISerializable s: return s;
                 case string s: return new Java.Lang.String(s);
                 case int i: return new Java.Lang.Integer(i);
-                case long l: return new Java.Lang.Long(l);
                 case bool b: return new Java.Lang.Boolean(b);
-                case float f: return new Java.Lang.Float(f);
-                case double d: return new Java.Lang.Double(d);
                 default: return null;
             }
         }

@@ -5,11 +5,8 @@ namespace Android
 {
     public sealed class Resource
     {
-        private Resource() { }
-
         public sealed class Attribute
         {
-            private Attribute() { }
             public const int TextColorPrimary = 16842806;
             public const int TextColorSecondary = 16842808;
             public const int TextColorPrimaryInverse = 16842809;
@@ -21,18 +18,14 @@ namespace Android
 
         public sealed class Id
         {
-            private Id() { }
             public const int Title = 16908310;
         }
     }
 
     public sealed class Manifest
     {
-        private Manifest() { }
-
         public sealed class Permission
         {
-            private Permission() { }
             public const string AccessNotificationPolicy = "android.permission.ACCESS_NOTIFICATION_POLICY";
             public const string BodySensors = "android.permission.BODY_SENSORS";
             public const string ReadExternalStorage = "android.permission.READ_EXTERNAL_STORAGE";

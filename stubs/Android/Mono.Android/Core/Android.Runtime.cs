@@ -5,7 +5,6 @@ namespace Android.Runtime
 {
     public interface IJavaObject : IDisposable
     {
-        IntPtr Handle { get; }
     }
 
     [AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface | AttributeTargets.Method | AttributeTargets.Property | AttributeTargets.Field | AttributeTargets.Constructor, AllowMultiple = false)]

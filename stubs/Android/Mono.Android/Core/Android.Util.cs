@@ -15,9 +15,6 @@ namespace Android.Util
 
     public interface IAttributeSet : IJavaObject
     {
-        int AttributeCount { get; }
-        string GetAttributeName(int index);
-        string GetAttributeValue(int index);
         string GetAttributeValue(string namespaceUri, string name);
     }
 

@@ -8,22 +8,13 @@ namespace Java.Lang
     public class Object : IJavaObject, IDisposable
     {
         public Object() { }
-        public IntPtr Handle { get { return IntPtr.Zero; } }
         public void Dispose() { Dispose(true); GC.SuppressFinalize(this); }
         protected virtual void Dispose(bool disposing) { }
 
-        public static implicit operator Object(bool value) { return new Boolean(value); }
-        public static implicit operator Object(int value) { return new Integer(value); }
-        public static implicit operator Object(long value) { return new Long(value); }
         public static implicit operator Object(float value) { return new Float(value); }
-        public static implicit operator Object(double value) { return new Double(value); }
-        public static implicit operator Object(string value) { return value == null ? null : new String(value); }
-        public static explicit operator bool(Object value) { return value is Boolean b ? b.BooleanValue() : throw new InvalidCastException(); }
         public static explicit operator int(Object value) { return value is Number n ? n.IntValue() : throw new InvalidCastException(); }
-        public static explicit operator long(Object value) { return value is Number n ? n.LongValue() : throw new InvalidCastException(); }
         public static explicit operator float(Object value) { return value is Number n ? n.FloatValue() : throw new InvalidCastException(); }
         public static explicit operator double(Object value) { return value is Number n ? n.DoubleValue() : throw new InvalidCastException(); }
-        public static explicit operator string(Object value) { return value?.ToString(); }
     }
 
     public sealed class String : Object, Java.IO.ISerializable
@@ -39,7 +30,6 @@ namespace Java.Lang
     {
         private readonly bool value;
         public Boolean(bool value) { this.value = value; }
-        public bool BooleanValue() { return value; }
         public override string ToString() { return value ? "true" : "false"; }
         public override bool Equals(object obj) { return obj is Boolean o && o.value == value; }
         public override int GetHashCode() { return value.GetHashCode(); }
@@ -48,7 +38,6 @@ namespace Java.Lang
     public abstract class Number : Object, Java.IO.ISerializable
     {
         public abstract int IntValue();
-        public abstract long LongValue();
         public abstract float FloatValue();
         public abstract double DoubleValue();
     }
@@ -58,24 +47,10 @@ namespace Java.Lang
         private readonly int value;
         public Integer(int value) { this.value = value; }
         public override int IntValue() { return (int)value; }
-        public override long LongValue() { return (long)value; }
         public override float FloatValue() { return (float)value; }
         public override double DoubleValue() { return value; }
         public override string ToString() { return value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
         public override bool Equals(object obj) { return obj is Integer o && o.value.Equals(value); }
-        public override int GetHashCode() { return value.GetHashCode(); }
-    }
-
-    public sealed class Long : Number
-    {
-        private readonly long value;
-        public Long(long value) { this.value = value; }
-        public override int IntValue() { return (int)value; }
-        public override long LongValue() { return (long)value; }
-        public override float FloatValue() { return (float)value; }
-        public override double DoubleValue() { return value; }
-        public override string ToString() { return value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
-        public override bool Equals(object obj) { return obj is Long o && o.value.Equals(value); }
         public override int GetHashCode() { return value.GetHashCode(); }
     }
 
@@ -84,24 +59,10 @@ namespace Java.Lang
         private readonly float value;
         public Float(float value) { this.value = value; }
         public override int IntValue() { return (int)value; }
-        public override long LongValue() { return (long)value; }
         public override float FloatValue() { return (float)value; }
         public override double DoubleValue() { return value; }
         public override string ToString() { return value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
         public override bool Equals(object obj) { return obj is Float o && o.value.Equals(value); }
-        public override int GetHashCode() { return value.GetHashCode(); }
-    }
-
-    public sealed class Double : Number
-    {
-        private readonly double value;
-        public Double(double value) { this.value = value; }
-        public override int IntValue() { return (int)value; }
-        public override long LongValue() { return (long)value; }
-        public override float FloatValue() { return (float)value; }
-        public override double DoubleValue() { return value; }
-        public override string ToString() { return value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
-        public override bool Equals(object obj) { return obj is Double o && o.value.Equals(value); }
         public override int GetHashCode() { return value.GetHashCode(); }
     }
 
@@ -139,33 +100,27 @@ namespace Java.Lang
 
     public class Throwable : System.Exception, IJavaObject
     {
-        public Throwable() { }
         public Throwable(string message) : base(message) { }
-        public IntPtr Handle { get { return IntPtr.Zero; } }
         public void Dispose() { }
     }
 
     public class Exception : Throwable
     {
-        public Exception() { }
         public Exception(string message) : base(message) { }
     }
 
     public class RuntimeException : Exception
     {
-        public RuntimeException() { }
         public RuntimeException(string message) : base(message) { }
     }
 
     public class IllegalStateException : RuntimeException
     {
-        public IllegalStateException() { }
         public IllegalStateException(string message) : base(message) { }
     }
 
     public class IllegalArgumentException : RuntimeException
     {
-        public IllegalArgumentException() { }
         public IllegalArgumentException(string message) : base(message) { }
     }
 
@@ -191,8 +146,6 @@ namespace Java.IO
         public File(string pathname) { path = pathname ?? ""; }
         public string Path { get { return path; } }
         public string AbsolutePath { get { return System.IO.Path.GetFullPath(path); } }
-        public string Name { get { return System.IO.Path.GetFileName(path); } }
-        public bool Exists() { return System.IO.File.Exists(path) || System.IO.Directory.Exists(path); }
         public override string ToString() { return path; }
     }
 }
@@ -237,19 +190,15 @@ namespace Java.Util.Concurrent
     public sealed class TimeUnit : Java.Lang.Object
     {
         private readonly long nanos;
-        private readonly string name;
-        private TimeUnit(string name, long nanos) { this.name = name; this.nanos = nanos; }
-        public static TimeUnit Nanoseconds { get; } = new TimeUnit("NANOSECONDS", 1L);
-        public static TimeUnit Milliseconds { get; } = new TimeUnit("MILLISECONDS", 1000000L);
-        public static TimeUnit Hours { get; } = new TimeUnit("HOURS", 3600000000000L);
+        private TimeUnit(long nanos) { this.nanos = nanos; }
+        public static TimeUnit Milliseconds { get; } = new TimeUnit(1000000L);
+        public static TimeUnit Hours { get; } = new TimeUnit(3600000000000L);
         public long Convert(long sourceDuration, TimeUnit sourceUnit)
         {
             if (sourceUnit.nanos >= nanos) return sourceDuration * (sourceUnit.nanos / nanos);
             return sourceDuration / (nanos / sourceUnit.nanos);
         }
         public long ToMillis(long duration) { return Milliseconds.Convert(duration, this); }
-        public long ToNanos(long duration) { return Nanoseconds.Convert(duration, this); }
-        public override string ToString() { return name; }
     }
 }
 
@@ -258,8 +207,5 @@ namespace Java.Interop
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = false)]
     public sealed class ExportAttribute : Attribute
     {
-        public ExportAttribute() { }
-        public ExportAttribute(string name) { Name = name; }
-        public string Name { get; }
     }
 }

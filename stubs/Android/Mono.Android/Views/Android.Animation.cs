@@ -7,7 +7,6 @@ namespace Android.Animation
 {
     public interface ITimeInterpolator : IJavaObject
     {
-        float GetInterpolation(float input);
     }
 
     public abstract class Animator : Java.Lang.Object
@@ -26,8 +25,6 @@ namespace Android.Animation
     public class ValueAnimator : Animator
     {
         private PropertyValuesHolder[] values;
-        private long duration = 300;
-        private ITimeInterpolator interpolator;
         private bool running;
         private float animatedFraction;
         private Java.Lang.Object animatedValue;
@@ -46,11 +43,10 @@ namespace Android.Animation
         public override ValueAnimator SetDuration(long duration)
         {
             if (duration < 0) throw new ArgumentException("Duration is negative: " + duration);
-            this.duration = duration;
             return this;
         }
 
-        public override void SetInterpolator(ITimeInterpolator value) { interpolator = value; }
+        public override void SetInterpolator(ITimeInterpolator value) { }
 
         public override bool IsRunning { get { return running; } }
 
@@ -117,15 +113,8 @@ namespace Android.Animation
     public sealed class AnimatorSet : Animator
     {
         private readonly List<Animator> childAnimators = new List<Animator>();
-        private long duration = -1;
-        private ITimeInterpolator interpolator;
 
         public AnimatorSet() { }
-
-        public void PlayTogether(params Animator[] items)
-        {
-            if (items != null) childAnimators.AddRange(items);
-        }
 
         public void PlayTogether(ICollection<Animator> items)
         {
@@ -135,11 +124,10 @@ namespace Android.Animation
         public override AnimatorSet SetDuration(long duration)
         {
             if (duration < 0) throw new ArgumentException("Duration is negative");
-            this.duration = duration;
             return this;
         }
 
-        public override void SetInterpolator(ITimeInterpolator value) { interpolator = value; }
+        public override void SetInterpolator(ITimeInterpolator value) { }
 
         public override bool IsRunning
         {
@@ -191,6 +179,5 @@ namespace Android.Animation
 
     public class StateListAnimator : Java.Lang.Object
     {
-        public StateListAnimator() { }
     }
 }

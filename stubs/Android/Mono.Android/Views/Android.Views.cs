@@ -80,7 +80,6 @@ namespace Android.Views
         private ViewGroup.LayoutParams layoutParameters;
         private Java.Lang.Object tag;
         private Drawable background;
-        private Color backgroundColor;
         private int left, top, right, bottom;
         private int measuredWidth, measuredHeight;
         private int minimumHeight;
@@ -155,7 +154,7 @@ namespace Android.Views
 
         public virtual void SetMinimumHeight(int minHeight) { minimumHeight = minHeight; }
 
-        public virtual void SetBackgroundColor(Color color) { backgroundColor = color; }
+        public virtual void SetBackgroundColor(Color color) { }
 
         public int ScrollX { get { return scrollX; } set { ScrollTo(value, scrollY); } }
         public int ScrollY { get { return scrollY; } set { ScrollTo(scrollX, value); } }
@@ -295,7 +294,7 @@ namespace Android.Views
             if (changed && (r - l != oldR - oldL || b - t != oldB - oldT)) OnSizeChanged(r - l, b - t, oldR - oldL, oldB - oldT);
             OnLayout(changed, l, t, r, b);
             EventHandler<LayoutChangeEventArgs> handler = layoutChange;
-            if (handler != null) handler(this, new LayoutChangeEventArgs(this, l, t, r, b, oldL, oldT, oldR, oldB));
+            if (handler != null) handler(this, new LayoutChangeEventArgs());
         }
 
         protected virtual void OnLayout(bool changed, int left, int top, int right, int bottom) { }
@@ -330,20 +329,6 @@ namespace Android.Views
 
         public class LayoutChangeEventArgs : EventArgs
         {
-            public LayoutChangeEventArgs(View v, int left, int top, int right, int bottom, int oldLeft, int oldTop, int oldRight, int oldBottom)
-            {
-                V = v; Left = left; Top = top; Right = right; Bottom = bottom;
-                OldLeft = oldLeft; OldTop = oldTop; OldRight = oldRight; OldBottom = oldBottom;
-            }
-            public View V { get; }
-            public int Left { get; }
-            public int Top { get; }
-            public int Right { get; }
-            public int Bottom { get; }
-            public int OldLeft { get; }
-            public int OldTop { get; }
-            public int OldRight { get; }
-            public int OldBottom { get; }
         }
 
         private sealed class TouchListenerImplementor : Java.Lang.Object, IOnTouchListener
@@ -521,7 +506,7 @@ namespace Android.Views
 
     public sealed class MotionEvent : Java.Lang.Object
     {
-        private float x, y, rawDx, rawDy;
+        private float x, y;
 
         private MotionEvent() { }
 
@@ -532,7 +517,7 @@ namespace Android.Views
 
         public static MotionEvent Obtain(MotionEvent other)
         {
-            return new MotionEvent { DownTime = other.DownTime, EventTime = other.EventTime, Action = other.Action, x = other.x, y = other.y, rawDx = other.rawDx, rawDy = other.rawDy };
+            return new MotionEvent { DownTime = other.DownTime, EventTime = other.EventTime, Action = other.Action, x = other.x, y = other.y };
         }
 
         public MotionEventActions Action { get; set; }
@@ -543,8 +528,7 @@ namespace Android.Views
         public float GetY() { return y; }
 
         public void SetLocation(float x, float y) { this.x = x; this.y = y; }
-        public void OffsetLocation(float deltaX, float deltaY) { x += deltaX; y += deltaY; rawDx += deltaX; rawDy += deltaY; }
-        public void Recycle() { }
+        public void OffsetLocation(float deltaX, float deltaY) { x += deltaX; y += deltaY; }
     }
 
     // As Android's GestureDetector; its timed messages (show press, long press, tap confirmed)
@@ -664,8 +648,6 @@ namespace Android.Views
         public interface IOnDoubleTapListener : IJavaObject
         {
             bool OnSingleTapConfirmed(MotionEvent e);
-            bool OnDoubleTap(MotionEvent e);
-            bool OnDoubleTapEvent(MotionEvent e);
         }
 
         public class SimpleOnGestureListener : Java.Lang.Object, IOnGestureListener, IOnDoubleTapListener
@@ -678,8 +660,6 @@ namespace Android.Views
             public virtual void OnShowPress(MotionEvent e) { }
             public virtual bool OnSingleTapUp(MotionEvent e) { return false; }
             public virtual bool OnSingleTapConfirmed(MotionEvent e) { return false; }
-            public virtual bool OnDoubleTap(MotionEvent e) { return false; }
-            public virtual bool OnDoubleTapEvent(MotionEvent e) { return false; }
         }
     }
 
@@ -688,8 +668,6 @@ namespace Android.Views
         private readonly Context context;
 
         protected LayoutInflater(Context context) { this.context = context; }
-
-        public virtual Context Context { get { return context; } }
 
         public static LayoutInflater From(Context context) { return new LayoutInflater(context); }
 
@@ -726,15 +704,13 @@ namespace Android.Views
     public class ViewPropertyAnimator : Java.Lang.Object
     {
         private readonly View view;
-        private float? alpha;
-        private long duration = 300;
 
         internal ViewPropertyAnimator(View view) { this.view = view; }
 
         // Runs through to its end value at once (HOST.md point 9).
-        public ViewPropertyAnimator Alpha(float value) { alpha = value; view.Alpha = value; return this; }
+        public ViewPropertyAnimator Alpha(float value) { view.Alpha = value; return this; }
 
-        public ViewPropertyAnimator SetDuration(long duration) { this.duration = duration; return this; }
+        public ViewPropertyAnimator SetDuration(long duration) { return this; }
     }
 
     public class WindowManagerLayoutParams : ViewGroup.LayoutParams
@@ -761,11 +737,8 @@ namespace Android.Views
         private readonly Context context;
         private readonly WindowManagerLayoutParams attributes = new WindowManagerLayoutParams();
         private View decorView;
-        private bool clipToOutline;
 
         public Window(Context context) { this.context = context; }
-
-        public Context Context { get { return context; } }
 
         public virtual WindowManagerLayoutParams Attributes
         {
@@ -787,7 +760,7 @@ namespace Android.Views
             attributes.Flags = (attributes.Flags & ~mask) | (flags & mask);
         }
 
-        public virtual void SetClipToOutline(bool clipToOutline) { this.clipToOutline = clipToOutline; }
+        public virtual void SetClipToOutline(bool clipToOutline) { }
     }
 
     public interface IWindowManager : IJavaObject

@@ -45,15 +45,12 @@ namespace Android.Widget
         private Typeface typeface;
         private float textSize = 14;
         private ComplexUnitType textSizeUnit = ComplexUnitType.Sp;
-        private Color textColor;
         private GravityFlags gravity;
-        private bool allCaps;
         private ITransformationMethod transformationMethod;
         private PaintFlags paintFlags;
 
         public TextView(Context context) : base(context) { }
         public TextView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public TextView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 
         public string Text { get { return text; } set { text = value ?? ""; RequestLayout(); } }
         public virtual Typeface Typeface { get { return typeface; } set { typeface = value; } }
@@ -73,9 +70,9 @@ namespace Android.Widget
             textSize = size;
         }
 
-        public virtual void SetTextColor(Color color) { textColor = color; }
+        public virtual void SetTextColor(Color color) { }
 
-        public virtual void SetAllCaps(bool allCaps) { this.allCaps = allCaps; }
+        public virtual void SetAllCaps(bool allCaps) { }
 
         // No font metrics: a character is half the text size wide, a line 1.25 times it high.
         protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
@@ -94,7 +91,6 @@ namespace Android.Widget
     {
         public Button(Context context) : base(context) { Clickable = true; }
         public Button(Context context, IAttributeSet attrs) : base(context, attrs) { Clickable = true; }
-        public Button(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { Clickable = true; }
     }
 
     public abstract class CompoundButton : Button
@@ -102,8 +98,6 @@ namespace Android.Widget
         private bool isChecked;
 
         protected CompoundButton(Context context) : base(context) { }
-        protected CompoundButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        protected CompoundButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 
         public virtual bool Checked
         {
@@ -113,7 +107,7 @@ namespace Android.Widget
                 if (isChecked == value) return;
                 isChecked = value;
                 EventHandler<CheckedChangeEventArgs> handler = CheckedChange;
-                if (handler != null) handler(this, new CheckedChangeEventArgs(value));
+                if (handler != null) handler(this, new CheckedChangeEventArgs());
             }
         }
 
@@ -129,16 +123,12 @@ namespace Android.Widget
 
         public class CheckedChangeEventArgs : EventArgs
         {
-            public CheckedChangeEventArgs(bool isChecked) { IsChecked = isChecked; }
-            public bool IsChecked { get; }
         }
     }
 
     public class ToggleButton : CompoundButton
     {
         public ToggleButton(Context context) : base(context) { }
-        public ToggleButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public ToggleButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 
         public string TextOn { get; set; }
         public string TextOff { get; set; }
@@ -158,8 +148,6 @@ namespace Android.Widget
     public class Switch : CompoundButton
     {
         public Switch(Context context) : base(context) { }
-        public Switch(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public Switch(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 
         // The track's size, 2 thumbs wide, when no text makes it bigger.
         protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
@@ -177,11 +165,9 @@ namespace Android.Widget
     public class ImageView : View
     {
         private Bitmap imageBitmap;
-        private Color colorFilter;
 
         public ImageView(Context context) : base(context) { }
         public ImageView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public ImageView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 
         public virtual void SetImageBitmap(Bitmap bm) { imageBitmap = bm; RequestLayout(); }
         internal Bitmap ImageBitmap { get { return imageBitmap; } }
@@ -191,13 +177,12 @@ namespace Android.Widget
             SetMeasuredDimension(ResolveSize(imageBitmap == null ? 0 : imageBitmap.Width, widthMeasureSpec), ResolveSize(imageBitmap == null ? 0 : imageBitmap.Height, heightMeasureSpec));
         }
 
-        public void SetColorFilter(Color color) { colorFilter = color; }
+        public void SetColorFilter(Color color) { }
     }
 
     public class LinearLayout : ViewGroup
     {
         private Orientation orientation = Orientation.Horizontal;
-        private GravityFlags gravity;
 
         public LinearLayout(Context context) : base(context) { }
         public LinearLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
@@ -205,7 +190,7 @@ namespace Android.Widget
 
         public virtual Orientation Orientation { get { return orientation; } set { orientation = value; } }
 
-        public virtual void SetGravity(GravityFlags gravity) { this.gravity = gravity; }
+        public virtual void SetGravity(GravityFlags gravity) { }
 
         public override ViewGroup.LayoutParams GenerateLayoutParams(IAttributeSet attrs)
         {
@@ -224,9 +209,7 @@ namespace Android.Widget
         public new class LayoutParams : ViewGroup.MarginLayoutParams
         {
             public LayoutParams(int width, int height) : base(width, height) { }
-            public LayoutParams(int width, int height, float weight) : base(width, height) { Weight = weight; }
-
-            public float Weight { get; set; }
+            public LayoutParams(int width, int height, float weight) : base(width, height) { }
         }
     }
 
@@ -284,8 +267,6 @@ namespace Android.Widget
     public class ScrollView : FrameLayout
     {
         public ScrollView(Context context) : base(context) { }
-        public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public ScrollView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
     }
 
     public class HorizontalScrollView : FrameLayout
@@ -346,7 +327,6 @@ namespace Android.Widget
         private bool indeterminate;
 
         public ProgressBar(Context context) : base(context) { }
-        public ProgressBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public ProgressBar(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 
         public virtual bool Indeterminate { get { return indeterminate; } set { indeterminate = value; } }
@@ -379,35 +359,22 @@ namespace Android.Widget
     public abstract class AbsSeekBar : ProgressBar
     {
         protected AbsSeekBar(Context context) : base(context) { }
-        protected AbsSeekBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        protected AbsSeekBar(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
     }
 
     public class SeekBar : AbsSeekBar
     {
         public SeekBar(Context context) : base(context) { }
-        public SeekBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public SeekBar(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 
         public event EventHandler<ProgressChangedEventArgs> ProgressChanged;
 
         internal override void OnProgressRefresh(bool fromUser)
         {
             EventHandler<ProgressChangedEventArgs> handler = ProgressChanged;
-            if (handler != null) handler(this, new ProgressChangedEventArgs(this, Progress, fromUser));
+            if (handler != null) handler(this, new ProgressChangedEventArgs());
         }
 
         public class ProgressChangedEventArgs : EventArgs
         {
-            public ProgressChangedEventArgs(SeekBar seekBar, int progress, bool fromUser)
-            {
-                SeekBar = seekBar;
-                Progress = progress;
-                FromUser = fromUser;
-            }
-            public SeekBar SeekBar { get; }
-            public int Progress { get; }
-            public bool FromUser { get; }
         }
     }
 
@@ -500,9 +467,7 @@ namespace Android.Widget
 
     public abstract class AdapterView : ViewGroup
     {
-        protected AdapterView(Context context) : base(context) { }
         protected AdapterView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        protected AdapterView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 
         protected abstract IAdapter RawAdapter { get; }
 
@@ -520,7 +485,7 @@ namespace Android.Widget
         {
             EventHandler<ItemClickEventArgs> handler = ItemClick;
             if (handler == null) return false;
-            handler(this, new ItemClickEventArgs(this, view, position, id));
+            handler(this, new ItemClickEventArgs(position));
             return true;
         }
 
@@ -528,25 +493,17 @@ namespace Android.Widget
 
         public class ItemClickEventArgs : EventArgs
         {
-            public ItemClickEventArgs(AdapterView parent, View view, int position, long id)
+            public ItemClickEventArgs(int position)
             {
-                Parent = parent;
-                View = view;
                 Position = position;
-                Id = id;
             }
-            public AdapterView Parent { get; }
-            public View View { get; }
             public int Position { get; }
-            public long Id { get; }
         }
     }
 
     public abstract class AdapterView<T> : AdapterView where T : class, IAdapter
     {
-        protected AdapterView(Context context) : base(context) { }
         protected AdapterView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        protected AdapterView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 
         public abstract T Adapter { get; set; }
 
@@ -555,9 +512,7 @@ namespace Android.Widget
 
     public abstract class AbsListView : AdapterView<IListAdapter>
     {
-        protected AbsListView(Context context) : base(context) { }
         protected AbsListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        protected AbsListView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
     }
 
     public class ListView : AbsListView
@@ -565,11 +520,8 @@ namespace Android.Widget
         private IListAdapter adapter;
         private Drawable divider;
         private int dividerHeight;
-        private int selection;
 
-        public ListView(Context context) : base(context) { }
         public ListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        public ListView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
 
         public override IListAdapter Adapter { get { return adapter; } set { adapter = value; } }
 
@@ -577,7 +529,7 @@ namespace Android.Widget
 
         public virtual int DividerHeight { get { return dividerHeight; } set { dividerHeight = value; } }
 
-        public override void SetSelection(int position) { selection = position; }
+        public override void SetSelection(int position) { }
 
         // Every row comes from the adapter at layout time (no recycling of rows off screen).
         private IListAdapter filledFrom;
@@ -611,10 +563,7 @@ namespace Android.Widget
         private readonly string packageName;
         private readonly int layoutId;
         private readonly Dictionary<int, string> texts = new Dictionary<int, string>();
-        private readonly Dictionary<int, float> textSizes = new Dictionary<int, float>();
-        private readonly Dictionary<int, Color> textColors = new Dictionary<int, Color>();
         private readonly Dictionary<int, Bitmap> bitmaps = new Dictionary<int, Bitmap>();
-        private readonly Dictionary<int, Dictionary<string, int>> intCalls = new Dictionary<int, Dictionary<string, int>>();
         private readonly Dictionary<int, List<RemoteViews>> addedViews = new Dictionary<int, List<RemoteViews>>();
         private readonly Dictionary<int, PendingIntent> clickIntents = new Dictionary<int, PendingIntent>();
 
@@ -626,21 +575,13 @@ namespace Android.Widget
 
         public void SetTextViewText(int viewId, string text) { texts[viewId] = text; }
 
-        public void SetTextViewTextSize(int viewId, int units, float size) { textSizes[viewId] = size; }
+        public void SetTextViewTextSize(int viewId, int units, float size) { }
 
-        public void SetTextColor(int viewId, Color color) { textColors[viewId] = color; }
+        public void SetTextColor(int viewId, Color color) { }
 
         public void SetImageViewBitmap(int viewId, Bitmap bitmap) { bitmaps[viewId] = bitmap; }
 
-        public void SetInt(int viewId, string methodName, int value)
-        {
-            if (!intCalls.TryGetValue(viewId, out Dictionary<string, int> calls))
-            {
-                calls = new Dictionary<string, int>();
-                intCalls[viewId] = calls;
-            }
-            calls[methodName] = value;
-        }
+        public void SetInt(int viewId, string methodName, int value) { }
 
         public void SetOnClickPendingIntent(int viewId, PendingIntent pendingIntent) { clickIntents[viewId] = pendingIntent; }
 
@@ -673,10 +614,7 @@ namespace Android.Widget
         {
             RemoteViews copy = new RemoteViews(packageName, layoutId);
             foreach (var t in texts) copy.texts[t.Key] = t.Value;
-            foreach (var t in textSizes) copy.textSizes[t.Key] = t.Value;
-            foreach (var t in textColors) copy.textColors[t.Key] = t.Value;
             foreach (var b in bitmaps) copy.bitmaps[b.Key] = b.Value?.Copy(Bitmap.Config.Argb8888, false);
-            foreach (var c in intCalls) copy.intCalls[c.Key] = new Dictionary<string, int>(c.Value);
             foreach (var a in addedViews) copy.addedViews[a.Key] = a.Value.ConvertAll(v => v.Parcel());
             foreach (var c in clickIntents) copy.clickIntents[c.Key] = c.Value;
             return copy;
