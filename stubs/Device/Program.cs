@@ -1,5 +1,5 @@
 // The start: boots the device, launches the app's MainLauncher activity, prints the screen, then
-// reads one command a line from standard input until EOF (HOST.md). A thin layer over Android.Host.Device.
+// reads one command a line from standard input until EOF (README.md lists them). A thin layer over Android.Host.Device.
 using System;
 using Android.Host;
 

@@ -1,4 +1,4 @@
-// Stand-in for Xamarin.GooglePlayServices.Ads: Android.Gms.Ads (AdView, AdRequest, AdListener) - members the app calls; a requested ad loads blank (HOST.md point 12).
+// Stand-in for Xamarin.GooglePlayServices.Ads: Android.Gms.Ads (AdView, AdRequest, AdListener) - members the app calls; a requested ad loads blank.
 using System;
 using Android.Content;
 using Android.Util;

@@ -1,4 +1,4 @@
-// Stand-in for the phone: AlarmManager's alarms going off, and the home screen's app widgets (HOST.md 11).
+// Stand-in for the phone: AlarmManager's alarms going off, and the home screen's app widgets.
 using System;
 using System.Collections.Generic;
 using System.IO;

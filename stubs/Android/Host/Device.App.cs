@@ -1,4 +1,4 @@
-// Stand-in for the phone: activities, dialogs, intents, permissions, services, broadcasts and system services (HOST.md 2-7, 11).
+// Stand-in for the phone: activities, dialogs, intents, permissions, services, broadcasts and system services.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,5 @@
 // Stand-in for the phone: what custom views show (the texts their OnDraw draws) and where a finger
-// lands on a view that is partly scrolled away (HOST.md point 8).
+// lands on a view that is partly scrolled away.
 using System;
 using System.Linq;
 using Android.Views;

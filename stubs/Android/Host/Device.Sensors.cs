@@ -1,5 +1,5 @@
 // Stand-in for the phone: the step counter's total since boot, the notifications shown, and Play services'
-// activity recognition sending detected activities to the app's PendingIntent (HOST.md 11, 12).
+// activity recognition sending detected activities to the app's PendingIntent.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,5 @@
 // Stand-in for the phone: layouts inflated from src/Resources/layout, the layout pass, drawing,
-// touch and gestures, and what the screen shows (HOST.md 8-10).
+// touch and gestures, and what the screen shows.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -38,7 +38,7 @@ namespace Android.Host
             return null;
         }
 
-        // Inflating (HOST.md point 8)
+        // Inflating
 
         public View Inflate(Context context, int layoutId, ViewGroup root, bool attachToRoot)
         {
@@ -114,7 +114,7 @@ namespace Android.Host
             public string GetAttributeValue(string namespaceUri, string name) { return attributes.FirstOrDefault(a => a.Name == XName.Get(name, namespaceUri ?? ""))?.Value; }
         }
 
-        // The layout pass (HOST.md point 8): after a change, sizes from LayoutParams, then
+        // The layout pass: after a change, sizes from LayoutParams, then
         // OnSizeChanged / LayoutChange (in View.Layout), global-layout listeners, and OnDraw.
 
         private const int Exactly = 1 << 30, AtMost = unchecked((int)0x80000000), Unbounded = 1 << 29;
@@ -302,7 +302,7 @@ namespace Android.Host
             }
         }
 
-        // Touch (HOST.md point 8): MotionEvents with times, dispatched as Android does from the
+        // Touch: MotionEvents with times, dispatched as Android does from the
         // window's root; what no view takes goes to Activity.OnTouchEvent.
 
         private long clock = Environment.TickCount64;
@@ -360,7 +360,7 @@ namespace Android.Host
             Gesture(cx - 2 * d, cy, 25, (cx - d, cy), (cx, cy), (cx + d, cy), (cx + 2 * d, cy));
         }
 
-        // The screen (HOST.md): the top window, each shown view with a name or a text.
+        // The screen: the top window, each shown view with a name or a text.
 
         /// <summary>The shown views of the top window in screen order, with their names: the id's
         /// name in the R class, else the field of the window, a fragment or a custom view that

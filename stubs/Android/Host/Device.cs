@@ -1,4 +1,4 @@
-// Stand-in for the phone: the Android host that runs the app (HOST.md). Boot, the app's context,
+// Stand-in for the phone: the Android host that runs the app. Boot, the app's context,
 // persisted preferences, resources from src/Resources, the manifest, and the main thread's queue.
 // The activity, service, broadcast and view parts are in the other Device.*.cs files.
 using System;
@@ -145,7 +145,7 @@ namespace Android.Host
         partial void AfterPump();
 
         /// <summary>
-        /// Runs one device command (HOST.md): screen, tap, longpress, swipe, item, set, back, steps,
+        /// Runs one device command (README.md describes them): screen, tap, longpress, swipe, item, set, back, steps,
         /// activity, broadcast, alarms, fire, notifications, widget, widgets, intents, wait.
         /// Returns what the device prints.
         /// </summary>

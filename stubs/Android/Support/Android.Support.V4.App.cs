@@ -170,7 +170,7 @@ namespace Android.Support.V4.App
             if (added.Contains(fragment)) return;
             fragment.Attach(host);
             added.Add(fragment);
-            // Up to the activity's state at once: the fragment's view goes into its container (HOST.md point 8).
+            // Up to the activity's state at once: the fragment's view goes into its container.
             fragment.MoveTo(state);
         }
 

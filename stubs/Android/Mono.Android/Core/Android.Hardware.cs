@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android: Android.Hardware (SensorManager, Sensor, SensorEvent, ISensorEventListener) - members the app calls, plain; sensors report their values through the device (HOST.md 11).
+// Stand-in for Mono.Android: Android.Hardware (SensorManager, Sensor, SensorEvent, ISensorEventListener) - members the app calls, plain; sensors report their values through the device.
 using System;
 using System.Collections.Generic;
 using Android.Runtime;

@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android: Android.Animation (Animator, ValueAnimator, ObjectAnimator, AnimatorSet, PropertyValuesHolder) - members the app calls; Start runs through to the end value (HOST.md point 9).
+// Stand-in for Mono.Android: Android.Animation (Animator, ValueAnimator, ObjectAnimator, AnimatorSet, PropertyValuesHolder) - members the app calls; Start runs through to the end value.
 using System;
 using System.Collections.Generic;
 using Android.Runtime;

@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android: Android.Views (View, ViewGroup, MotionEvent, GestureDetector, LayoutInflater, ViewTreeObserver, Window...) - members the app calls; view state kept in fields; touch dispatch and gestures as Android's (HOST.md point 8).
+// Stand-in for Mono.Android: Android.Views (View, ViewGroup, MotionEvent, GestureDetector, LayoutInflater, ViewTreeObserver, Window...) - members the app calls; view state kept in fields; touch dispatch and gestures as Android's.
 using System;
 using System.Collections.Generic;
 using Android.Animation;
@@ -185,7 +185,7 @@ namespace Android.Views
             return animator;
         }
 
-        // The device redraws and lays out again after any of these (HOST.md point 8).
+        // The device redraws and lays out again after any of these.
         internal static int Changes;
         public void Invalidate() { Changes++; }
         public virtual void RequestLayout() { Changes++; }
@@ -308,7 +308,7 @@ namespace Android.Views
             DispatchDraw(canvas);
         }
 
-        // The texts the last OnDraw drew on its canvas (HOST.md point 8: the screen lists them).
+        // The texts the last OnDraw drew on its canvas (the screen lists them).
         internal System.Collections.Generic.List<(string text, float x, float y)> DrawnTexts { get; private set; }
 
         protected virtual void OnDraw(Canvas canvas) { }
@@ -387,7 +387,7 @@ namespace Android.Views
             RequestLayout();
         }
 
-        // layout_width / layout_height of an inflated child (HOST.md point 8).
+        // layout_width / layout_height of an inflated child.
         public virtual LayoutParams GenerateLayoutParams(IAttributeSet attrs)
         {
             return new MarginLayoutParams(Android.Host.Device.Dimension(this, attrs, "layout_width"), Android.Host.Device.Dimension(this, attrs, "layout_height"));
@@ -707,7 +707,7 @@ namespace Android.Views
 
         internal ViewPropertyAnimator(View view) { this.view = view; }
 
-        // Runs through to its end value at once (HOST.md point 9).
+        // Runs through to its end value at once.
         public ViewPropertyAnimator Alpha(float value) { view.Alpha = value; return this; }
 
         public ViewPropertyAnimator SetDuration(long duration) { return this; }
