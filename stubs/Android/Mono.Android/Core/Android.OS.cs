@@ -48,8 +48,6 @@ namespace Android.OS
                 default: return null;
             }
         }
-
-        public override string ToString() { return "Bundle[" + string.Join(", ", values) + "]"; }
     }
 
     public interface IBinder : IJavaObject

@@ -22,8 +22,6 @@ namespace Java.Lang
         private readonly string value;
         public String(string value) { this.value = value; }
         public override string ToString() { return value; }
-        public override bool Equals(object obj) { return obj is String o && o.value == value; }
-        public override int GetHashCode() { return value == null ? 0 : value.GetHashCode(); }
     }
 
     public sealed class Boolean : Object, Java.IO.ISerializable
@@ -31,8 +29,6 @@ namespace Java.Lang
         private readonly bool value;
         public Boolean(bool value) { this.value = value; }
         public override string ToString() { return value ? "true" : "false"; }
-        public override bool Equals(object obj) { return obj is Boolean o && o.value == value; }
-        public override int GetHashCode() { return value.GetHashCode(); }
     }
 
     public abstract class Number : Object, Java.IO.ISerializable
@@ -50,8 +46,6 @@ namespace Java.Lang
         public override float FloatValue() { return (float)value; }
         public override double DoubleValue() { return value; }
         public override string ToString() { return value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
-        public override bool Equals(object obj) { return obj is Integer o && o.value.Equals(value); }
-        public override int GetHashCode() { return value.GetHashCode(); }
     }
 
     public sealed class Float : Number
@@ -61,9 +55,6 @@ namespace Java.Lang
         public override int IntValue() { return (int)value; }
         public override float FloatValue() { return (float)value; }
         public override double DoubleValue() { return value; }
-        public override string ToString() { return value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
-        public override bool Equals(object obj) { return obj is Float o && o.value.Equals(value); }
-        public override int GetHashCode() { return value.GetHashCode(); }
     }
 
     public sealed class Class : Object
@@ -95,7 +86,6 @@ namespace Java.Lang
             }
             return type.FullName;
         }
-        public override string ToString() { return "class " + Name; }
     }
 
     public class Throwable : System.Exception, IJavaObject
@@ -146,7 +136,6 @@ namespace Java.IO
         public File(string pathname) { path = pathname ?? ""; }
         public string Path { get { return path; } }
         public string AbsolutePath { get { return System.IO.Path.GetFullPath(path); } }
-        public override string ToString() { return path; }
     }
 }
 
@@ -181,7 +170,6 @@ namespace Java.Util
             string name = c.IsNeutralCulture ? c.NativeName : c.Parent.NativeName;
             return name;
         }
-        public override string ToString() { return Country.Length == 0 ? Language : Language + "_" + Country; }
     }
 }
 
