@@ -1,4 +1,4 @@
-// Stand-in for the phone: activities, dialogs, intents, permissions, services, broadcasts and system services (HOST.md 2-7, 11).
+// Stand-in for the phone: activities, dialogs, intents, permissions, services, broadcasts and system services.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -112,7 +112,6 @@ namespace Android.Host
             if (top != null && top.Resumed) top.PerformPause();
             Activity a = (Activity)Activator.CreateInstance(type);
             Attach(a);
-            a.Application = Application;
             a.Intent = intent;
             a.Window = new Window(a);
             a.Caller = caller;

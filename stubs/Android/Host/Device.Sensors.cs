@@ -1,5 +1,5 @@
 // Stand-in for the phone: the step counter's total since boot, the notifications shown, and Play services'
-// activity recognition sending detected activities to the app's PendingIntent (HOST.md 11, 12).
+// activity recognition sending detected activities to the app's PendingIntent.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -22,7 +22,7 @@ namespace Android.Host
 
         private SensorManager NewSensorManager()
         {
-            var manager = new SensorManager(new[] { new Sensor(SensorType.StepCounter, "Step Counter"), new Sensor(SensorType.Accelerometer, "Accelerometer") });
+            var manager = new SensorManager(new[] { new Sensor(SensorType.StepCounter), new Sensor(SensorType.Accelerometer) });
             manager.Report(manager.GetDefaultSensor(SensorType.StepCounter), 0);
             return manager;
         }

@@ -1,4 +1,4 @@
-// Stand-in for the phone: the Android host that runs the app (HOST.md). Boot, the app's context,
+// Stand-in for the phone: the Android host that runs the app. Boot, the app's context,
 // persisted preferences, resources from src/Resources, the manifest, and the main thread's queue.
 // The activity, service, broadcast and view parts are in the other Device.*.cs files.
 using System;
@@ -75,10 +75,7 @@ namespace Android.Host
             VersionName = (string)manifest.Attribute(android + "versionName");
             VersionCode = (int)manifest.Attribute(android + "versionCode");
             Permissions.AddRange(manifest.Elements("uses-permission").Select(e => (string)e.Attribute(android + "name")));
-            Authorities = manifest.Descendants("provider").Select(e => (string)e.Attribute(android + "authorities")).ToList();
         }
-
-        public List<string> Authorities { get; private set; }
 
         private void ReadStrings()
         {
@@ -148,7 +145,7 @@ namespace Android.Host
         partial void AfterPump();
 
         /// <summary>
-        /// Runs one device command (HOST.md): screen, tap, longpress, swipe, item, set, back, steps,
+        /// Runs one device command (README.md describes them): screen, tap, longpress, swipe, item, set, back, steps,
         /// activity, broadcast, alarms, fire, notifications, widget, widgets, intents, wait.
         /// Returns what the device prints.
         /// </summary>
@@ -214,8 +211,6 @@ namespace Android.Host
             public ISharedPreferencesEditor PutInt(string key, int value) { return Put(key, value); }
             public ISharedPreferencesEditor PutString(string key, string value) { return value == null ? Remove(key) : Put(key, value); }
             public ISharedPreferencesEditor Remove(string key) { lock (values) values.Remove(key); return this; }
-            public ISharedPreferencesEditor Clear() { lock (values) values.Clear(); return this; }
-            public void Apply() { Commit(); }
 
             public bool Commit()
             {
