@@ -2,7 +2,6 @@ using System;
 using System.Globalization;
 using System.Linq;
 using Android.Host;
-using ActivityTracker.Engine;
 
 namespace ActivityTracker.Tests
 {
@@ -73,8 +72,7 @@ namespace ActivityTracker.Tests
         {
             using (new WeekStarts(DateTime.Today.DayOfWeek))
             {
-                Device device = TestDevice.Start();
-                device.Command("tap buttonClose");
+                Device device = TestDevice.StartOnMain();
 
                 // Hourly repeats from the next 20:00 (the code drops the part of a second).
                 DateTime eightPm = DateTime.Today.AddHours(DateTime.Now.Hour >= 20 ? 44 : 20);
@@ -94,26 +92,6 @@ namespace ActivityTracker.Tests
                 Assert.Equal((DateTime.Today.AddDays(1), TimeSpan.Zero), Alarm(device, "MidnightNotificationsAlarm"));
                 Assert.Equal(3, device.Alarms.Count);
             }
-        }
-
-        [Fact]
-        public void RemindersSwitchCancelsAndSetsTheDailyAlarmAndWeeklyOffSetsNoWeeklyAlarm()
-        {
-            Device device = TestDevice.Boot();
-            AppState.Get.WeeklyOverviewNotification = false;
-            device.Launch();
-            device.Pump();
-            device.Command("tap buttonClose");
-            Assert.False(device.Fire("WeeklyNotificationAlarm"));
-
-            device.Command("tap buttonSettings");
-            device.Command("tap Reminders");
-            device.Command("tap Switch#2");
-            Assert.Equal(new[] { "MidnightNotificationsAlarm" }, device.Alarms.Select(a => a.intent.Action));
-            Assert.Equal("no alarm for DailyNotificationsAlarm", device.Command("fire DailyNotificationsAlarm").Split('\n')[0]);
-
-            device.Command("tap Switch#2");
-            Assert.Contains("DailyNotificationsAlarm", device.Command("alarms"));
         }
 
         [Fact]
@@ -138,8 +116,7 @@ namespace ActivityTracker.Tests
         public void MidnightAlarmStartsTheNewDayWhenTheLatestHourIsYesterdays()
         {
             DateTime yesterday = DateTime.Today.AddHours(-1);
-            Device device = TestDevice.Start(folder => TestDevice.WriteData(folder, TestDevice.Hour(yesterday, 800)));
-            device.Command("tap buttonClose");
+            Device device = TestDevice.StartOnMain(folder => TestDevice.WriteData(folder, TestDevice.Hour(yesterday, 800)));
 
             // Going off on a day that already has its hour, the alarm changes nothing.
             int hours = AppState.Get.HoursArray.Count;

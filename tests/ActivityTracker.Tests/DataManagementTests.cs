@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using Android.Host;
 
 namespace ActivityTracker.Tests
@@ -10,8 +9,7 @@ namespace ActivityTracker.Tests
         public void BackupRestoreAndDeleteOnlyOfferThePurchaseToAFreeUser()
         {
             DateTime yesterday = DateTime.Today.AddDays(-1).AddHours(9);
-            Device device = TestDevice.Start(folder => TestDevice.WriteData(folder, TestDevice.Hour(yesterday, 1234, 12)));
-            device.Command("tap buttonClose");
+            Device device = TestDevice.StartOnMain(folder => TestDevice.WriteData(folder, TestDevice.Hour(yesterday, 1234, 12)));
             device.Command("tap buttonSettings");
             device.Command("tap Data management");
 
@@ -24,7 +22,7 @@ namespace ActivityTracker.Tests
             }
             Assert.Empty(device.ImplicitIntents);
             Assert.Contains(AppState.Get.HoursArray, h => h.steps == 1234);
-            Assert.Contains("steps=\"1234\"", File.ReadAllText(Path.Combine(device.FilesDir, "Data.xml")));
+            Assert.Contains("steps=\"1234\"", TestDevice.Data(device));
         }
     }
 }

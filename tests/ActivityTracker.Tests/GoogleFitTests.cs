@@ -27,7 +27,7 @@ namespace ActivityTracker.Tests
         public void ImportFromSettingsReplacesTheHoursWithTheStoresHourlySums()
         {
             DateTime yesterday = DateTime.Today.AddDays(-1), twoDaysAgo = DateTime.Today.AddDays(-2);
-            Device device = TestDevice.Start(folder => TestDevice.WriteData(folder, TestDevice.Hour(yesterday.AddHours(9), 777, 7)));
+            Device device = TestDevice.StartOnMain(folder => TestDevice.WriteData(folder, TestDevice.Hour(yesterday.AddHours(9), 777, 7)));
             // A record every 7 days for two years, so the 14-day windows of both years' batches have data
             // (the import stops at the sixth empty answer of a batch, and answers come in any order), and
             // the second year's batch must not ask again for the end of the first's.
@@ -40,7 +40,6 @@ namespace ActivityTracker.Tests
                 Record(yesterday.AddHours(17).AddMinutes(30), 3000, 30),
                 Record(twoDaysAgo.AddHours(12), 2500, 25),
             }.Concat(weekly.Select(h => Record(h, 100, 1))));
-            device.Command("tap buttonClose");
             device.Command("tap buttonSettings");
             device.Command("tap Import from Google Fit");
             Assert.StartsWith("AlertDialog \"Please wait\"", device.Command("tap Continue"));
@@ -57,7 +56,7 @@ namespace ActivityTracker.Tests
             Assert.Contains("labelStepsValue TextView \"4,600\"", main);
             Assert.Contains("labelTimeVal TextView \"46\"", main);
 
-            string[] hours = File.ReadAllLines(Path.Combine(device.FilesDir, "Data.xml")).Select(l => l.Trim()).Where(l => l.StartsWith("<hour ")).ToArray();
+            string[] hours = TestDevice.Data(device).Split('\n').Select(l => l.Trim()).Where(l => l.StartsWith("<hour ")).ToArray();
             Assert.Equal(new[]
             {
                 TestDevice.Hour(yesterday.AddHours(17), 3000, 30),
@@ -83,7 +82,7 @@ namespace ActivityTracker.Tests
             string alert = WaitFor(device, "\"Import successful\"");
             Assert.Contains("titleLabel TextView \"Import successful\"", alert);
             Assert.Contains("pageButton Button \"Continue\"", device.Command("tap OK"));
-            string data = File.ReadAllText(Path.Combine(device.FilesDir, "Data.xml"));
+            string data = TestDevice.Data(device);
             Assert.DoesNotContain("steps=\"777\"", data);
             Assert.Equal(24, data.Split('\n').Count(l => l.Contains("steps=\"100\"")));
             // The main screen below already shows the imported days, behind last week's overview.

@@ -22,8 +22,8 @@ namespace ActivityTracker.Tests
             var hours = new List<string> { TestDevice.Hour(DateTime.Today, Steps(0, 0), 5) };
             for (int d = 1; d < days; d++)
                 foreach (int h in Hours.Reverse()) hours.Add(TestDevice.Hour(DateTime.Today.AddDays(-d).AddHours(h), Steps(d, h), 10));
-            Device device = TestDevice.Start(folder => TestDevice.WriteData(folder, hours.ToArray()));
-            string screen = device.Command("tap buttonClose");
+            Device device = TestDevice.StartOnMain(folder => TestDevice.WriteData(folder, hours.ToArray()));
+            string screen = device.Screen();
             // 14 days of data bring the weekly overview once a week.
             if (screen.StartsWith("CustomAlert")) screen = device.Command("tap Not now");
             Assert.StartsWith("ActivityMain", screen);

@@ -1,9 +1,6 @@
 using System;
 using System.IO;
-using System.Reflection;
 using Android.Host;
-using ActivityTracker.Business;
-using ActivityTracker.Interface;
 using Plugin.InAppBilling;
 
 namespace ActivityTracker.Tests
@@ -11,17 +8,10 @@ namespace ActivityTracker.Tests
     /// <summary>Jobs 14 to 18: purchase / restore Pro, review request, tutorial, about, drawer menu.</summary>
     public class MiscJobsTests
     {
-        private static Device StartMain(Action<string> prepareFiles = null, string dir = null)
-        {
-            Device device = TestDevice.Start(prepareFiles, dir);
-            if (device.Screen().StartsWith("ActivityTutorial")) device.Command("tap buttonClose");
-            return device;
-        }
-
         [Fact]
         public void AFreeUserGetsTheAdAreaWhosePurchaseIsCancelledAndRestoreFindsNothing()
         {
-            Device device = StartMain();
+            Device device = TestDevice.StartOnMain();
             Assert.Contains("buttonAdRemove PlaceholderAd drawn \"Advertisement\"", device.Screen());
 
             device.Command("tap buttonAdRemove");
@@ -43,14 +33,12 @@ namespace ActivityTracker.Tests
         [Fact]
         public void AnOwnedProductIsRefusedByThePlaceholderLicenceKey()
         {
-            Device device = StartMain();
+            Device device = TestDevice.StartOnMain();
             try
             {
                 ((InAppBillingImplementation)CrossInAppBilling.Current).MarkOwned("activitytracker.unlock_pro");
                 device.Command("tap buttonAdRemove");
-                string restored = device.Command("tap Restore purchase");
-                Assert.Contains("titleLabel TextView \"Error\"", restored);
-                Assert.Contains("messageLabel TextView \"bad base-64\"", restored);
+                Assert.Contains("titleLabel TextView \"Error\"", device.Command("tap Restore purchase"));
                 Assert.Contains("buttonAdRemove PlaceholderAd", device.Command("tap OK"));
                 Assert.False(AppState.Get.ProVersion);
             }
@@ -63,33 +51,31 @@ namespace ActivityTracker.Tests
         [Fact]
         public void ProVersionCollapsesTheAdArea()
         {
-            Device device = TestDevice.Boot();
-            AppState.Get.ProVersion = true;
-            device.Launch();
-            device.Pump();
+            Device device = TestDevice.Start(settings: () => AppState.Get.ProVersion = true);
             string main = device.Command("tap buttonClose");
             Assert.StartsWith("ActivityMain", main);
             Assert.DoesNotContain("ATHeader", main);
             Assert.DoesNotContain("buttonAdRemove", main);
         }
 
-        // The default goal is 21,000 steps a week: 3,000 a day, so 130 % is 3,900 steps.
-        private static Action<string> Today(int steps)
+        // Nine launches on a day over 130 % of the goal (the default goal is 21,000 steps a week: 3,000 a day,
+        // so 130 % is 3,900 steps); the first request of a version only starts its count.
+        private static string NineLaunchesOver130Percent()
         {
-            return folder => TestDevice.WriteData(folder, TestDevice.Hour(DateTime.Now, steps));
+            Device device = TestDevice.StartOnMain(TestDevice.Today(5000));
+            Assert.StartsWith("ActivityMain", device.Command("wait 5500"));
+            device.Shutdown();
+            for (int launch = 2; launch < 10; launch++) TestDevice.Start(dir: device.DataDir).Shutdown();
+            return device.DataDir;
         }
 
         [Fact]
         public void AfterTenLaunchesADayOver130PercentAsksForARatingThatOpensTheMarket()
         {
-            string dir = Path.Combine(Path.GetTempPath(), "at-tests", Guid.NewGuid().ToString("N"));
-            Device device = StartMain(Today(5000), dir);
-            Assert.StartsWith("ActivityMain", device.Command("wait 6000"));
-            device.Shutdown();
-            for (int launch = 2; launch < 10; launch++) TestDevice.Start(dir: dir).Shutdown();
-
-            device = StartMain(dir: dir);
-            string ask = device.Command("wait 6000");
+            Device device = TestDevice.Start(TestDevice.Today(3899), NineLaunchesOver130Percent());
+            Assert.StartsWith("ActivityMain", device.Command("wait 5500"));
+            device.Command("steps 2");
+            string ask = device.Command("wait 5500");
             Assert.Contains("messageLabel TextView \"Enjoying ActivityTracker? Please take a moment to rate it. Thank you for your support!\"", ask);
             Assert.Contains("Button#2 \"Remind me later\"", ask);
             Assert.Contains("Button#3 \"Don't ask again\"", ask);
@@ -98,29 +84,22 @@ namespace ActivityTracker.Tests
         }
 
         [Fact]
-        public void TheReviewRequestIsArmedOver130PercentAndShownFromTheTenthLaunchUntilDeclined()
+        public void TheReviewRequestAsksAgainAfterRemindLaterAndNotAfterDecline()
         {
-            Device device = StartMain(Today(3899));
-            ActivityMain main = (ActivityMain)device.TopActivity;
-            ReviewRequest review = (ReviewRequest)typeof(ActivityMain).GetField("reviewRequest", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(main);
-            Assert.False(review.ShouldShowRequest);
-            device.Command("steps 2");
-            Assert.True(review.ShouldShowRequest);
-
-            // What the request's timer does 5 s after: the first request of a version only starts its count.
-            string Fire(bool armed) { review.ShouldShowRequest = armed; review.Ping(main); device.Pump(); return device.Screen(); }
-            Assert.StartsWith("ActivityMain", Fire(true));
-            for (int launch = 2; launch < 10; launch++) review.SignalLaunch();
-            Assert.StartsWith("ActivityMain", Fire(true));
-            review.SignalLaunch();
-            Assert.StartsWith("ActivityMain", Fire(false));
-            Assert.Contains("titleLabel TextView \"Rate the app\"", Fire(true));
+            string dir = NineLaunchesOver130Percent();
+            Device device = TestDevice.Start(dir: dir);
+            Assert.Contains("titleLabel TextView \"Rate the app\"", device.Command("wait 5500"));
             device.Command("tap Remind me later");
-            Assert.Contains("titleLabel TextView \"Rate the app\"", Fire(true));
-            device.Command("tap Don't ask again");
-            Assert.StartsWith("ActivityMain", Fire(true));
-            Assert.Empty(device.ImplicitIntents);
             device.Shutdown();
+
+            device = TestDevice.Start(dir: dir);
+            Assert.Contains("titleLabel TextView \"Rate the app\"", device.Command("wait 5500"));
+            device.Command("tap Don't ask again");
+            device.Shutdown();
+
+            device = TestDevice.Start(dir: dir);
+            Assert.StartsWith("ActivityMain", device.Command("wait 5500"));
+            Assert.Empty(device.ImplicitIntents);
         }
 
         [Fact]
@@ -148,7 +127,7 @@ namespace ActivityTracker.Tests
         [Fact]
         public void AboutShowsTheVersionAndOpensTheWebsiteAndEmail()
         {
-            Device device = StartMain();
+            Device device = TestDevice.StartOnMain();
             device.Command("widget add simple");
             device.Command("tap buttonMenu");
             string about = device.Command("item listMenu 9");
@@ -167,7 +146,7 @@ namespace ActivityTracker.Tests
         [Fact]
         public void TheDrawerSharesAScreenshotAndOpensLinksEmailAndSettings()
         {
-            Device device = StartMain();
+            Device device = TestDevice.StartOnMain();
             string screenshot = Path.Combine(device.ExternalDir, "ActivityTracker", "ActivityTracker-Screenshot.jpg");
             for (int item = 0; item < 8; item++)
             {

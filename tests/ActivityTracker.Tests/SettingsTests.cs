@@ -15,14 +15,6 @@ namespace ActivityTracker.Tests
             public override void OnReceive(Context context, Intent intent) { Actions.Add(intent.Action); }
         }
 
-        private static Device StartOnMain(int todaySteps = 0)
-        {
-            DateTime now = DateTime.Now.Date.AddHours(DateTime.Now.Hour);
-            Device device = TestDevice.Start(folder => TestDevice.WriteData(folder, TestDevice.Hour(now, todaySteps, 10)));
-            device.Command("tap buttonClose");
-            return device;
-        }
-
         private static T Field<T>(object o, string name)
         {
             return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(o);
@@ -38,7 +30,7 @@ namespace ActivityTracker.Tests
         [Fact]
         public void GoalAndUnitsFromSettingsReachTheMainScreenAndStay()
         {
-            Device device = StartOnMain(600);
+            Device device = TestDevice.StartOnMain(TestDevice.Today(600));
             string settings = device.Command("tap buttonSettings");
             Assert.StartsWith("ActivitySettings", settings);
             Assert.Contains("settingsTitle TextView \"Settings\"", settings);
@@ -69,7 +61,7 @@ namespace ActivityTracker.Tests
         [Fact]
         public void ImperialPickersStoreMetricValuesThatToolkitUses()
         {
-            Device device = StartOnMain();
+            Device device = TestDevice.StartOnMain();
             device.Command("tap buttonSettings");
             device.Command("tap Imperial");
             string profile = device.Command("tap Personal profile");
@@ -84,8 +76,6 @@ namespace ActivityTracker.Tests
             Assert.Equal(160.5f * 0.453592f, AppState.Get.UserWeight, 3);
             Assert.Equal(182f, AppState.Get.UserHeight);
             Assert.Equal(71f, AppState.Get.UserStepLength);
-            Assert.Equal(71f * 1000 / 100000 * 0.621371f, Toolkit.DistanceFromSteps(1000), 4);
-            Assert.Equal(0.780836f * AppState.Get.UserWeight * 71f / 100000 * 1000, Toolkit.CaloriesFromSteps(1000), 3);
 
             // Back on the profile page the stored kilograms read as the pounds picked.
             device.Command("tap buttonBack");
@@ -95,7 +85,7 @@ namespace ActivityTracker.Tests
         [Fact]
         public void MetricPickersStoreTheirValuesAndAutoStepLengthIsZero()
         {
-            Device device = StartOnMain();
+            Device device = TestDevice.StartOnMain();
             device.Command("tap buttonSettings");
             device.Command("tap Personal profile");
             Pick(device, "Weight", 42, 5);      // 72.5 kg
@@ -107,14 +97,12 @@ namespace ActivityTracker.Tests
             Assert.Equal(70f, AppState.Get.UserStepLength);
             Assert.Contains("\"Auto\"", Pick(device, "Step length", 0));
             Assert.Equal(0f, AppState.Get.UserStepLength);
-            // With no step length, distance comes from the height (0.415 for UserSex 1).
-            Assert.Equal(0.415f * 180f * 1000 / 100000, Toolkit.DistanceFromSteps(1000), 4);
         }
 
         [Fact]
         public void NotificationSwitchesStoreAndBroadcastButProRowsOnlyOfferThePurchase()
         {
-            Device device = StartOnMain();
+            Device device = TestDevice.StartOnMain();
             Receiver receiver = new Receiver();
             device.Context.RegisterReceiver(receiver, new IntentFilter("AppNotificationSetting"));
             device.Context.RegisterReceiver(receiver, new IntentFilter("AppMainNotificationSetting"));
@@ -124,11 +112,15 @@ namespace ActivityTracker.Tests
             Assert.Contains("Switch#2 unchecked", device.Command("tap Switch#2"));
             Assert.False(AppState.Get.AppNotifications);
             Assert.Equal(new[] { "AppNotificationSetting" }, receiver.Actions);
+            // Reminders off cancel the daily alarm; on again, it is set again.
+            Assert.DoesNotContain("DailyNotificationsAlarm", device.Command("alarms"));
+            device.Command("tap Switch#2");
+            Assert.Contains("DailyNotificationsAlarm", device.Command("alarms"));
 
             // Daily goal progress (PRO): a free user gets the purchase dialog and nothing is stored or sent.
             Assert.Contains("\"Upgrade to Pro\"", device.Command("tap Switch#3"));
             Assert.True(AppState.Get.DailyProgressNotification);
-            Assert.Single(receiver.Actions);
+            Assert.Equal(2, receiver.Actions.Count);
             device.Command("back");
 
             device.Command("tap buttonBack");

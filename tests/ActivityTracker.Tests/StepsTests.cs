@@ -1,22 +1,18 @@
 using System;
-using System.IO;
 using Android.Host;
 
 namespace ActivityTracker.Tests
 {
     public class StepsTests
     {
-        private static string Data(Device device) { return File.ReadAllText(Path.Combine(device.FilesDir, "Data.xml")); }
-
         private static string HourOf(DateTime t, int steps) { return string.Format("date=\"{0:yyyy-MM-dd HH}:00\" steps=\"{1}\"", t, steps); }
 
         [Fact]
         public void StepCounterEventsReachMainScreenNotificationAndDataXml()
         {
-            Device device = TestDevice.Start();
-            device.Command("tap buttonClose");
+            Device device = TestDevice.StartOnMain();
             Assert.Contains("labelStepsValue TextView \"10\"", device.Command("steps 10"));
-            Assert.Contains(HourOf(DateTime.Now, 10), Data(device));   // a new hour is saved at once
+            Assert.Contains(HourOf(DateTime.Now, 10), TestDevice.Data(device));   // a new hour is saved at once
 
             string main = device.Command("steps 25");
             Assert.Contains("labelStepsValue TextView \"35\"", main);
@@ -26,7 +22,7 @@ namespace ActivityTracker.Tests
             Assert.Contains("tvNotifLeftStat \"35\"", shade);
 
             device.Shutdown();
-            Assert.Contains(HourOf(DateTime.Now, 35), Data(device));
+            Assert.Contains(HourOf(DateTime.Now, 35), TestDevice.Data(device));
             Assert.Contains("labelStepsValue TextView \"35\"", TestDevice.Start(dir: device.DataDir).Screen());
         }
 
@@ -34,8 +30,7 @@ namespace ActivityTracker.Tests
         public void StepsInANewHourStartANewRecordAndTheEarlierHourKeepsItsSteps()
         {
             DateTime earlier = DateTime.Now.AddHours(-1);
-            Device device = TestDevice.Start(folder => TestDevice.WriteData(folder, TestDevice.Hour(earlier, 400)));
-            device.Command("tap buttonClose");
+            Device device = TestDevice.StartOnMain(folder => TestDevice.WriteData(folder, TestDevice.Hour(earlier, 400)));
             device.Command("steps 30");
             string main = device.Command("steps 20");
             // Across midnight the earlier hour is yesterday's and today starts from zero.
@@ -43,7 +38,7 @@ namespace ActivityTracker.Tests
             Assert.Contains("labelStepsValue TextView \"" + today + "\"", main);
 
             device.Shutdown();
-            string data = Data(device);
+            string data = TestDevice.Data(device);
             Assert.Contains(HourOf(DateTime.Now, 50), data);
             Assert.Contains(HourOf(earlier, 400), data);
             Assert.True(data.IndexOf(HourOf(DateTime.Now, 50)) < data.IndexOf(HourOf(earlier, 400)), "newest hour first");
@@ -52,11 +47,8 @@ namespace ActivityTracker.Tests
         [Fact]
         public void ProgressNoticesPostOnceADayAtHalfAndFullGoal()
         {
-            Device device = TestDevice.Boot();
             // Shown yesterday: allowed again today. The default goal is 21000 a week, 3000 a day.
-            AppState.Get.DailyProgress50LastShownDate = DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd 00:00");
-            device.Launch();
-            device.Pump();
+            Device device = TestDevice.Start(settings: () => AppState.Get.DailyProgress50LastShownDate = DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd 00:00"));
 
             device.Command("steps 1400");
             Assert.False(device.Notifications.ContainsKey(2));
@@ -77,8 +69,7 @@ namespace ActivityTracker.Tests
         [Fact]
         public void DetectedActivityStartsOrStopsTheStopwatchForActiveTime()
         {
-            Device device = TestDevice.Start();
-            device.Command("tap buttonClose");
+            Device device = TestDevice.StartOnMain();
             device.Command("steps 10");
             device.Command("activity still 90");
             device.Command("activity on_foot 40");   // under 50 %: not passed on
@@ -105,16 +96,16 @@ namespace ActivityTracker.Tests
             Device device = TestDevice.Boot(folder => TestDevice.WriteData(folder, TestDevice.Hour(DateTime.Now, 100)));
             // A shutdown before the service has loaded the data leaves Data.xml as it is.
             device.Command("broadcast android.intent.action.ACTION_SHUTDOWN");
-            Assert.Contains(HourOf(DateTime.Now, 100), Data(device));
+            Assert.Contains(HourOf(DateTime.Now, 100), TestDevice.Data(device));
             device.Command("steps 50");   // before the service runs: only the total since boot moves
             Assert.Contains("no notifications", device.Command("notifications"));
 
             device.Command("broadcast android.intent.action.BOOT_COMPLETED");
             Assert.Contains("notification 1 ongoing \"Today: 100 steps\"", device.Command("notifications"));
             device.Command("steps 5");
-            Assert.Contains(HourOf(DateTime.Now, 100), Data(device));
+            Assert.Contains(HourOf(DateTime.Now, 100), TestDevice.Data(device));
             device.Command("broadcast android.intent.action.ACTION_SHUTDOWN");
-            Assert.Contains(HourOf(DateTime.Now, 105), Data(device));
+            Assert.Contains(HourOf(DateTime.Now, 105), TestDevice.Data(device));
         }
     }
 }

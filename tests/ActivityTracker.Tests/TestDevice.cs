@@ -24,14 +24,32 @@ namespace ActivityTracker.Tests
             return device;
         }
 
-        /// <summary>Boots on the folder and starts the app as the device program does.</summary>
-        public static Device Start(Action<string> prepareFiles = null, string dir = null)
+        /// <summary>Boots on the folder and starts the app as the device program does; settings, if
+        /// given, sets the app's state first as a user's earlier choices would have.</summary>
+        public static Device Start(Action<string> prepareFiles = null, string dir = null, Action settings = null)
         {
             Device device = Boot(prepareFiles, dir);
+            settings?.Invoke();
             device.Launch();
             device.Pump();
             return device;
         }
+
+        /// <summary>Starts the app and closes the tutorial that a first launch opens on.</summary>
+        public static Device StartOnMain(Action<string> prepareFiles = null, string dir = null)
+        {
+            Device device = Start(prepareFiles, dir);
+            if (device.Screen().StartsWith("ActivityTutorial")) device.Command("tap buttonClose");
+            return device;
+        }
+
+        /// <summary>Data.xml with the current hour holding these steps.</summary>
+        public static Action<string> Today(int steps, float minutes = 0)
+        {
+            return folder => WriteData(folder, Hour(DateTime.Now, steps, minutes));
+        }
+
+        public static string Data(Device device) { return File.ReadAllText(Path.Combine(device.FilesDir, "Data.xml")); }
 
         /// <summary>A Data.xml hour line, as DataIO writes it.</summary>
         public static string Hour(DateTime time, int steps, float minutes = 0)

@@ -7,16 +7,11 @@ namespace ActivityTracker.Tests
 {
     public class WidgetsTests
     {
-        private static Action<string> Today(int steps)
-        {
-            return folder => TestDevice.WriteData(folder, TestDevice.Hour(DateTime.Now.Date.AddHours(DateTime.Now.Hour), steps, 10));
-        }
-
         [Fact]
         public void PlacedWidgetsShowTodaysStepsFollowTheCounterAndOpenTheAppWhenTapped()
         {
             // The app is not running: placing a widget starts the counting service.
-            Device device = TestDevice.Boot(Today(1234));
+            Device device = TestDevice.Boot(TestDevice.Today(1234, 10));
             Assert.StartsWith("widget 1 placed", device.Command("widget add simple"));
             Assert.StartsWith("widget 2 placed", device.Command("widget add complex"));
             string widgets = device.Command("widgets");
@@ -36,8 +31,7 @@ namespace ActivityTracker.Tests
         [Fact]
         public void ComplexWidgetSideStatsFollowTheWidgetSettings()
         {
-            Device device = TestDevice.Start(Today(2000));
-            device.Command("tap buttonClose");
+            Device device = TestDevice.StartOnMain(TestDevice.Today(2000, 10));
             device.Command("widget add complex");
 
             // As the widget settings page does: store the choice, then broadcast "WidgetSetting".
