@@ -7,21 +7,6 @@ namespace ActivityTracker.Tests
 {
     public class AlarmsTests
     {
-        /// <summary>The app reads the first day of the week from the current culture: this one starts the week on the given day.</summary>
-        private sealed class WeekStarts : IDisposable
-        {
-            private readonly CultureInfo saved = CultureInfo.CurrentCulture;
-
-            public WeekStarts(DayOfWeek day)
-            {
-                CultureInfo culture = (CultureInfo)saved.Clone();
-                culture.DateTimeFormat.FirstDayOfWeek = day;
-                CultureInfo.CurrentCulture = culture;
-            }
-
-            public void Dispose() { CultureInfo.CurrentCulture = saved; }
-        }
-
         /// <summary>Data.xml hours: the current hour of each of the last n days (today included), with these steps.</summary>
         private static Action<string> Days(int n, int steps)
         {
@@ -39,8 +24,8 @@ namespace ActivityTracker.Tests
         [Fact]
         public void AlarmsGoOffAsDailyReminderWeeklyNoticeAndWeeklyOverviewThatOpensTheWeeks()
         {
-            // The week started yesterday, so last week's overview is due whatever the time of day.
-            using (new WeekStarts(DateTime.Today.AddDays(-1).DayOfWeek))
+            // The week starts on Sunday: last week's overview is due, but on a Sunday before 10:00.
+            using (new TestDevice.Culture("en-US"))
             {
                 Device device = TestDevice.Start(Days(20, 1000));
                 string overview = device.Command("tap buttonClose");
@@ -70,7 +55,8 @@ namespace ActivityTracker.Tests
         [Fact]
         public void AlarmsAreSetForEightPmMidnightAndTheFirstWeekdayAtTenAndStaySet()
         {
-            using (new WeekStarts(DateTime.Today.DayOfWeek))
+            // The week starts on Monday.
+            using (new TestDevice.Culture("en-GB"))
             {
                 Device device = TestDevice.StartOnMain();
 
@@ -80,8 +66,9 @@ namespace ActivityTracker.Tests
                 Assert.InRange(daily.time, eightPm.AddSeconds(-1), eightPm);
                 Assert.Equal(TimeSpan.FromHours(1), daily.interval);
 
-                // Today is the first day of the week: 10:00 today, or a week on once 10:00 has passed.
-                DateTime tenAm = DateTime.Today.AddDays(DateTime.Now.Hour >= 10 ? 7 : 0).AddHours(10);
+                // The next Monday 10:00: today's until 10:00 has passed, else a week on.
+                DateTime tenAm = DateTime.Today.AddHours(10);
+                while (tenAm.DayOfWeek != DayOfWeek.Monday || tenAm <= DateTime.Now) tenAm = tenAm.AddDays(1);
                 var weekly = Alarm(device, "WeeklyNotificationAlarm");
                 Assert.InRange(weekly.time, tenAm.AddSeconds(-1), tenAm);
                 Assert.Equal(TimeSpan.FromHours(1), weekly.interval);
@@ -97,7 +84,8 @@ namespace ActivityTracker.Tests
         [Fact]
         public void WeeklyOverviewNeedsFourteenDaysAndShowsOnceAWeek()
         {
-            using (new WeekStarts(DateTime.Today.AddDays(-1).DayOfWeek))
+            // As above: the week starts on Sunday.
+            using (new TestDevice.Culture("en-US"))
             {
                 Device device = TestDevice.Start(Days(13, 1000));
                 Assert.StartsWith("ActivityMain", device.Command("tap buttonClose"));
