@@ -16,12 +16,7 @@ namespace ActivityTracker.Tests
         }
 
         /// <summary>Pumps the device until the screen shows the text (each year's batch ends 5 s after its last answer).</summary>
-        private static string WaitFor(Device device, string text)
-        {
-            string screen = device.Screen();
-            for (int i = 0; i < 80 && !screen.Contains(text); i++) screen = device.Command("wait 500");
-            return screen;
-        }
+        private static string WaitFor(Device device, string text) { return TestDevice.WaitFor(device, screen => screen.Contains(text)); }
 
         [Fact]
         public void ImportFromSettingsReplacesTheHoursWithTheStoresHourlySums()

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Android.Host;
 using Plugin.InAppBilling;
 
@@ -63,11 +64,15 @@ namespace ActivityTracker.Tests
         private static string NineLaunchesOver130Percent()
         {
             Device device = TestDevice.StartOnMain(TestDevice.Today(5000));
-            Assert.StartsWith("ActivityMain", device.Command("wait 5500"));
+            string prefs = Path.Combine(device.DataDir, "shared_prefs");
+            Assert.StartsWith("ActivityMain", TestDevice.WaitFor(device, _ => string.Concat(Directory.GetFiles(prefs).Select(File.ReadAllText)).Contains("ReviewRequest.AppVersion")));
             device.Shutdown();
             for (int launch = 2; launch < 10; launch++) TestDevice.Start(dir: device.DataDir).Shutdown();
             return device.DataDir;
         }
+
+        // The request comes 5 s after the main screen's refresh, later on a busy machine.
+        private static string WaitForReview(Device device) { return TestDevice.WaitFor(device, screen => screen.Contains("titleLabel TextView \"Rate the app\"")); }
 
         [Fact]
         public void AfterTenLaunchesADayOver130PercentAsksForARatingThatOpensTheMarket()
@@ -75,7 +80,7 @@ namespace ActivityTracker.Tests
             Device device = TestDevice.Start(TestDevice.Today(3899), NineLaunchesOver130Percent());
             Assert.StartsWith("ActivityMain", device.Command("wait 5500"));
             device.Command("steps 2");
-            string ask = device.Command("wait 5500");
+            string ask = WaitForReview(device);
             Assert.Contains("messageLabel TextView \"Enjoying ActivityTracker? Please take a moment to rate it. Thank you for your support!\"", ask);
             Assert.Contains("Button#2 \"Remind me later\"", ask);
             Assert.Contains("Button#3 \"Don't ask again\"", ask);
@@ -88,12 +93,12 @@ namespace ActivityTracker.Tests
         {
             string dir = NineLaunchesOver130Percent();
             Device device = TestDevice.Start(dir: dir);
-            Assert.Contains("titleLabel TextView \"Rate the app\"", device.Command("wait 5500"));
+            Assert.Contains("titleLabel TextView \"Rate the app\"", WaitForReview(device));
             device.Command("tap Remind me later");
             device.Shutdown();
 
             device = TestDevice.Start(dir: dir);
-            Assert.Contains("titleLabel TextView \"Rate the app\"", device.Command("wait 5500"));
+            Assert.Contains("titleLabel TextView \"Rate the app\"", WaitForReview(device));
             device.Command("tap Don't ask again");
             device.Shutdown();
 

@@ -49,6 +49,14 @@ namespace ActivityTracker.Tests
             return folder => WriteData(folder, Hour(DateTime.Now, steps, minutes));
         }
 
+        /// <summary>Pumps the device half a second at a time, for up to 40 s, until seen holds of its screen.</summary>
+        public static string WaitFor(Device device, Func<string, bool> seen)
+        {
+            string screen = device.Screen();
+            for (int i = 0; i < 80 && !seen(screen); i++) screen = device.Command("wait 500");
+            return screen;
+        }
+
         public static string Data(Device device) { return File.ReadAllText(Path.Combine(device.FilesDir, "Data.xml")); }
 
         /// <summary>A Data.xml hour line, as DataIO writes it.</summary>
