@@ -15,9 +15,6 @@ namespace ActivityTracker.Tests
             return string.Format(CultureInfo.InvariantCulture, "{0:yyyy-MM-dd HH:mm} {1} {2}", time, steps, minutes);
         }
 
-        /// <summary>Pumps the device until the screen shows the text (each year's batch ends 5 s after its last answer).</summary>
-        private static string WaitFor(Device device, string text) { return TestDevice.WaitFor(device, screen => screen.Contains(text)); }
-
         [Fact]
         public void ImportFromSettingsReplacesTheHoursWithTheStoresHourlySums()
         {
@@ -39,9 +36,9 @@ namespace ActivityTracker.Tests
             device.Command("tap Import from Google Fit");
             Assert.StartsWith("AlertDialog \"Please wait\"", device.Command("tap Continue"));
 
-            string alert = WaitFor(device, "\"Import complete\"");
+            // Each year's batch ends 5 s after its last answer.
+            string alert = TestDevice.WaitFor(device, screen => screen.Contains("titleLabel TextView \"Import complete\""));
             Assert.StartsWith("CustomAlert", alert);
-            Assert.Contains("titleLabel TextView \"Import complete\"", alert);
             device.Command("tap OK");
             // With more than 14 days of data, the main screen opens on last week's overview.
             Assert.Contains("\"Last week's overview\"", device.Command("back"));
@@ -74,8 +71,7 @@ namespace ActivityTracker.Tests
             device.Command("tap pageButton");
             device.Command("tap Continue");
 
-            string alert = WaitFor(device, "\"Import successful\"");
-            Assert.Contains("titleLabel TextView \"Import successful\"", alert);
+            Assert.Contains("titleLabel TextView \"Import successful\"", TestDevice.WaitFor(device, screen => screen.Contains("\"Import successful\"")));
             Assert.Contains("pageButton Button \"Continue\"", device.Command("tap OK"));
             string data = TestDevice.Data(device);
             Assert.DoesNotContain("steps=\"777\"", data);

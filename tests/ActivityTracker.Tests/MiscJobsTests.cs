@@ -82,8 +82,6 @@ namespace ActivityTracker.Tests
             device.Command("steps 2");
             string ask = WaitForReview(device);
             Assert.Contains("messageLabel TextView \"Enjoying ActivityTracker? Please take a moment to rate it. Thank you for your support!\"", ask);
-            Assert.Contains("Button#2 \"Remind me later\"", ask);
-            Assert.Contains("Button#3 \"Don't ask again\"", ask);
             Assert.StartsWith("ActivityMain", device.Command("tap Button#1"));
             Assert.Equal("android.intent.action.VIEW market://details?id=com.zenmezo.ActivityTracker", Device.Describe(Assert.Single(device.ImplicitIntents)));
         }

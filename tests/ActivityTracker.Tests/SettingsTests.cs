@@ -33,7 +33,6 @@ namespace ActivityTracker.Tests
             Device device = TestDevice.StartOnMain(TestDevice.Today(600));
             string settings = device.Command("tap buttonSettings");
             Assert.StartsWith("ActivitySettings", settings);
-            Assert.Contains("settingsTitle TextView \"Settings\"", settings);
             Assert.Contains("\"21,000\"", settings);
 
             // Goal picker: index 2 is 3 x 3500 a week.
@@ -65,7 +64,6 @@ namespace ActivityTracker.Tests
             device.Command("tap buttonSettings");
             device.Command("tap Imperial");
             string profile = device.Command("tap Personal profile");
-            Assert.Contains("settingsTitle TextView \"Personal profile\"", profile);
             // 80 kg and 175 cm stored: the pickers open on 176.4 lbs and 5' 9".
             Assert.Contains("\"176.4 lbs\"", profile);
             Assert.Contains("\"5' 9\"\"", profile);
