@@ -1,7 +1,7 @@
 using System;
 using System.IO;
-using System.Linq;
 using Android.Host;
+using Android.Preferences;
 using Plugin.InAppBilling;
 
 namespace ActivityTracker.Tests
@@ -64,8 +64,8 @@ namespace ActivityTracker.Tests
         private static string NineLaunchesOver130Percent()
         {
             Device device = TestDevice.StartOnMain(TestDevice.Today(5000));
-            string prefs = Path.Combine(device.DataDir, "shared_prefs");
-            Assert.StartsWith("ActivityMain", TestDevice.WaitFor(device, _ => string.Concat(Directory.GetFiles(prefs).Select(File.ReadAllText)).Contains("ReviewRequest.AppVersion")));
+            // The first request check of a version stores the version.
+            Assert.StartsWith("ActivityMain", TestDevice.WaitFor(device, _ => PreferenceManager.GetDefaultSharedPreferences(device.Context).GetString("ReviewRequest.AppVersion", "") != ""));
             device.Shutdown();
             for (int launch = 2; launch < 10; launch++) TestDevice.Start(dir: device.DataDir).Shutdown();
             return device.DataDir;
