@@ -24,7 +24,7 @@ namespace ActivityTracker.Tests
         [Fact]
         public void AlarmsGoOffAsDailyReminderWeeklyNoticeAndWeeklyOverviewThatOpensTheWeeks()
         {
-            // The week starts on Sunday: last week's overview is due, but on a Sunday before 10:00.
+            // The week starts on Sunday: last week's overview is due from its 10:00 (a run is moved off Sunday morning).
             using (new TestDevice.Culture("en-US"))
             {
                 Device device = TestDevice.Start(Days(20, 1000));

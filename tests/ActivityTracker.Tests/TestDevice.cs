@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using Android.Host;
 using ActivityTracker;
 
@@ -12,6 +13,20 @@ namespace ActivityTracker.Tests
     /// <summary>A device booted on a new data folder, with the app's AppState started afresh.</summary>
     public static class TestDevice
     {
+        /// <summary>Last week's overview is due from 10:00 of the week's first day, so no culture shows it
+        /// on a Sunday before 10:00: a run that starts then, or within the hour before, sees its local
+        /// time zone moved 12 hours on (to 12 hours back where no zone is that far ahead).</summary>
+        [ModuleInitializer]
+        internal static void LeaveSundayMorning()
+        {
+            DateTime soon = DateTime.Now.AddHours(1);
+            if (soon.DayOfWeek != DayOfWeek.Sunday || soon.Hour >= 11) return;
+            int hours = (int)Math.Round(TimeZoneInfo.Local.GetUtcOffset(DateTime.UtcNow).TotalHours) + 12;
+            if (hours > 14) hours -= 24;
+            Environment.SetEnvironmentVariable("TZ", "Etc/GMT" + (hours > 0 ? "-" : "+") + Math.Abs(hours));
+            TimeZoneInfo.ClearCachedData();
+        }
+
         public static Device Boot(Action<string> prepareFiles = null, string dir = null)
         {
             dir ??= Path.Combine(Path.GetTempPath(), "at-tests", Guid.NewGuid().ToString("N"));
