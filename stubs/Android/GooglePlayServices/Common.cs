@@ -45,6 +45,7 @@ namespace Android.Gms.Common.Apis
         void OnResult(Java.Lang.Object result);
     }
 
+    /// <summary>A request's answer; the callback runs later on the main thread, as Play services deliver it.</summary>
     public class PendingResult : Java.Lang.Object
     {
         private readonly object sync = new object();
@@ -62,7 +63,7 @@ namespace Android.Gms.Common.Apis
                 callback = resultCallback;
                 callNow = ready;
             }
-            if (callNow) resultCallback.OnResult(result);
+            if (callNow) Android.Host.Device.Current.Post(() => resultCallback.OnResult(result));
         }
 
         internal void SetResult(Java.Lang.Object value)
@@ -75,7 +76,7 @@ namespace Android.Gms.Common.Apis
                 ready = true;
                 target = callback;
             }
-            if (target != null) target.OnResult(value);
+            if (target != null) Android.Host.Device.Current.Post(() => target.OnResult(value));
         }
     }
 

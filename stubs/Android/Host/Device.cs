@@ -144,6 +144,17 @@ namespace Android.Host
 
         partial void AfterPump();
 
+        /// <summary>Lets the main thread run while the time passes, as a phone's looper does.</summary>
+        private void Wait(int ms)
+        {
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            while (watch.ElapsedMilliseconds < ms)
+            {
+                Pump();
+                System.Threading.Thread.Sleep((int)Math.Clamp(ms - watch.ElapsedMilliseconds, 0, 10));
+            }
+        }
+
         /// <summary>
         /// Runs one device command (README.md describes them): screen, tap, longpress, swipe, item, set, back, steps,
         /// activity, broadcast, alarms, fire, notifications, widget, widgets, intents, wait.
@@ -156,7 +167,7 @@ namespace Android.Host
             switch (a[0])
             {
                 case "screen": result = ""; break;
-                case "wait": System.Threading.Thread.Sleep(int.Parse(a[1])); result = ""; break;
+                case "wait": Wait(int.Parse(a[1])); result = ""; break;
                 default: result = CommandApp(a) ?? CommandViews(a) ?? "unknown command: " + a[0]; break;
             }
             Pump();
