@@ -226,6 +226,7 @@ namespace ActivityTracker.Engine
             data.WriteDataToFile(AppState.Get.XMLLock, false);
 
             this.UnregisterListeners();
+            this.UnregisterReceiver(this.broadcastCenter);
             this.isRunning = false;
             this.SendBroadcast(new Intent("com.xamarin.MotionService"));
             base.OnDestroy();
@@ -433,10 +434,13 @@ namespace ActivityTracker.Engine
             //// Barometer
             if (barometerSensor != null)
             {
+                AppState.Get.IsBarometerAvailable = true;
+                this.sensorManager.RegisterListener(this, barometerSensor, SensorDelay.Normal);
                 Toolkit.Log("Sensor listener registered of type: " + SensorType.Pressure.ToString());
             }
             else
             {
+                AppState.Get.IsBarometerAvailable = false;
                 Toolkit.Log("Barometer sensor not found!");
             }
         }

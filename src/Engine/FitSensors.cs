@@ -105,6 +105,7 @@ namespace ActivityTracker.Engine
 				catch (IntentSender.SendIntentException e)
 				{
 					Toolkit.Log("Exception while starting resolution activity" + e);
+					authInProgress = false;
 				}
 			}
 		}

@@ -68,7 +68,7 @@ namespace ActivityTracker.Engine
 
 			TimeSpan diffDate = DateTime.Now - googleFitLaunchDate;
 			// Whole years since launch. A span of 5 years 5 months lands in year 6 of the
-			// calendar, so yearDif is 5.
+			// calendar, so yearDif is 5; ReadSteps adds a batch for the 5 months left.
 			yearDif = (new DateTime(1, 1, 1) + diffDate).Year - 1;
 			yearDataBatch = 0;
 			if (savedInstanceState != null && savedInstanceState.ContainsKey ("authInProgress")) {
@@ -81,6 +81,8 @@ namespace ActivityTracker.Engine
 		}
 
 		protected override void OnDestroy () {
+			timer?.Stop ();
+			googleApiClient.Disconnect ();
 			base.OnDestroy ();
 		}
 
@@ -224,6 +226,9 @@ namespace ActivityTracker.Engine
 			if ((startTimeMillis - googleFitLaunchMillis) < 7889220000L) {
 				//Less than 3 months of history, so we start at the beginning
 				startTimeMillis = googleFitLaunchMillis;
+			} else if (yearDataBatch + 1 == yearDif) {
+				// A longer remainder after the last whole year gets a batch of its own.
+				yearDif++;
 			}
 
 			// Computed in int before widening, so this stays in range only up to 24 days. 14 days
@@ -235,8 +240,7 @@ namespace ActivityTracker.Engine
 			// A full year is 365 / 14 ≈ 26.07 windows, so this batch issues 27 calls.
 			int batchApiCalls = (int)Math.Ceiling ((double)((double)(currentTimeMillis-startTimeMillis) / (double)dataRequestInterval));
 			if (yearDataBatch == 0) {
-				// Set only on the first batch and covers the whole span back to launch, because
-				// line 325 compares responses from all year batches against it.
+				// Set only on the first batch and covers the whole span back to launch, for the log.
 				totalApiCalls = (int)Math.Ceiling ((double)((double)(currentTimeMillis-googleFitLaunchMillis) / (double)dataRequestInterval));
 			}
 
@@ -359,7 +363,10 @@ namespace ActivityTracker.Engine
 							}
 						}
 						//Get results till there is no more left to request OR till there was no data for some ammount of time requested
-						if (responseList.Count == totalApiCalls) {
+						// apiCallsCount counts the calls of every batch so far, so on the last
+						// batch this finalizes once each of them has answered, unless the empty
+						// window above already has.
+						else if (responseList.Count == apiCallsCount && yearDataBatch + 1 >= yearDif) {
 							timer.Stop ();
 							allDataReceived = true;
 							FinalizeImport (true);
@@ -369,9 +376,13 @@ namespace ActivityTracker.Engine
 		}
 
 		void TimerEventHandler(object source, ElapsedEventArgs e) {
-			timer.Stop ();
-			timer.Enabled = false;
-			FinalizeImport (true);
+			// The timer runs on a pool thread, so it takes the same padlock as OnResult.
+			lock(padlock)
+			{
+				timer.Stop ();
+				timer.Enabled = false;
+				FinalizeImport (true);
+			}
 		}
 
 		void ExtractStepValue(Bucket bucket, ref long startTime, ref int steps, ref long activeTimeMillis) {

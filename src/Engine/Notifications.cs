@@ -414,8 +414,10 @@ namespace ActivityTracker.Engine
             // Resolves the attribute in the style it points to, so the actual colour comes back.
             // Returns -1, which is white, if it can't be found.
             Android.Content.Res.TypedArray arr = context.ObtainStyledAttributes(typedValue.Data, new int[] { colorAttr });
+            int color = (int)arr.GetColor(0, -1);
+            arr.Recycle();
 
-            return (int)arr.GetColor(0, -1);
+            return color;
         }
 
         private PendingIntent CreateActivityMainIntent()
@@ -446,10 +448,9 @@ namespace ActivityTracker.Engine
             var ci = System.Threading.Thread.CurrentThread.CurrentCulture;
             DayOfWeek fdow = ci.DateTimeFormat.FirstDayOfWeek;
             // Finds the first day of the current week under the current culture, at 10:00. The
-            // overview shows once after that time, provided it has not been shown since. If today
-            // is before the culture's first weekday, the difference is negative and lands on a
-            // date in the following week.
-            DateTime lastWeekDay = DateTime.Today.AddDays(-((int)DateTime.Today.DayOfWeek - (int)fdow)).AddHours(10);
+            // overview shows once after that time, provided it has not been shown since. A weekday
+            // before the culture's first wraps round, so Sunday in a Monday-first week goes back 6.
+            DateTime lastWeekDay = DateTime.Today.AddDays(-(((int)DateTime.Today.DayOfWeek - (int)fdow + 7) % 7)).AddHours(10);
 
             Toolkit.Log($"firstDayOfWeek: {fdow}");
 

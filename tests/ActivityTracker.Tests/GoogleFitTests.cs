@@ -59,6 +59,25 @@ namespace ActivityTracker.Tests
         }
 
         [Fact]
+        public void ImportOfTheWholeHistoryReadsBackToLaunchAndEndsOnce()
+        {
+            // A record every 7 days since Google Fit's launch, so every year's batch has data, down to
+            // the months left over after the whole years.
+            DateTime[] weekly = Enumerable.Range(0, 700).Select(w => new DateTime(2014, 10, 1, 12, 0, 0).AddDays(7 * w)).TakeWhile(d => d < DateTime.Today).ToArray();
+            Device device = TestDevice.StartOnMain();
+            File.WriteAllLines(Path.Combine(device.DataDir, FitnessHistory.StoreFile), weekly.Select(h => Record(h, 100, 1)));
+            device.Command("tap buttonSettings");
+            device.Command("tap Import from Google Fit");
+            device.Command("tap Continue");
+
+            // Each year's batch but the last ends 5 s after its last answer.
+            device.Command("wait 50000");
+            Assert.StartsWith("CustomAlert", TestDevice.WaitFor(device, screen => screen.Contains("titleLabel TextView \"Import complete\"")));
+            Assert.Equal(weekly.Length, TestDevice.Data(device).Split('\n').Count(l => l.Contains("steps=\"100\"")));
+            Assert.StartsWith("ActivitySettings", device.Command("tap OK"));
+        }
+
+        [Fact]
         public void ImportFromTheTutorialReplacesTheHoursAndTheMainScreenShowsThem()
         {
             DateTime hour = DateTime.Now.Date.AddHours(DateTime.Now.Hour);

@@ -29,6 +29,7 @@ namespace Android.Content.Res
     {
         // No theme attributes are defined: each one reads as its default.
         public int GetColor(int index, int defValue) { return defValue; }
+        public void Recycle() { }
     }
 
     public class ColorStateList : Java.Lang.Object
