@@ -157,10 +157,10 @@ namespace ActivityTracker
                 if (stepsPrev > 0)
                     currentAngle = (int)(360 * arcLength);
 
-                // A 0.065 offset is subtracted from the ratio, then the result is clamped to
-                // 0..0.87. For example, a factor of 0.5 gives 0.435, so the end angle is (int)(360
-                // * 0.435) = 156 degrees.
-                arcLength = factor - 65f / 1000;
+                // The ratio is scaled to the track, then the result is clamped to 0..0.87. For
+                // example, a factor of 0.5 gives 0.435, so the end angle is (int)(360 * 0.435) =
+                // 156 degrees, and the goal fills the whole track.
+                arcLength = factor * maxArcLength;
 
                 if (arcLength > maxArcLength)
                 {

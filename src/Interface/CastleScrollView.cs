@@ -77,7 +77,7 @@ namespace ActivityTracker.Interface
 
 		/// <summary>
 		/// Sends touches to the normal touch handling. If it throws, the error is logged and the
-		/// event is reported as not handled.
+		/// event is reported as handled, so the view does not run the same handling again.
 		/// </summary>
 		public bool OnTouch(View v, MotionEvent e)
 		{
@@ -90,7 +90,7 @@ namespace ActivityTracker.Interface
 				Toolkit.Log(string.Format("Exception raised on CustomCastles where VelocityTracker.Clear() is called on a disposed object. Exception message: {0}", ex));
 
 			}
-			return false;
+			return true;
 		}
 	}
 }

@@ -174,8 +174,8 @@ namespace ActivityTracker.Interface
             float castleMargin = (screenSize.WidthPixels - castleWidth) / 23;
             // The tapped X is divided by the spacing between bars to get an hour index. For
             // example, with a width of 1080 and castleWidth 40, the spacing is about 45.2, so a
-            // tap at x=500 selects hour 11.
-            int correctedX = (int)(lastTappedPosition.X / castleMargin);
+            // tap at x=500 selects hour 11. A tap past the last bar selects the last hour.
+            int correctedX = Math.Min((int)(lastTappedPosition.X / castleMargin), castleDataStepsValues.Count - 1);
             Paint circlePaint = new Paint();
             circlePaint.SetStyle(Paint.Style.Fill);
             circlePaint.StrokeWidth = 2 * screenSize.ScaledDensity;
@@ -339,8 +339,8 @@ namespace ActivityTracker.Interface
 
             // Calculate the correct hour marker position
             float castleMargin = (screenSize.WidthPixels - castleWidth) / 23;
-            // A tap past the right edge can produce index 24 or more, which is not guarded here.
-            int correctedX = (int)(lastTappedPosition.X / castleMargin);
+            // A tap past the last bar selects the last hour.
+            int correctedX = Math.Min((int)(lastTappedPosition.X / castleMargin), castleDataStepsValues.Count - 1);
             if (correctedX != selectedCastleId)
             {
                 // While dragging, hours with no steps are skipped and the previous selection is

@@ -345,9 +345,9 @@ namespace ActivityTracker.Interface
             shader.SetLocalMatrix(gradient_matrix);
 
 
-            // The ratio is shifted back by half the gap (0.065), so 50% progress fills 0.435 of
-            // the circle. The result is clamped to 0 to 0.87.
-            float arcLenght = ratio - ((1f - maxArcLength) / 2f);
+            // The ratio is scaled to the ring's track, so 50% progress fills 0.435 of the circle
+            // and the goal fills the whole track. The result is clamped to 0 to 0.87.
+            float arcLenght = ratio * maxArcLength;
             if (arcLenght > maxArcLength)
             {
                 arcLenght = maxArcLength;
