@@ -112,8 +112,10 @@ namespace ActivityTracker
                 this.dailyTarget = targetDailySteps;
 
                 CalculateAnimationValues();
-                // A fresh set and list are built on every update. Initialize must have run first,
-                // because wheelAnimators is created there.
+                // A fresh set and list are built on every update, after the running set is
+                // cancelled. Initialize must have run first, because animatorSet and
+                // wheelAnimators are created there.
+                animatorSet.Cancel();
                 animatorSet = new AnimatorSet();
                 wheelAnimators.Value = new List<Animator>();
                 this.wheelAnimators.Value.Add(AnimateWheel());

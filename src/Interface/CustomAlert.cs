@@ -103,6 +103,9 @@ namespace ActivityTracker.Interface
 
 			Window.Attributes = layoutParams;
 
+			// Showing the dialog again rebuilds its views, so the earlier container goes first.
+			if (container != null)
+				mainLayout.RemoveView(container);
 			container = new RelativeLayout(Context);
 			container.LayoutParameters = new RelativeLayout.LayoutParams((int)viewWidth, RelativeLayout.LayoutParams.WrapContent);
 			// The white outer layer shows around the dark inner layer as a 3-unit border.

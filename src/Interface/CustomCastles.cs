@@ -285,6 +285,7 @@ namespace ActivityTracker.Interface
             float renderedCastlesCount = renderedCastles < castleDataValues.Count ? Math.Min(renderedCastles, castleDataValuesOrig.Count) : castleDataValuesOrig.Count;
 
             // Only the last renderedCastles entries are scanned, the same range OnDraw draws.
+            maxDataValue = 0;
             for (int i = startingIndex; i < startingIndex + renderedCastlesCount; i++)
             {
                 if (castleDataValuesOrig[i] > maxDataValue)

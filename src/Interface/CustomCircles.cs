@@ -119,6 +119,9 @@ namespace ActivityTracker.Interface
                 // TextViews.
                 if (!updateRequested || firstRun) GenerateLabels();
 
+                // A set still running from an earlier update is cancelled so its animators stop
+                // writing the old levels into the new paths.
+                if (animatorSet != null) animatorSet.Cancel();
                 animatorSet = new Android.Animation.AnimatorSet();
                 circlesAnimators = new Toolkit.HiddenReference<List<Animator>>();
                 circlesAnimators.Value = new List<Animator>();

@@ -150,8 +150,8 @@ namespace ActivityTracker.Interface
             // Generate the hours labels on our initial load
             if (initialLoad)
             {
-                // The labels are added to the container only on the first draw after Initialize,
-                // because each call adds three new views.
+                // The labels are built on the first draw after Initialize, replacing those of an
+                // earlier Initialize.
                 GenerateLabels();
                 // Steps get the upper two thirds and active time the lower third of the height
                 // left after removing padding twice. These values are computed only on the first
@@ -587,7 +587,8 @@ namespace ActivityTracker.Interface
                 labelEighteen.Text = "6 PM";
             }
 
-            // Add views to the container
+            // Add views to the container, in place of the labels built before
+            hoursLabelsContainer.RemoveAllViews();
             hoursLabelsContainer.AddView(labelSix);
             hoursLabelsContainer.AddView(labelTwelve);
             hoursLabelsContainer.AddView(labelEighteen);

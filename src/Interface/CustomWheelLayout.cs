@@ -206,7 +206,7 @@ namespace ActivityTracker.Interface
 			{
 				// Время
 				layoutParameters = new LayoutParams ((int)iconSide, (int)iconSide);
-				layoutParameters.LeftMargin = (int)(centerX - (iconSide + labelWidth + sideMargin) / 2 + (iconDistanceWidth + labelShift - iconSide) / 2);
+				layoutParameters.LeftMargin = (int)(centerX - (iconDistanceWidth + labelShift + labelWidth + sideMargin) / 2 + (iconDistanceWidth + labelShift - iconSide) / 2);
 				layoutParameters.TopMargin = (int)(iconDistanceWidth + iconTopMargin * ratio);
 				iconTime.LayoutParameters = layoutParameters;
 				layoutParameters = new LayoutParams ((int)labelWidth, (int)labelHeightV);
@@ -347,8 +347,10 @@ namespace ActivityTracker.Interface
 			animators.Value.Add (AnimateTextView (prevCaloriesCount, newCaloriesCount, labelCaloriesVal));
 			animators.Value.Add (AnimateTextView (prevDistanceCount, newDistanceCount, labelDistanceVal));
 			animators.Value.Add (AnimateTextView (prevActiveTimeCount, newActiveTimeCount, labelTimeVal));
-			// A fresh set is built on every call. A set still running from an earlier call is not
-			// stopped here.
+			// A fresh set is built on every call. A set still running from an earlier call is
+			// cancelled first, so it stops writing the labels.
+			if (animatorSet != null)
+				animatorSet.Cancel ();
 			animatorSet = new AnimatorSet ();
 			animatorSet.PlayTogether (animators.Value);
 			animatorSet.Start ();

@@ -321,7 +321,7 @@ namespace ActivityTracker.Interface
             // The daily target is the weekly goal divided by 7. If the weekly target is 0, ratio
             // becomes infinity or NaN.
             float stepsTarget = (AppState.Get.TargetWeeklySteps / 7);
-            string stepsTodayStr = AppState.Get.TodayStepsCount.ToString();
+            string stepsTodayStr = Toolkit.FormatNumberByRegion(context, AppState.Get.TodayStepsCount, 0);
 
             float ratio = (AppState.Get.TodayStepsCount / stepsTarget);
 
@@ -413,7 +413,7 @@ namespace ActivityTracker.Interface
             canvas.DrawArc(sizeStrokeWidth / 2, sizeStrokeWidth / 2, bitmapWidth - (sizeStrokeWidth / 2), bitmapHeight - (sizeStrokeWidth / 2), -245, sweep, false, paint);
 
             //Draw Number and Steps Subtitle
-            canvas.DrawText(Toolkit.FormatNumberByRegion(context,AppState.Get.TodayStepsCount,0).ToString(), xLabel, yLabel, paintSteps);
+            canvas.DrawText(stepsTodayStr, xLabel, yLabel, paintSteps);
 
             canvas.DrawText(stepsTitle, xLabelSub, yLabelSub, paintStepsTitle);
 
