@@ -156,15 +156,15 @@ namespace ActivityTracker.Interface
       summary.SetTextColor(Color.DarkGray);
       summary.Typeface = font;
 
-      // An empty summary removes its view so the title stands alone.
+      // An empty summary hides its view so the title stands alone. The view stays in the
+      // layout, as a recycled row may bind a summary to it later.
       if (string.IsNullOrEmpty(preferenceSummary))
       {
-        var layout = (RelativeLayout)(summary.Parent);
-        if (layout != null)
-          layout.RemoveView(summary);
+        summary.Visibility = ViewStates.Gone;
       }
       else
       {
+        summary.Visibility = ViewStates.Visible;
         summary.Text = preferenceSummary;
       }
 
@@ -407,13 +407,15 @@ namespace ActivityTracker.Interface
 
       seekBar = new SeekBar(preferenceContext);
       seekBar.LayoutParameters = new LinearLayout.LayoutParams((int)(140 * scale), (int)(140 * scale));
-      if ((int)Build.VERSION.SdkInt >= 23)
+      // The stored value is the one the callback reports, ten times the progress. The animated
+      // setter exists from API 24 on.
+      if ((int)Build.VERSION.SdkInt < 24)
       {
-        seekBar.Progress = (int)(fieldValue);
+        seekBar.Progress = (int)(fieldValue / 10);
       }
       else
       {
-        seekBar.SetProgress((int)(fieldValue), true);
+        seekBar.SetProgress((int)(fieldValue / 10), true);
       }
       seekBar.Max = 9;
       seekBar.ProgressChanged += (a, b) =>
@@ -550,9 +552,10 @@ namespace ActivityTracker.Interface
             else
             {
               pickerTextView.Text = fieldValue.ToString() + " lbs";
-              // The label stays in pounds but the callback always gets kilograms. For example, 160
-              // lbs becomes about 72.57.
-              preferenceCallbackAction.Invoke((fieldValue * 0.453592f).ToString());
+              // The label stays in pounds but the row keeps, and the callback gets, kilograms. For
+              // example, 160 lbs becomes about 72.57.
+              fieldValue = fieldValue * 0.453592f;
+              preferenceCallbackAction.Invoke(fieldValue.ToString());
             }
             break;
           case 3030:
@@ -573,6 +576,8 @@ namespace ActivityTracker.Interface
 
               int valueToMetricSystem = (int)(feetValue * 30.48f + inchValue * 2.54f);
 
+              // The row keeps centimetres, as the picker values are generated from them.
+              fieldValue = valueToMetricSystem;
               preferenceCallbackAction.Invoke(valueToMetricSystem.ToString());
             }
             break;
@@ -588,8 +593,10 @@ namespace ActivityTracker.Interface
               preferenceCallbackAction.Invoke(fieldValue.ToString());
             else
             {
-              // Inches to centimetres, truncated. For example, 30 inches gives 76.
+              // Inches to centimetres, truncated. For example, 30 inches gives 76. The row keeps
+              // centimetres, as the picker values are generated from them.
               int valueToMetricSystem = (int)(fieldValue * 2.54f);
+              fieldValue = valueToMetricSystem;
               preferenceCallbackAction.Invoke(valueToMetricSystem.ToString());
             }
 
@@ -761,10 +768,12 @@ namespace ActivityTracker.Interface
         firstPickerValues = new string[600];
         for (int value = 0; value < firstPickerValues.Length; value++)
         {
-          // The stored value is in kilograms and is converted to pounds for selection. For
-          // example, 70 kg is 154.32 lbs, so the picker shows 154 and the decimal column shows .3.
-          int lb = Convert.ToInt32(fieldValue * 2.20462f);
-          float lbDec = (float)Math.Round((fieldValue * 2.20462f) - lb, 1);
+          // The stored value is in kilograms and is converted to pounds, rounded to tenths, for
+          // selection. For example, 70 kg is 154.32 lbs, so the picker shows 154 and the decimal
+          // column shows .3.
+          double pounds = Math.Round(fieldValue * 2.20462f, 1);
+          int lb = (int)pounds;
+          float lbDec = (float)Math.Round(pounds - lb, 1);
 
           // Imperial weights run from 60 to 659 lbs.
           int v = 60 + value;
@@ -848,9 +857,10 @@ namespace ActivityTracker.Interface
           int v = value + 8;
 
           firstPickerValues[value] = v.ToString() + "\"";
-          // Stored centimetres are converted to inches, with a floor of 8. For example, 70 cm
-          // gives 27". The imperial entries cover 9" to 55".
-          if (v == Math.Max((int)(fieldValue * 0.393701), 8) && fieldValue > 0)
+          // Stored centimetres are converted to whole inches, with a floor of 8. For example,
+          // 71 cm (28" stored truncated) is about 27.95, which rounds to 28". The imperial
+          // entries cover 9" to 55".
+          if (v == Math.Max(Convert.ToInt32(fieldValue * 0.393701), 8) && fieldValue > 0)
             firstPickerSelectedValueIndex = value;
         }
       }

@@ -75,9 +75,11 @@ namespace ActivityTracker.Tests
             Assert.Equal(182f, AppState.Get.UserHeight);
             Assert.Equal(71f, AppState.Get.UserStepLength);
 
-            // Back on the profile page the stored kilograms read as the pounds picked.
+            // Back on the profile page the stored kilograms and centimetres read as the values picked.
             device.Command("tap buttonBack");
-            Assert.Contains("\"160.5 lbs\"", device.Command("tap Personal profile"));
+            profile = device.Command("tap Personal profile");
+            Assert.Contains("\"160.5 lbs\"", profile);
+            Assert.Contains("\"28\"\"", profile);
         }
 
         [Fact]
