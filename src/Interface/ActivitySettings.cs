@@ -296,10 +296,11 @@ namespace ActivityTracker.Interface
             }
 
             //Handling an import from Google Fit
-            if (requestCode == REQUEST_IMPORT_GOOGLEFIT)
+            if (requestCode == REQUEST_IMPORT_GOOGLEFIT && data != null)
             {
-                // This is the result from the GoogleFit activity. "notAvailable" takes priority,
-                // and in that case no import flags are read.
+                // This is the result from the GoogleFit activity; one left with back brings no
+                // data and changes nothing. "notAvailable" takes priority, and in that case no
+                // import flags are read.
                 if (data.GetBooleanExtra("notAvailable", false))
                 {
                     //Google Fit is not installed, asking the user to install it
