@@ -499,17 +499,21 @@ namespace ActivityTracker.Interface
 		public void SetButtonText(string text, bool allDataReceived) {
 			if (this.pageButton != null) {
 				this.pageButton.Click -= ImportGoogleFit;
+				this.pageButton.Click -= CloseTutorial;
 
 				this.pageButton.Text = text;
 
 				if (allDataReceived) {
-					this.pageButton.Click += (object sender, EventArgs e) => {
-						OnClose(this, new EventArgs());
-					};
+					this.pageButton.Click += CloseTutorial;
 				} else {
 					this.pageButton.Click += ImportGoogleFit;
 				}
 			}
+		}
+
+		private void CloseTutorial (object sender, EventArgs e)
+		{
+			OnClose(this, new EventArgs());
 		}
 	}
 }

@@ -47,14 +47,15 @@ namespace ActivityTracker.Interface
 		{
 			// Pages and images are cleared from the end, so that each index still refers to the
 			// same entry while removing.
-			for (int i = pages.Count - 1; i >= 0; i--)
+			for (int i = Math.Max(pages.Count, images.Count) - 1; i >= 0; i--)
 			{
 				if (i < images.Count)
 				{
 					images[i].Dispose();
 					images.RemoveAt(i);
 				}
-				pages.RemoveAt(i);
+				if (i < pages.Count)
+					pages.RemoveAt(i);
 			}
 		}
 
