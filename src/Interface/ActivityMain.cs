@@ -547,8 +547,6 @@ namespace ActivityTracker.Interface
             base.OnPause();
             if (bannerView != null)
                 bannerView.Pause();
-
-            base.OnPause();
         }
         protected override void OnActivityResult(int requestCode, Result resultCode, Intent data)
         {
@@ -807,6 +805,7 @@ namespace ActivityTracker.Interface
 
             dayLayout = FindViewById<RelativeLayout>(Resource.Id.dayLayout);
             var dayLayoutParams = (LinearLayout.LayoutParams)dayLayout.LayoutParameters;
+            dayLayoutParams.BottomMargin = (int)(wheelTopMargin * scale);
             dayLayout.LayoutParameters = dayLayoutParams;
 
             var layoutParams = new RelativeLayout.LayoutParams((int)(160 * scale), RelativeLayout.LayoutParams.WrapContent);

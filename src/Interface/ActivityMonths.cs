@@ -253,8 +253,8 @@ namespace ActivityTracker.Interface
 
 		public void OnLongPress(MotionEvent e)
 		{
-			// The chart's index is used directly on MonthsArray, which is stored newest first,
-			// while the chart draws oldest first.
+			// The chart's index counts from the newest bar on the right, so it is used directly on
+			// MonthsArray, which is stored newest first.
 			int castleIndex = customCastles.GetCastleIdex(e.GetX());
 			// A press where no bar is does nothing.
 			if (castleIndex < 0 || castleIndex >= AppState.Get.MonthsArray.Count)
