@@ -86,7 +86,7 @@ namespace ActivityTracker
                 // Density is rounded so the icon size is a whole multiple of 35 px, e.g. a density
                 // of 2.625 rounds to 3, giving 105 px.
                 scale = (float)Math.Round(customWheelContext.Resources.DisplayMetrics.ScaledDensity);
-                iconSize = 35 * scale;
+                iconSize = 35 * (float)Math.Round(customWheelContext.Resources.DisplayMetrics.Density);
                 var fullBMP = Toolkit.GetIconsMainBitmap(customWheelContext, bitmapOpts, false);
                 this.stepsIconBitmap = new Toolkit.HiddenReference<Bitmap>();
                 // The icon is cut from the top-left square of the shared bitmap. That bitmap must

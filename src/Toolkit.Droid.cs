@@ -64,7 +64,7 @@ namespace ActivityTracker
 
             // Density is rounded, so 2.6 selects the 3x sheet. Rounded values other than 3 or 4,
             // including 2 and 5, fall back to the 1x sheet.
-            double density = Math.Round(context.Resources.DisplayMetrics.ScaledDensity);
+            double density = Math.Round(context.Resources.DisplayMetrics.Density);
 
             if (density == 3)
             {
@@ -82,7 +82,7 @@ namespace ActivityTracker
         {
             int id = Resource.Drawable.iv1x;
 
-            double density = Math.Round(context.Resources.DisplayMetrics.ScaledDensity);
+            double density = Math.Round(context.Resources.DisplayMetrics.Density);
 
             if (density == 3)
             {
@@ -106,7 +106,7 @@ namespace ActivityTracker
         {
             int id = Resource.Drawable.dv1x;
 
-            double density = Math.Round(context.Resources.DisplayMetrics.ScaledDensity);
+            double density = Math.Round(context.Resources.DisplayMetrics.Density);
 
             if (density == 3)
             {

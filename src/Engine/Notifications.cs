@@ -90,7 +90,7 @@ namespace ActivityTracker.Engine
             // tile offsets below be computed from density.
             opt.InScaled = false;
 
-            float displayDensity = context.Resources.DisplayMetrics.ScaledDensity;
+            float displayDensity = context.Resources.DisplayMetrics.Density;
             // The density is rounded before multiplying, so tiles are always a whole multiple of
             // 35 px. For example, a density of 2.625 rounds to 3, giving 105 px tiles.
             float tileSize = 35 * (int)Math.Round(displayDensity);

@@ -28,7 +28,7 @@ namespace ActivityTracker.Interface
 
             // Icons are 30 units square at a whole-number scale, e.g. density 2.625 rounds to 3,
             // giving 90 px cells.
-            float figmaToAndroidScale = (float)Math.Round(Resources.DisplayMetrics.ScaledDensity);
+            float figmaToAndroidScale = (float)Math.Round(Resources.DisplayMetrics.Density);
             float unitSize = 30 * figmaToAndroidScale;
 
             ImageView x1 = FindViewById<ImageView>(Resource.Id.ivCloseBtnAboutActivity);

@@ -179,7 +179,7 @@ namespace ActivityTracker.Interface
 
             // The density is rounded to a whole factor so the icon offsets below land on whole
             // pixels of the unscaled icon sheet.
-            float densityFactor = (float)Math.Round(Resources.DisplayMetrics.ScaledDensity);
+            float densityFactor = (float)Math.Round(Resources.DisplayMetrics.Density);
 
             // 30 is the actual icon size (square) from our icon pack
             float iconSize = 30 * densityFactor;

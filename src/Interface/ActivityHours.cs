@@ -174,9 +174,9 @@ namespace ActivityTracker.Interface
             iconsBitmap = Toolkit.GetIconsBitmap(this, options);
 
             scale = this.Resources.DisplayMetrics.ScaledDensity;
-            // Side length in pixels of one square cell in the shared icons bitmap. The density is
-            // rounded first, so a ScaledDensity of 2.6 gives 30 * 3 = 90 px cells.
-            dx = 30 * (float)System.Math.Round(scale);
+            // Side length in pixels of one square cell in the shared icons bitmap. The screen's
+            // density is rounded first, so a density of 2.6 gives 30 * 3 = 90 px cells.
+            dx = 30 * (float)System.Math.Round(this.Resources.DisplayMetrics.Density);
 
             labelHourlyActivity = FindViewById<TextView>(Resource.Id.LabelHourlyActivity);
             labelInformationType = FindViewById<TextView>(Resource.Id.LabelInformationType);

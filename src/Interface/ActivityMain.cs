@@ -404,7 +404,7 @@ namespace ActivityTracker.Interface
                 float deviceAspectRatio = (float)Resources.DisplayMetrics.WidthPixels / (float)Resources.DisplayMetrics.HeightPixels;
                 // Cell size is 30 times the rounded density. For example, density 2.625 rounds to
                 // 3, giving 90 px cells, and cell (column 5, row 3) starts at x 450, y 270.
-                float icons_size = 30 * (float)System.Math.Round(scale);
+                float icons_size = 30 * (float)System.Math.Round(Resources.DisplayMetrics.Density);
 
                 // Constant Texts
                 textToday = Resources.GetString(Resource.String.today);
@@ -764,7 +764,7 @@ namespace ActivityTracker.Interface
         private void InitHeaderLayout()
         {
             var scale = Resources.DisplayMetrics.ScaledDensity;
-            float icons_size = 30 * (float)System.Math.Round(scale);
+            float icons_size = 30 * (float)System.Math.Round(Resources.DisplayMetrics.Density);
             
             var headerLayout = FindViewById<RelativeLayout>(Resource.Id.headerLayout);
 
@@ -801,7 +801,7 @@ namespace ActivityTracker.Interface
         private void InitDayLayout()
         {
             var scale = Resources.DisplayMetrics.ScaledDensity;
-            float icons_size = 30 * (float)System.Math.Round(scale);
+            float icons_size = 30 * (float)System.Math.Round(Resources.DisplayMetrics.Density);
 
             dayLayout = FindViewById<RelativeLayout>(Resource.Id.dayLayout);
             var dayLayoutParams = (LinearLayout.LayoutParams)dayLayout.LayoutParameters;

@@ -130,7 +130,7 @@ namespace ActivityTracker.Interface
 			options.InScaled = false;
 			Bitmap icons = Toolkit.GetIconsBitmap(this, options);
 
-			float scaledDensity = (float)Math.Round(Resources.DisplayMetrics.ScaledDensity);
+			float scaledDensity = (float)Math.Round(Resources.DisplayMetrics.Density);
 			float iconSize = 30 * scaledDensity;
 
 			buttonClose = FindViewById<ImageView>(Resource.Id.ButtonClose);

@@ -74,10 +74,10 @@ namespace ActivityTracker.Interface
             var IconsBitmap = Toolkit.GetIconsBitmap(this, iconsBmpOptions);
 
             // Icons are cut from one sheet in square tiles whose side grows with the rounded
-            // density. For example, a scaled density of 2.625 rounds to 3, which gives 90 px
+            // density. For example, a density of 2.625 rounds to 3, which gives 90 px
             // tiles. The close icon is then the tile at x = 90 and the back icon the tile at x =
             // 180.
-            var scale = (float)Math.Round(Resources.DisplayMetrics.ScaledDensity);
+            var scale = (float)Math.Round(Resources.DisplayMetrics.Density);
             float positionSize = 30 * scale;
 
             // Screen ids arrive as the "Type" extra and are parsed from their string form, so the

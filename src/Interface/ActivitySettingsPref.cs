@@ -93,9 +93,9 @@ namespace ActivityTracker.Interface
       fieldValue = initialValue;
       scale = preferenceContext.Resources.DisplayMetrics.ScaledDensity;
       // Icons come from one sprite sheet laid out in square tiles of dx pixels. iconCutX and
-      // iconCutY are tile column and row indexes, not pixels. For example, a scale of 2.6 rounds
-      // to 3, so dx is 90 and tile (2, 1) starts at pixel (180, 90).
-      dx = 30 * (float)Math.Round(scale);
+      // iconCutY are tile column and row indexes, not pixels. For example, a screen density of 2.6
+      // rounds to 3, so dx is 90 and tile (2, 1) starts at pixel (180, 90).
+      dx = 30 * (float)Math.Round(preferenceContext.Resources.DisplayMetrics.Density);
 
       font = Toolkit.AvenirMediumFont(preferenceContext);
     }
@@ -135,7 +135,7 @@ namespace ActivityTracker.Interface
       this.iconCutY = iconCutY;
       fieldValue = initialValue;
       scale = preferenceContext.Resources.DisplayMetrics.ScaledDensity;
-      dx = 30 * (float)Math.Round(scale);
+      dx = 30 * (float)Math.Round(preferenceContext.Resources.DisplayMetrics.Density);
 
       font = Toolkit.AvenirMediumFont(preferenceContext);
     }

@@ -120,9 +120,9 @@ namespace ActivityTracker.Interface
 				// every size below is multiplied by 3.
 				scale = (float)Math.Round (Resources.DisplayMetrics.ScaledDensity);
 
-				// The icon sheet is sliced in cells of 30 units; at scale 3 each cell is 90
-				// pixels, and the close icon is the second cell of the top row.
-				dx = 30 * scale; 
+				// The icon sheet is sliced in cells of 30 units of the rounded screen density; at
+				// 3 each cell is 90 pixels, and the close icon is the second cell of the top row.
+				dx = 30 * (float)Math.Round (Resources.DisplayMetrics.Density); 
 
 				titleHeight *= scale;
 				descriptionHeight *= scale;

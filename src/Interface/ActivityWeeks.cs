@@ -169,7 +169,7 @@ namespace ActivityTracker.Interface
 			options.InScaled = false;
 			Bitmap iconsBitmap = Toolkit.GetIconsBitmap(this, options);
 
-			float density = (float)Math.Round(Resources.DisplayMetrics.ScaledDensity);
+			float density = (float)Math.Round(Resources.DisplayMetrics.Density);
 			float easyIcon = 30f * density;
 
 			buttonClose = FindViewById<ImageView>(Activitytracker.Android.Resource.Id.buttonClose);

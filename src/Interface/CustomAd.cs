@@ -28,11 +28,11 @@ namespace ActivityTracker.Interface
 		/// <param name="bannerAdClose">Banner ad close.</param>
 		public void Initialize(ref ImageView bannerAdClose)
 		{
-			// The icon size uses the rounded density, which matches the icon crop in
-			// ActivityWeeks. The margin uses the exact density, which keeps the close button about
-			// 30 dp from the right edge.
+			// The icon size uses the rounded screen density, which matches the icon crop in
+			// ActivityWeeks. The margin uses the exact scaled density, which keeps the close button
+			// about 30 dp from the right edge.
 			float scaledDensity = owner.Resources.DisplayMetrics.ScaledDensity;
-			float density = (float)Math.Round(scaledDensity);
+			float density = (float)Math.Round(owner.Resources.DisplayMetrics.Density);
 
 			int screenWidth = owner.Resources.DisplayMetrics.WidthPixels;
 

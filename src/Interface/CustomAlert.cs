@@ -274,11 +274,12 @@ namespace ActivityTracker.Interface
 			BitmapFactory.Options finishedIconsOptions = new BitmapFactory.Options();
 			finishedIconsOptions.InScaled = false;
 			Bitmap finishedIcons = Toolkit.GetOverviewIconsBitmap(context, finishedIconsOptions);
-			// The density is rounded so icon crops land on whole cells of the sheet. The bitmap
-			// was decoded with InScaled off, so it keeps its raw pixel size.
+			// The screen density is rounded so icon crops land on whole cells of the sheet. The
+			// bitmap was decoded with InScaled off, so it keeps its raw pixel size. Text heights
+			// follow the rounded scaled density.
 			float scaledDensity = (float)Math.Round(context.Resources.DisplayMetrics.ScaledDensity);
 			float bitmapSize = 60;
-			float dimension = bitmapSize * scaledDensity;
+			float dimension = bitmapSize * (float)Math.Round(context.Resources.DisplayMetrics.Density);
 			// Offset 0 picks the first icon cell of the sheet when the goal is met, otherwise the
 			// next cell one dimension to the right. With a rounded density of 3, dimension is 60 *
 			// 3 = 180, so a missed goal reads x 180..360.
@@ -326,7 +327,7 @@ namespace ActivityTracker.Interface
 			Bitmap secondaryIcons = Toolkit.GetIconsMainBitmap(context, finishedIconsOptions, false);
 			// Recomputed at 35 units for the smaller icon beside the goal label, taken from the
 			// top-left cell of the main icon sheet.
-			dimension = bitmapSize * (int)(Math.Round(scaledDensity));
+			dimension = bitmapSize * (int)(Math.Round(context.Resources.DisplayMetrics.Density));
 			Bitmap goalBitmap = Bitmap.CreateBitmap(secondaryIcons, 0, 0, (int)dimension, (int)dimension);
 
 			layoutParams = new RelativeLayout.LayoutParams((int)dimension, (int)dimension);

@@ -260,7 +260,7 @@ namespace ActivityTracker.Interface
             int circleRadius = (int)(35 * density);
             // The source icons come from a strip of square tiles, so each tile's width is 35 times
             // the rounded density. Tile k starts at k * iconWidth.
-            int iconWidth = (int)(35 * Math.Round(density));
+            int iconWidth = (int)(35 * Math.Round(hoursContext.Resources.DisplayMetrics.Density));
 
             // Steps Icon
             float left = Width / 4 - circleRadius;

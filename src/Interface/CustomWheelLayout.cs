@@ -294,7 +294,7 @@ namespace ActivityTracker.Interface
 			// Cells in the icon sheet are 35 times the rounded density. At a density of 2.625 that
 			// gives 35 * 3 = 105 px per cell, so calories is read at x = 105 and floors at x = 420
 			// on the first row.
-			float iconMainRelSize = 35 * (int)Math.Round (ratio);
+			float iconMainRelSize = 35 * (int)Math.Round (Resources.DisplayMetrics.Density);
 			Bitmap icons = Toolkit.GetIconsMainBitmap (customWheelLayoutContext, opts, false);
 			iconCalories.SetImageBitmap (Bitmap.CreateBitmap (icons, (int)(1 * iconMainRelSize), (int)(0 * iconMainRelSize), (int)iconMainRelSize, (int)iconMainRelSize));
 			iconDistance.SetImageBitmap (Bitmap.CreateBitmap (icons, (int)(2 * iconMainRelSize), (int)(0 * iconMainRelSize), (int)iconMainRelSize, (int)iconMainRelSize));

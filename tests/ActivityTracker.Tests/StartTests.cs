@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 
 namespace ActivityTracker.Tests
 {
@@ -30,6 +31,31 @@ namespace ActivityTracker.Tests
             var again = TestDevice.Start(dir: device.DataDir);
             Assert.StartsWith("ActivityMain", again.Screen());
             Assert.Contains("labelStepsValue TextView \"1,200\"", again.Screen());
+        }
+
+        [Fact]
+        public void ALargerFontSizeLeavesTheIconsCutAtTheScreensDensity()
+        {
+            // Font size at 1.8 times: a scaled density of 5.4 on a screen of density 3.
+            DateTime now = DateTime.Now.Date.AddHours(DateTime.Now.Hour);
+            Android.Host.Device device = TestDevice.Boot(folder => TestDevice.WriteData(folder,
+                Enumerable.Range(0, 20).Select(d => TestDevice.Hour(now.AddDays(-d), 5000)).ToArray()));
+            device.Metrics.ScaledDensity = 3 * 1.8f;
+            device.Launch();
+            device.Pump();
+
+            Assert.StartsWith("ActivityTutorial", device.Screen());
+            Assert.Contains("\"Last week's overview\"", device.Command("tap buttonClose"));
+            Assert.StartsWith("ActivityMain", device.Command("tap Not now"));
+            Assert.StartsWith("ActivityHours", device.Command("tap customWheel"));
+            Assert.StartsWith("ActivityDays", device.Command("tap DailyButton"));
+            Assert.StartsWith("ActivityWeeks", device.Command("tap labelProgress"));
+            Assert.StartsWith("ActivityMonths", device.Command("tap labelProgressTitle"));
+            Assert.StartsWith("ActivityMain", device.Command("tap ButtonClose"));
+            Assert.StartsWith("ActivitySettings", device.Command("tap buttonSettings"));
+            Assert.StartsWith("ActivityMain", device.Command("back"));
+            device.Command("tap buttonMenu");
+            Assert.StartsWith("ActivityAbout", device.Command("item listMenu 9"));
         }
     }
 }
