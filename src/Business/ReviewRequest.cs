@@ -77,6 +77,7 @@ namespace ActivityTracker.Business
 			Toolkit.Log("ReviewRequest");
 			Pref = PreferenceManager.GetDefaultSharedPreferences(Application.Context);
 			PrefEdit = Pref.Edit();
+			lastEventDate = Pref.GetString("LastEventDate", lastEventDate);
 		}
 
 		public void Ping(Context context)
@@ -142,10 +143,12 @@ namespace ActivityTracker.Business
 		private bool ShouldShowNotification()
 		{
 			var nrLaunches = 0;
+			var nrEvents = 0;
 			var didRateVersion = false;
 			var declinedToRate = false;
 			
 			nrLaunches = Pref.GetInt("ReviewRequest.VersionLaunches", nrLaunches);
+			nrEvents = Pref.GetInt("ReviewRequest.VersionEvents", nrEvents);
 			didRateVersion = Pref.GetBoolean("ReviewRequest.DidRateVersion", didRateVersion);
 			declinedToRate = Pref.GetBoolean("ReviewRequest.DeclinedToRate", declinedToRate);
 			
@@ -159,7 +162,7 @@ namespace ActivityTracker.Business
 				return false;
 			}
 			
-			if (nrLaunches >= showAfterLaunches && shouldShowRequest)
+			if (nrLaunches >= showAfterLaunches && nrEvents >= showAfterEvents && shouldShowRequest)
 			{
 				shouldShowRequest = false;
 				return true;

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using Android.Host;
 using Android.Preferences;
@@ -60,7 +61,8 @@ namespace ActivityTracker.Tests
         }
 
         // Nine launches on a day over 130 % of the goal (the default goal is 21,000 steps a week: 3,000 a day,
-        // so 130 % is 3,900 steps); the first request of a version only starts its count.
+        // so 130 % is 3,900 steps); the first request of a version only starts its count. The next launch
+        // comes a day later.
         private static string NineLaunchesOver130Percent()
         {
             Device device = TestDevice.StartOnMain(TestDevice.Today(5000));
@@ -68,7 +70,18 @@ namespace ActivityTracker.Tests
             Assert.StartsWith("ActivityMain", TestDevice.WaitFor(device, _ => PreferenceManager.GetDefaultSharedPreferences(device.Context).GetString("ReviewRequest.AppVersion", "") != ""));
             device.Shutdown();
             for (int launch = 2; launch < 10; launch++) TestDevice.Start(dir: device.DataDir).Shutdown();
+            ADayLater(device.DataDir);
             return device.DataDir;
+        }
+
+        // A day over 130 % arms the request once: the day it was armed goes back one, as when the next
+        // launch comes a day later.
+        private static void ADayLater(string dir)
+        {
+            Device device = TestDevice.Boot(dir: dir);
+            PreferenceManager.GetDefaultSharedPreferences(device.Context).Edit()
+                .PutString("LastEventDate", DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)).Commit();
+            device.Shutdown();
         }
 
         // The request comes 5 s after the main screen's refresh, later on a busy machine.
@@ -95,11 +108,13 @@ namespace ActivityTracker.Tests
             device.Command("tap Remind me later");
             device.Shutdown();
 
+            ADayLater(dir);
             device = TestDevice.Start(dir: dir);
             Assert.Contains("titleLabel TextView \"Rate the app\"", WaitForReview(device));
             device.Command("tap Don't ask again");
             device.Shutdown();
 
+            ADayLater(dir);
             device = TestDevice.Start(dir: dir);
             Assert.StartsWith("ActivityMain", device.Command("wait 5500"));
             Assert.Empty(device.ImplicitIntents);
