@@ -38,11 +38,9 @@ namespace ActivityTracker.Tests
         {
             // Font size at 1.8 times: a scaled density of 5.4 on a screen of density 3.
             DateTime now = DateTime.Now.Date.AddHours(DateTime.Now.Hour);
-            Android.Host.Device device = TestDevice.Boot(folder => TestDevice.WriteData(folder,
-                Enumerable.Range(0, 20).Select(d => TestDevice.Hour(now.AddDays(-d), 5000)).ToArray()));
-            device.Metrics.ScaledDensity = 3 * 1.8f;
-            device.Launch();
-            device.Pump();
+            Android.Host.Device device = TestDevice.Start(folder => TestDevice.WriteData(folder,
+                Enumerable.Range(0, 20).Select(d => TestDevice.Hour(now.AddDays(-d), 5000)).ToArray()),
+                settings: () => Android.Host.Device.Current.Metrics.ScaledDensity = 3 * 1.8f);
 
             Assert.StartsWith("ActivityTutorial", device.Screen());
             Assert.Contains("\"Last week's overview\"", device.Command("tap buttonClose"));
