@@ -95,7 +95,7 @@ namespace ActivityTracker.Interface
 
             SetContentView(Resource.Layout.activity_days);
 
-            this.Window.SetFlags(WindowManagerFlags.Hardwareaccelerated, WindowManagerFlags.Hardwareaccelerated);
+            this.Window.SetFlags(WindowManagerFlags.HardwareAccelerated, WindowManagerFlags.HardwareAccelerated);
 
             gestureDetector = new Toolkit.HiddenReference<GestureDetector>();
             gestureDetector.Value = new GestureDetector(this, this);

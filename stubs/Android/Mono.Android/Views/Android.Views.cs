@@ -57,7 +57,7 @@ namespace Android.Views
     [Flags]
     public enum WindowManagerFlags
     {
-        Hardwareaccelerated = 16777216
+        HardwareAccelerated = 16777216
     }
 
     public interface IViewParent : IJavaObject
