@@ -31,22 +31,22 @@ namespace ActivityTracker.Interface
             float figmaToAndroidScale = (float)Math.Round(Resources.DisplayMetrics.Density);
             float unitSize = 30 * figmaToAndroidScale;
 
-            ImageView x1 = FindViewById<ImageView>(Resource.Id.ivCloseBtnAboutActivity);
+            ImageView buttonClose = FindViewById<ImageView>(Resource.Id.ivCloseBtnAboutActivity);
 
-            TextView t0 = FindViewById<TextView>(Resource.Id.tvVersion);
-            TextView t1 = FindViewById<TextView>(Resource.Id.tvAbout);
-            TextView t2 = FindViewById<TextView>(Resource.Id.tvBoldCopyright);
-            TextView t3 = FindViewById<TextView>(Resource.Id.tvAuthor);
-            TextView t4 = FindViewById<TextView>(Resource.Id.tvLanguage);
-            TextView t5 = FindViewById<TextView>(Resource.Id.tvLanguageValue);
+            TextView labelVersion = FindViewById<TextView>(Resource.Id.tvVersion);
+            TextView labelAbout = FindViewById<TextView>(Resource.Id.tvAbout);
+            TextView labelCopyright = FindViewById<TextView>(Resource.Id.tvBoldCopyright);
+            TextView labelAuthor = FindViewById<TextView>(Resource.Id.tvAuthor);
+            TextView labelLanguage = FindViewById<TextView>(Resource.Id.tvLanguage);
+            TextView labelLanguageValue = FindViewById<TextView>(Resource.Id.tvLanguageValue);
 
-            TextView t6 = FindViewById<TextView>(Resource.Id.tvWebsite);
-            TextView t7 = FindViewById<TextView>(Resource.Id.tvEmail);
+            TextView labelWebsite = FindViewById<TextView>(Resource.Id.tvWebsite);
+            TextView labelEmail = FindViewById<TextView>(Resource.Id.tvEmail);
 
             // The close icon is the second cell of the top row of the sheet.
-            x1.SetImageBitmap(Bitmap.CreateBitmap(icons, (int)(1 * unitSize), (int)(0 * unitSize), (int)unitSize, (int)unitSize));
+            buttonClose.SetImageBitmap(Bitmap.CreateBitmap(icons, (int)(1 * unitSize), (int)(0 * unitSize), (int)unitSize, (int)unitSize));
 
-            x1.Click += delegate
+            buttonClose.Click += delegate
             {
                 Finish();
             };
@@ -58,52 +58,52 @@ namespace ActivityTracker.Interface
 
             // Shows the version name followed by the version code, e.g. name 2.1 and code 40 gives
             // "2.1.40".
-            t0.Text = String.Format("ActivityTracker {0}.{1}", pInfo.VersionName, pInfo.VersionCode);
-            t0.Typeface = Toolkit.AvenirDemiBoldFont(this);
+            labelVersion.Text = String.Format("ActivityTracker {0}.{1}", pInfo.VersionName, pInfo.VersionCode);
+            labelVersion.Typeface = Toolkit.AvenirDemiBoldFont(this);
 
-            t2.Text = "Copyright © 2015 - 2020 by Northwind Studio";
-            t2.SetTextColor(Color.White);
-            t2.Typeface = Toolkit.AvenirMediumFont(this);
+            labelCopyright.Text = "Copyright © 2015 - 2020 by Northwind Studio";
+            labelCopyright.SetTextColor(Color.White);
+            labelCopyright.Typeface = Toolkit.AvenirMediumFont(this);
 
-            t3.Text = Resources.GetString(Resource.String.made_by_text) + " Jane Doe";
-            t3.SetTextColor(Color.White);
-            t3.Typeface = Toolkit.AvenirMediumFont(this);
+            labelAuthor.Text = Resources.GetString(Resource.String.made_by_text) + " Jane Doe";
+            labelAuthor.SetTextColor(Color.White);
+            labelAuthor.Typeface = Toolkit.AvenirMediumFont(this);
 
-            t4.Text = Resources.GetString(Resource.String.language);
-            t4.SetTextColor(Color.White);
-            t4.Typeface = Toolkit.AvenirMediumFont(this);
+            labelLanguage.Text = Resources.GetString(Resource.String.language);
+            labelLanguage.SetTextColor(Color.White);
+            labelLanguage.Typeface = Toolkit.AvenirMediumFont(this);
 
-            t5.Text = "English, Français";
-            t5.SetTextColor(Color.White);
-            t5.Typeface = Toolkit.AvenirMediumFont(this);
+            labelLanguageValue.Text = "English, Français";
+            labelLanguageValue.SetTextColor(Color.White);
+            labelLanguageValue.Typeface = Toolkit.AvenirMediumFont(this);
 
-            t6.Text = "www.fitness-app.example";
+            labelWebsite.Text = "www.fitness-app.example";
 
-            t6.PaintFlags = PaintFlags.UnderlineText;
+            labelWebsite.PaintFlags = PaintFlags.UnderlineText;
 
-            t6.SetTextColor(Color.SkyBlue);
-            t6.Typeface = Toolkit.AvenirMediumFont(this);
-            t6.Click += delegate
+            labelWebsite.SetTextColor(Color.SkyBlue);
+            labelWebsite.Typeface = Toolkit.AvenirMediumFont(this);
+            labelWebsite.Click += delegate
             {
                 Intent i = new Intent(Intent.ActionView, Android.Net.Uri.Parse("https://fitness-app.example"));
                 StartActivity(i);
             };
 
 
-            t1.Text = Resources.GetString(Resource.String.about);
-            t1.SetTextColor(Color.White);
-            t1.Typeface = Toolkit.AvenirMediumFont(this);
+            labelAbout.Text = Resources.GetString(Resource.String.about);
+            labelAbout.SetTextColor(Color.White);
+            labelAbout.Typeface = Toolkit.AvenirMediumFont(this);
 
-            t7.Text = "contact@fitness-app.example";
+            labelEmail.Text = "contact@fitness-app.example";
 
 
-            t7.PaintFlags = PaintFlags.UnderlineText;
+            labelEmail.PaintFlags = PaintFlags.UnderlineText;
 
-            t7.SetTextColor(Color.SkyBlue);
-            t7.Typeface = Toolkit.AvenirMediumFont(this);
+            labelEmail.SetTextColor(Color.SkyBlue);
+            labelEmail.Typeface = Toolkit.AvenirMediumFont(this);
             // Hands the address to the shared helper, which opens the mail client from this
             // activity.
-            t7.Click += delegate
+            labelEmail.Click += delegate
             {
                 Toolkit.SendEmail(this, "contact@fitness-app.example");
             };

@@ -1059,7 +1059,7 @@ namespace ActivityTracker.Interface
             if (!firstCall)
             {
                 // The index of the oldest stored day.
-                var layoutSize = AppState.Get.DaysArray.Count - 1;
+                var oldestDayIndex = AppState.Get.DaysArray.Count - 1;
 
                 if (!previous)
                 {
@@ -1068,7 +1068,7 @@ namespace ActivityTracker.Interface
                 }
                 else
                 {
-                    if(wheelDayIndex< layoutSize)
+                    if(wheelDayIndex< oldestDayIndex)
                         wheelDayIndex++;
                 }
                 if (resetDay)
@@ -1079,7 +1079,7 @@ namespace ActivityTracker.Interface
 
                 // Check if next button should be enabled
                 buttonNextDay.Enabled = wheelDayIndex == 0 ? false : true;
-                buttonPrevDay.Enabled = wheelDayIndex == layoutSize ? false : true;
+                buttonPrevDay.Enabled = wheelDayIndex == oldestDayIndex ? false : true;
                 // Hidden for today and yesterday, since the label already names those days.
                 containerBackButton.Visibility = (wheelDayIndex == 0 || wheelDayIndex == 1) ? ViewStates.Invisible : ViewStates.Visible;
                 Toolkit.SetButtonStatus(buttonNextDay);
@@ -1102,9 +1102,9 @@ namespace ActivityTracker.Interface
             Toolkit.Log($"time: {time}");
 
             var dayNames = System.Threading.Thread.CurrentThread.CurrentCulture.DateTimeFormat.DayNames;
-            var dayName = DateTime.Parse($"{year}-{month}-{day}").DayOfWeek;
+            var dayOfWeek = DateTime.Parse($"{year}-{month}-{day}").DayOfWeek;
             // The first three letters of the culture's day name, shown in title case.
-            var dayStr = dayNames[(int)dayName].Substring(0, 3).ToLower();
+            var dayStr = dayNames[(int)dayOfWeek].Substring(0, 3).ToLower();
             dayStr = System.Threading.Thread.CurrentThread.CurrentCulture.TextInfo.ToTitleCase(dayStr);
 
             // Today shows the live counters, not the stored day record.
@@ -1213,10 +1213,10 @@ namespace ActivityTracker.Interface
         {
             movedToNewActivity = true;
 
-            SettingsScreens settingsTest = new SettingsScreens(this);
+            SettingsScreens settingsScreens = new SettingsScreens(this);
 
             Intent i = new Intent(this, typeof(ActivitySettings));
-            i.PutExtra("Type", settingsTest.MainScreenId);
+            i.PutExtra("Type", settingsScreens.MainScreenId);
             StartActivityForResult(i, 5);
         }
         private string TakeScreenshot()
@@ -1231,16 +1231,16 @@ namespace ActivityTracker.Interface
                 // exists.
                 System.IO.File.Delete(screenshotPath);
             }
-            View v1 = Window.DecorView.RootView;
+            View rootView = Window.DecorView.RootView;
 
             // Draws the whole window, decor included, into an ARGB bitmap that is then saved as a
             // full-quality JPEG.
-            Bitmap bitmap = Bitmap.CreateBitmap(v1.Width, v1.Height, Bitmap.Config.Argb8888);
+            Bitmap bitmap = Bitmap.CreateBitmap(rootView.Width, rootView.Height, Bitmap.Config.Argb8888);
             Canvas canvas = new Canvas(bitmap);
-            v1.Draw(canvas);
+            rootView.Draw(canvas);
 
-            var apd = new System.IO.FileInfo(screenshotPath);
-            apd.Directory.Create();
+            var screenshotFile = new System.IO.FileInfo(screenshotPath);
+            screenshotFile.Directory.Create();
 
             try
             {
@@ -1359,9 +1359,9 @@ namespace ActivityTracker.Interface
                 case 6:
                     try
                     {
-                        Intent twitterInstallIntent = new Intent(Intent.ActionView, Uri.Parse("fb://page/100000000000000"));
-                        twitterInstallIntent.SetPackage("com.facebook.katana");
-                        StartActivity(twitterInstallIntent);
+                        Intent facebookIntent = new Intent(Intent.ActionView, Uri.Parse("fb://page/100000000000000"));
+                        facebookIntent.SetPackage("com.facebook.katana");
+                        StartActivity(facebookIntent);
                     }
                     catch
                     {
@@ -1371,9 +1371,9 @@ namespace ActivityTracker.Interface
                 case 7:
                     try
                     {
-                        Intent twitterInstallIntent = new Intent(Intent.ActionView, Uri.Parse("instagram://user?username=sampleappaccount"));
-                        twitterInstallIntent.SetPackage("com.instagram.android");
-                        StartActivity(twitterInstallIntent);
+                        Intent instagramIntent = new Intent(Intent.ActionView, Uri.Parse("instagram://user?username=sampleappaccount"));
+                        instagramIntent.SetPackage("com.instagram.android");
+                        StartActivity(instagramIntent);
                     }
                     catch
                     {
@@ -1397,9 +1397,9 @@ namespace ActivityTracker.Interface
         {
             ActivityMain Main;
 
-            public AdListener(ActivityMain mainin)
+            public AdListener(ActivityMain innerMain)
             {
-                Main = mainin;
+                Main = innerMain;
             }
 
             public override void OnAdLoaded()
