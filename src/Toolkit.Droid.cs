@@ -126,15 +126,15 @@ namespace ActivityTracker
             {
                 // Mutate keeps the grey filter from spreading to other views that share the same
                 // drawable state.
-                var colorFilter = button.Background.Mutate();
+                var background = button.Background.Mutate();
 
                 if (button.Enabled)
                 {
-                    colorFilter.SetColorFilter(null);
+                    background.SetColorFilter(null);
                 }
                 else
                 {
-                    colorFilter.SetColorFilter(Color.Gray, PorterDuff.Mode.SrcIn);
+                    background.SetColorFilter(Color.Gray, PorterDuff.Mode.SrcIn);
                 }
             }
         }
@@ -210,23 +210,23 @@ namespace ActivityTracker
             float result;
 
             // The step length is height times 0.413 when UserSex is 0, else 0.415, unless an
-            // explicit UserStepLength overrides it. 100000 / length gives steps per result unit.
+            // explicit UserStepLength overrides it. 100000 / length gives steps per kilometre.
             // For example, height 180 and sex 0 give 74.34, or about 1345.2 steps. With weight 70,
-            // a is 54.66, so one step is about 0.0406 and 10000 steps about 406.
-            float a = 0.780836f * AppState.Get.UserWeight;
-            float b = ((AppState.Get.UserSex == 0) ? 0.413f : 0.415f) * AppState.Get.UserHeight;
+            // a kilometre costs 54.66, so one step is about 0.0406 and 10000 steps about 406.
+            float caloriesPerKm = 0.780836f * AppState.Get.UserWeight;
+            float stepLength = ((AppState.Get.UserSex == 0) ? 0.413f : 0.415f) * AppState.Get.UserHeight;
 
             if (AppState.Get.UserStepLength > 0)
             {
-                b = AppState.Get.UserStepLength;
+                stepLength = AppState.Get.UserStepLength;
             }
 
-            // A length of zero, possible when height is zero and no step length is set, makes aux1
-            // infinite and the result 0.
-            float aux1 = 100000 / b;
-            float aux2 = a / aux1;
+            // A length of zero, possible when height is zero and no step length is set, makes
+            // stepsPerKm infinite and the result 0.
+            float stepsPerKm = 100000 / stepLength;
+            float caloriesPerStep = caloriesPerKm / stepsPerKm;
 
-            result = aux2 * numberSteps;
+            result = caloriesPerStep * numberSteps;
 
             return result;
         }
@@ -238,17 +238,16 @@ namespace ActivityTracker
             // Same step-length rule as CaloriesFromSteps. For example, with length 74.34, 10000 /
             // 1345.2 gives about 7.43, and outside the metric system that times 0.621371 gives
             // about 4.62.
-            float a = ((AppState.Get.UserSex == 0) ? 0.413f : 0.415f) * AppState.Get.UserHeight;
+            float stepLength = ((AppState.Get.UserSex == 0) ? 0.413f : 0.415f) * AppState.Get.UserHeight;
 
             if (AppState.Get.UserStepLength > 0)
             {
-                a = AppState.Get.UserStepLength;
+                stepLength = AppState.Get.UserStepLength;
             }
 
-            float aux1 = 100000 / a;
-            float aux2 = numberSteps / aux1;
+            float stepsPerKm = 100000 / stepLength;
 
-            result = aux2;
+            result = numberSteps / stepsPerKm;
 
             if (!AppState.Get.MetricSystem)
             {
@@ -284,7 +283,7 @@ namespace ActivityTracker
 
         public static String TimeConverter(int inputHour)
         {
-            string add = "AM";
+            string amPm = "AM";
             int hour = inputHour;
             // Hour 0 maps to "12 AM", 12 to "12 PM", and 13 to 23 to "1 PM" through "11 PM". The
             // input is expected to be in the range 0 to 23.
@@ -294,30 +293,24 @@ namespace ActivityTracker
             }
             else if (inputHour == 12)
             {
-                add = "PM";
+                amPm = "PM";
             }
             else if (inputHour > 12)
             {
                 hour = inputHour - 12;
-                add = "PM";
+                amPm = "PM";
             }
 
-            String result = String.Format("{0} {1}", hour, add);
-
-            return result;
+            return String.Format("{0} {1}", hour, amPm);
         }
 
         public static bool IsEmulator()
         {
             String fingerprint = Build.Fingerprint;
 
-            bool isEmulator;
-
             // The check only looks for these substrings in the build fingerprint, and a null
             // fingerprint counts as a real device.
-            isEmulator = (fingerprint != null) && (fingerprint.Contains("vbox") || fingerprint.Contains("generic") || fingerprint.Contains("vsemu"));
-
-            return isEmulator;
+            return (fingerprint != null) && (fingerprint.Contains("vbox") || fingerprint.Contains("generic") || fingerprint.Contains("vsemu"));
         }
 
         public static void SendEmail(Context context, String emailAddress)
@@ -412,28 +405,28 @@ namespace ActivityTracker
             string detected;
             switch (activityId)
             {
-                case 7:
+                case DetectedActivity.Walking:
                     detected = "Walking";
                     break;
-                case 8:
+                case DetectedActivity.Running:
                     detected = "Running";
                     break;
-                case 2:
+                case DetectedActivity.OnFoot:
                     detected = "OnFoot";
                     break;
-                case 0:
+                case DetectedActivity.InVehicle:
                     detected = "InVehicle";
                     break;
-                case 1:
+                case DetectedActivity.OnBicycle:
                     detected = "OnBicycle";
                     break;
-                case 3:
+                case DetectedActivity.Still:
                     detected = "Still";
                     break;
-                case 5:
+                case DetectedActivity.Tilting:
                     detected = "Tilting";
                     break;
-                case 4:
+                case DetectedActivity.Unknown:
                     detected = "Unknown";
                     break;
                 // Ids not listed here map to an empty string.
