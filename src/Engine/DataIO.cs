@@ -74,23 +74,23 @@ namespace ActivityTracker.Engine
 
                 for (int c = 0; c < childNodes.Count; c++)
                 {
-                    XmlNode step = childNodes[c];
+                    XmlNode hourNode = childNodes[c];
 
                     int int_steps = 0;
                     int int_floors = 0;
                     float float_time = 0;
                     string string_hour = "";
 
-                    if (step.Attributes != null)
+                    if (hourNode.Attributes != null)
                     {
-                        if (step.Attributes["date"] != null)
-                            string_hour = step.Attributes["date"].Value;
+                        if (hourNode.Attributes["date"] != null)
+                            string_hour = hourNode.Attributes["date"].Value;
 
-                        if (step.Attributes["steps"] != null)
+                        if (hourNode.Attributes["steps"] != null)
                         {
                             try
                             {
-                                int_steps = int.Parse(step.Attributes["steps"].Value);
+                                int_steps = int.Parse(hourNode.Attributes["steps"].Value);
                             }
                             catch (Exception e)
                             {
@@ -99,13 +99,13 @@ namespace ActivityTracker.Engine
                             }
                         }
 
-                        if (step.Attributes["time"] != null)
+                        if (hourNode.Attributes["time"] != null)
                         {
                             try
                             {
                                 // Time is always parsed with the invariant culture to match the
                                 // writer. Steps and floors are plain integers.
-                                float_time = float.Parse(step.Attributes["time"].Value, 
+                                float_time = float.Parse(hourNode.Attributes["time"].Value, 
                                     System.Globalization.CultureInfo.InvariantCulture.NumberFormat);
                             }
                             catch (Exception e)
@@ -115,11 +115,11 @@ namespace ActivityTracker.Engine
                             }
                         }
 
-                        if (step.Attributes["floors"] != null)
+                        if (hourNode.Attributes["floors"] != null)
                         {
                             try
                             {
-                                int_floors = int.Parse(step.Attributes["floors"].Value);
+                                int_floors = int.Parse(hourNode.Attributes["floors"].Value);
                             }
                             catch (Exception e)
                             {
@@ -164,9 +164,9 @@ namespace ActivityTracker.Engine
                     }
                 }
             }
-            catch (Exception xd)
+            catch (Exception ex)
             {
-                Toolkit.Log("! Failed to read/parse Data.xml: " + xd.Message);
+                Toolkit.Log("! Failed to read/parse Data.xml: " + ex.Message);
                 // The file exists, but is corrupt. Replace it with the backup if we can...
                 if (backupRestoreTries < 5)
                 {

@@ -96,8 +96,7 @@ namespace ActivityTracker.Engine
                 // because they follow from the date.
                 if (today != trackDay || todayMonth != trackMonth || todayYear != trackYear)
                 {
-                    ATDay day = new ATDay(steps, time, trackDay, trackDow, trackWeek, trackMonth, trackYear);
-                    daysArray.Add(day);
+                    daysArray.Add(new ATDay(steps, time, trackDay, trackDow, trackWeek, trackMonth, trackYear));
 
                     // lets see if there was a day skip and add empty days inbetween
 
@@ -111,17 +110,17 @@ namespace ActivityTracker.Engine
                         int dayDiff = prevDate.Subtract(nextDate).Days;
                         if (dayDiff > 1)
                         {
-                            DateTime prevDatee = prevDate;
+                            DateTime gapDate = prevDate;
 
                             // dayDiff - 1 days lie strictly between the two dates, so neither end
                             // is added twice.
                             for (int k = 0; k < dayDiff - 1; k++)
                             {
-                                prevDatee = prevDatee.AddDays(-1);
+                                gapDate = gapDate.AddDays(-1);
 
-                                if (prevDatee != DateTime.MinValue)
+                                if (gapDate != DateTime.MinValue)
                                 {
-                                    daysArray.Add(new ATDay(0, 0, prevDatee.Day, (int)prevDatee.DayOfWeek, cal.GetWeekOfYear(prevDatee, formatInfo.CalendarWeekRule, formatInfo.FirstDayOfWeek), prevDatee.Month, prevDatee.Year));
+                                    daysArray.Add(new ATDay(0, 0, gapDate.Day, (int)gapDate.DayOfWeek, cal.GetWeekOfYear(gapDate, formatInfo.CalendarWeekRule, formatInfo.FirstDayOfWeek), gapDate.Month, gapDate.Year));
                                 }
                             }
                         }
@@ -185,13 +184,13 @@ namespace ActivityTracker.Engine
                 {
                     // The week record stores a year next to the week number. For week 1 it takes
                     // the year kept from the previously closed week, not trackYear.
-                    int weekNumber = trackYear;
+                    int weekYear = trackYear;
 
                     // we want this check only once, when we are on the first week
                     if (trackWeek == 1)
-                        weekNumber = firstWeekDeterminer;
+                        weekYear = firstWeekDeterminer;
 
-                    weeksArray.Add(new ATWeek(weekSteps, weekTime, trackWeek, weekNumber));
+                    weeksArray.Add(new ATWeek(weekSteps, weekTime, trackWeek, weekYear));
 
                     trackWeek = todayWeek;
                     weekSteps = 0;

@@ -165,19 +165,19 @@ namespace ActivityTracker.Engine
             this.broadcastCenter.UserActivityTypeChanged += (sender, e) =>
             {
                 var args = (Toolkit.CustomEventArgs)e;
-                // Type 2 and type 3 are the walking and standing-still values sent by
+                // OnFoot and Still are the walking and standing-still values sent by
                 // ServiceActivityRecognition.
                 int detectedActivityType = (int)args.Data[0];
 
                 //// Start stopwatch
-                if (detectedActivityType == 2)
+                if (detectedActivityType == DetectedActivity.OnFoot)
                 {
                     this.StartStopwatch();
                     return;
                 }
 
                 //// User stopped walking or running, stop the stopwatch
-                if (detectedActivityType == 3)
+                if (detectedActivityType == DetectedActivity.Still)
                 {
                     this.StopStopwatch();
                 }
@@ -258,28 +258,28 @@ namespace ActivityTracker.Engine
             {
                 // CurrentHourDate is parsed with the current culture; a parse failure is caught
                 // below and the stored hours are left unchanged.
-                var step = DateTime.Parse(AppState.Get.CurrentHourDate);
+                var savedHourDate = DateTime.Parse(AppState.Get.CurrentHourDate);
                 ATHour previousHour = AppState.Get.HoursArray[0];
                 // Minutes and seconds are copied from the saved date so the comparison is only on
                 // year, month, day and hour.
-                var prev = new DateTime(previousHour.year, previousHour.month, previousHour.day, previousHour.hour, step.Minute, step.Second);
+                var storedHourDate = new DateTime(previousHour.year, previousHour.month, previousHour.day, previousHour.hour, savedHourDate.Minute, savedHourDate.Second);
 
                 //// Different hour, add new record
-                if (DateTime.Compare(prev, step) < 0)
+                if (DateTime.Compare(storedHourDate, savedHourDate) < 0)
                 {
                     DateTimeFormatInfo dateInfo = DateTimeFormatInfo.CurrentInfo;
-                    int weekOfYear = dateInfo.Calendar.GetWeekOfYear(step, dateInfo.CalendarWeekRule, dateInfo.FirstDayOfWeek);
+                    int weekOfYear = dateInfo.Calendar.GetWeekOfYear(savedHourDate, dateInfo.CalendarWeekRule, dateInfo.FirstDayOfWeek);
 
                     var newHourRecord = new ATHour(
                         AppState.Get.CurrentHourStepsCount,
                         0,
                         AppState.Get.CurrentHourActiveTime,
-                        step.Hour,
-                        step.Day,
-                        (int)step.DayOfWeek,
+                        savedHourDate.Hour,
+                        savedHourDate.Day,
+                        (int)savedHourDate.DayOfWeek,
                         weekOfYear,
-                        step.Month,
-                        step.Year);
+                        savedHourDate.Month,
+                        savedHourDate.Year);
 
                     AppState.Get.HoursArray.Insert(0, newHourRecord);
 
@@ -287,7 +287,7 @@ namespace ActivityTracker.Engine
                 }
 
                 //// Same hour, check steps count
-                if (previousHour.hour == step.Hour && previousHour.day == step.Day && previousHour.month == step.Month && previousHour.year == step.Year)
+                if (previousHour.hour == savedHourDate.Hour && previousHour.day == savedHourDate.Day && previousHour.month == savedHourDate.Month && previousHour.year == savedHourDate.Year)
                 {
                     // Only a larger saved count replaces the stored record, so the record never
                     // loses steps it already holds.
