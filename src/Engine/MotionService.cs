@@ -499,7 +499,7 @@ namespace ActivityTracker.Engine
             long midnightTimeMilliseconds = new DateTimeOffset(midnightTime.ToUniversalTime()).ToUnixTimeMilliseconds();
 
             //// SetExactAndAllowWhileIdle creates an alarm that is allowed to execute even when the system is in low-power idle (a.k.a. doze) modes but this mode requires API 23
-            if ((int)Build.VERSION.SdkInt >= 23)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 // The exact alarm fires once; the midnight handler calls this method again to set
                 // the next one.

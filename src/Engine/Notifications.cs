@@ -134,7 +134,7 @@ namespace ActivityTracker.Engine
 
                 // API 26 and above need a channel, and sound comes from the channel. Below 26 the
                 // sound is set on the notification itself.
-                if ((int)Build.VERSION.SdkInt >= 26)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
                 {
                     notificationBuilder = new NotificationCompat.Builder(context, channelId: CreateChannelId(notificationManager, notificationType))
                         .SetContentText(subText)
@@ -185,8 +185,8 @@ namespace ActivityTracker.Engine
                 {
                     // Up to API 23 the inverse text colours are used, since the notification shade
                     // there is dark under a light app theme.
-                    primaryColor = (int)Build.VERSION.SdkInt > 23 ? GetAttributeColor(Android.Resource.Attribute.TextColorPrimary) : GetAttributeColor(Android.Resource.Attribute.TextColorPrimaryInverse);
-                    secondaryColor = (int)Build.VERSION.SdkInt > 23 ? GetAttributeColor(Android.Resource.Attribute.TextColorSecondary) : GetAttributeColor(Android.Resource.Attribute.TextColorSecondaryInverse);
+                    primaryColor = Build.VERSION.SdkInt > BuildVersionCodes.M ? GetAttributeColor(Android.Resource.Attribute.TextColorPrimary) : GetAttributeColor(Android.Resource.Attribute.TextColorPrimaryInverse);
+                    secondaryColor = Build.VERSION.SdkInt > BuildVersionCodes.M ? GetAttributeColor(Android.Resource.Attribute.TextColorSecondary) : GetAttributeColor(Android.Resource.Attribute.TextColorSecondaryInverse);
                 }
 
                 if (!AppState.Get.MainNotifTextOnly)
@@ -211,7 +211,7 @@ namespace ActivityTracker.Engine
                 }
 
 
-                if ((int)Build.VERSION.SdkInt >= 26)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
                 {
                     if (!AppState.Get.MainNotifTextOnly)
                     {

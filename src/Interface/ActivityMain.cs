@@ -649,7 +649,7 @@ namespace ActivityTracker.Interface
             // 23 and above, where runtime permissions apply.
             if (sensor != null)
             {
-                if ((int)Build.VERSION.SdkInt >= 23)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
                 {
                     RequestPermissions(perms, REQUEST_CODE_BODYSENSORS_PERMISSION);
                 }
@@ -898,7 +898,7 @@ namespace ActivityTracker.Interface
                 // From API 26 on, a background-started service must go through
                 // StartForegroundService and then call StartForeground quickly, which
                 // MotionService is expected to do.
-                if ((int)Build.VERSION.SdkInt >= 26)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
                 {
                     StartForegroundService(i);
                 }
@@ -1203,10 +1203,8 @@ namespace ActivityTracker.Interface
         }
         public static bool IsKitKatWithStepCounter(Android.Content.PM.PackageManager pm)
         {
-            int currentapiVersion = (int)Android.OS.Build.VERSION.SdkInt;
             // Returns true for API 19 and above.
-            bool isDevice = currentapiVersion >= 19;
-            return isDevice;
+            return Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.Kitkat;
         }
 
         private void OpenSettingsActivity()
@@ -1297,7 +1295,7 @@ namespace ActivityTracker.Interface
                     int storagePermission = 0, writePermission = 0;
                     // Below API 23 the support checker reads the permissions granted at install
                     // time. No request is made there when they are missing.
-                    if ((int)Android.OS.Build.VERSION.SdkInt >= 23)
+                    if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.M)
                     {
                         writePermission = (int)CheckSelfPermission(Android.Manifest.Permission.WriteExternalStorage);
                         storagePermission = (int)CheckSelfPermission(Android.Manifest.Permission.ReadExternalStorage);
@@ -1322,7 +1320,7 @@ namespace ActivityTracker.Interface
                             Android.Manifest.Permission.WriteExternalStorage
                         };
 
-                        if ((int)Build.VERSION.SdkInt >= 23)
+                        if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
                         {
                             RequestPermissions(perms, REQUEST_CODE_READ_WRITE_STORAGE_PERMISSION);
                         }

@@ -253,7 +253,7 @@ namespace ActivityTracker.Interface
       switchButton.LayoutParameters = new LinearLayout.LayoutParams(LinearLayout.LayoutParams.WrapContent, LinearLayout.LayoutParams.WrapContent);
       // The tint properties are only set on API 23 and later. Older devices keep the default
       // switch colours.
-      if ((int)Build.VERSION.SdkInt >= 23)
+      if (Build.VERSION.SdkInt >= BuildVersionCodes.M)
       {
         switchButton.TrackTintList = trackStates;
         switchButton.ThumbTintList = thumbStates;
@@ -409,7 +409,7 @@ namespace ActivityTracker.Interface
       seekBar.LayoutParameters = new LinearLayout.LayoutParams((int)(140 * scale), (int)(140 * scale));
       // The stored value is the one the callback reports, ten times the progress. The animated
       // setter exists from API 24 on.
-      if ((int)Build.VERSION.SdkInt < 24)
+      if (Build.VERSION.SdkInt < BuildVersionCodes.N)
       {
         seekBar.Progress = (int)(fieldValue / 10);
       }

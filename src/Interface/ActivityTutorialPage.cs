@@ -325,7 +325,7 @@ namespace ActivityTracker.Interface
 				string[] PermissionsLocation = { Android.Manifest.Permission.BodySensors };
 				// Below API 23 there is no runtime grant, so the support-library checker is used
 				// instead.
-				int permissionCheck = (int)Android.OS.Build.VERSION.SdkInt >= 23 ? (int)Activity.CheckSelfPermission (PermissionsLocation [0]) : PermissionChecker.CheckSelfPermission (Activity, PermissionsLocation [0]);
+				int permissionCheck = Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.M ? (int)Activity.CheckSelfPermission (PermissionsLocation [0]) : PermissionChecker.CheckSelfPermission (Activity, PermissionsLocation [0]);
 
 				SensorManager manager = (SensorManager)Activity.GetSystemService (Context.SensorService);
 				Android.Hardware.Sensor countSensor = manager.GetDefaultSensor (SensorType.StepCounter);
@@ -340,13 +340,13 @@ namespace ActivityTracker.Interface
                 // permission result in the activity.
                 this.pageButton.Click += delegate
                 {
-					if ((int)Android.OS.Build.VERSION.SdkInt >= 23) {
+					if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.M) {
 						ActivityCompat.RequestPermissions (Activity, PermissionsLocation, 0);
 					}
 				};
 			} else if (pageNumber == 1) {
 				string[] PermissionsLocation = { Android.Manifest.Permission.AccessNotificationPolicy };
-				int permissionCheck = (int)Android.OS.Build.VERSION.SdkInt >= 23 ? (int)Activity.CheckSelfPermission (PermissionsLocation [0]) : PermissionChecker.CheckSelfPermission (Activity, PermissionsLocation [0]);
+				int permissionCheck = Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.M ? (int)Activity.CheckSelfPermission (PermissionsLocation [0]) : PermissionChecker.CheckSelfPermission (Activity, PermissionsLocation [0]);
 
 				if (permissionCheck == (int)Permission.Granted) {
 					this.pageButton.SetTextColor (buttonDisabledTextColor);

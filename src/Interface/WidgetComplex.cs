@@ -64,7 +64,7 @@ namespace ActivityTracker.Interface
                 Intent serviceIntent = new Intent(context, typeof(ActivityTracker.Engine.MotionService));
                 // From API 26 a background start has to go through StartForegroundService, and the
                 // service must then call StartForeground.
-                if ((int)Build.VERSION.SdkInt >= 26)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
                 {
                     context.StartForegroundService(serviceIntent);
                 }

@@ -32,7 +32,7 @@ namespace ActivityTracker.Interface
             if (!Toolkit.IsServiceRunning(context, typeof(ActivityTracker.Engine.MotionService)))
             {
                 Intent serviceIntent = new Intent(context, typeof(ActivityTracker.Engine.MotionService));
-                if ((int)Build.VERSION.SdkInt >= 26)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
                 {
                     context.StartForegroundService(serviceIntent);
                 }

@@ -60,7 +60,9 @@ namespace Android.OS
 
     public enum BuildVersionCodes
     {
+        Kitkat = 19,
         M = 23,
+        N = 24,
         O = 26,
         P = 28,
     }
