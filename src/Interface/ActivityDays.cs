@@ -364,8 +364,8 @@ namespace ActivityTracker.Interface
             return false;
         }
         /// <summary>
-        /// A long press returns the pressed day to the caller. ActivityType 1 marks the result as a
-        /// day selection.
+        /// A long press returns the pressed day to the caller. ActivityType.Hours asks it to open
+        /// that day's hours.
         /// </summary>
         public void OnLongPress(MotionEvent e)
         {
@@ -377,7 +377,7 @@ namespace ActivityTracker.Interface
                 return;
 
             Intent intent = new Intent();
-            intent.PutExtra("ActivityType", 1);
+            intent.PutExtra("ActivityType", (int)ActivityType.Hours);
             intent.PutExtra("DayIndex", index);
             SetResult(Result.Ok, intent);
 
@@ -476,12 +476,12 @@ namespace ActivityTracker.Interface
         }
 
         /// <summary>
-        /// ActivityType 3 tells the caller the weekly progress labels were tapped.
+        /// ActivityType.Weeks tells the caller the weekly progress labels were tapped.
         /// </summary>
         private void OnLabelProgressClick(object sender, EventArgs e)
         {
             Intent intent = new Intent();
-            intent.PutExtra("ActivityType", 3);
+            intent.PutExtra("ActivityType", (int)ActivityType.Weeks);
             SetResult(Result.Ok, intent);
 
             Finish();

@@ -195,7 +195,7 @@ namespace ActivityTracker.Interface
             buttonClose.Click += delegate
             {
                 Intent intent = new Intent();
-                intent.PutExtra("ActivityType", 0);
+                intent.PutExtra("ActivityType", (int)ActivityType.None);
                 intent.PutExtra("DayIndex", DayIndex);
                 SetResult(Result.Ok, intent);
                 Finish();
@@ -240,7 +240,7 @@ namespace ActivityTracker.Interface
         public override void OnBackPressed()
         {
             Intent intent = new Intent();
-            intent.PutExtra("ActivityType", 0);
+            intent.PutExtra("ActivityType", (int)ActivityType.None);
             intent.PutExtra("DayIndex", DayIndex);
             SetResult(Result.Ok, intent);
 
@@ -280,12 +280,12 @@ namespace ActivityTracker.Interface
         {
             if (v == dailyActivityButton)
             {
-                // Only a confirmed single tap switches to the daily view; ActivityType 2 plus
+                // Only a confirmed single tap switches to the daily view; ActivityType.Days plus
                 // "Animate" tells the caller to open it animated.
                 if (singleTapDetector.Value.OnTouchEvent(e))
                 {
                     Intent intent = new Intent();
-                    intent.PutExtra("ActivityType", 2);
+                    intent.PutExtra("ActivityType", (int)ActivityType.Days);
                     intent.PutExtra("DayIndex", DayIndex);
                     intent.PutExtra("Animate", true.ToString());
                     SetResult(Result.Ok, intent);

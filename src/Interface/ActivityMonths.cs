@@ -264,7 +264,7 @@ namespace ActivityTracker.Interface
 			int yearNumber = AppState.Get.MonthsArray[castleIndex].year;
 
 			Intent data = new Intent();
-			data.PutExtra("ActivityType", 2);
+			data.PutExtra("ActivityType", (int)ActivityType.Days);
 			// FindLastIndex returns -1 when no day matches that month, and -1 is then passed to
 			// the caller.
 			data.PutExtra("DayIndex", AppState.Get.DaysArray.FindLastIndex(day => day.month == monthNumber && day.year == yearNumber));

@@ -341,7 +341,7 @@ namespace ActivityTracker.Interface
 			int yearNumber = AppState.Get.WeeksArray[tappedCastleIndex].year;
 
 			Intent returnIntent = new Intent();
-			returnIntent.PutExtra("ActivityType", 2);
+			returnIntent.PutExtra("ActivityType", (int)ActivityType.Days);
 			// Points the caller at the last day that belongs to the pressed week, or at -1 if no
 			// day matches.
 			returnIntent.PutExtra("DayIndex", AppState.Get.DaysArray.FindLastIndex(day => day.week == weekNumber && day.year == yearNumber));
@@ -473,7 +473,7 @@ namespace ActivityTracker.Interface
 		private void OnLabelProgressClick(object sender, EventArgs e)
 		{
 			Intent returnIntent = new Intent();
-			returnIntent.PutExtra("ActivityType", 4);
+			returnIntent.PutExtra("ActivityType", (int)ActivityType.Months);
 			SetResult(Result.Ok, returnIntent);
 			Finish();
 		}
