@@ -15,6 +15,7 @@ using Android.Util;
 using Android.Views;
 using Android.Views.Animations;
 using Android.Widget;
+using ActivityTracker.Droid;
 
 namespace ActivityTracker.Interface
 {
@@ -311,7 +312,7 @@ namespace ActivityTracker.Interface
       {
         if (!AppState.Get.ProVersion)
         {
-          if (preferenceId == 5010 || preferenceId == 4060)
+          if (preferenceId == (int)SettingsIds.TodayWidgetTheme || preferenceId == (int)SettingsIds.MainNotifTheme)
           {
             // The ToggleButton has already flipped its own checked state on click. Toggle undoes
             // that so the pair keeps showing the stored choice while the purchase prompt is open.
@@ -325,7 +326,7 @@ namespace ActivityTracker.Interface
 
         // Each button stores the value it stands for: 1 for the first option, 0 on the two rows
         // that store their choice inverted. The callback receives "0" or "1".
-        fieldValue = (preferenceId == 5010 || preferenceId == 4060) ? 0 : 1;
+        fieldValue = (preferenceId == (int)SettingsIds.TodayWidgetTheme || preferenceId == (int)SettingsIds.MainNotifTheme) ? 0 : 1;
         ToggleOptionButtons(buttonOption1);
         preferenceCallbackAction.Invoke(fieldValue.ToString());
       };
@@ -341,7 +342,7 @@ namespace ActivityTracker.Interface
       {
         if (!AppState.Get.ProVersion)
         {
-          if (preferenceId == 5010 || preferenceId == 4060)
+          if (preferenceId == (int)SettingsIds.TodayWidgetTheme || preferenceId == (int)SettingsIds.MainNotifTheme)
           {
             buttonOption2.Toggle();
 
@@ -351,14 +352,14 @@ namespace ActivityTracker.Interface
           }
         }
 
-        fieldValue = (preferenceId == 5010 || preferenceId == 4060) ? 1 : 0;
+        fieldValue = (preferenceId == (int)SettingsIds.TodayWidgetTheme || preferenceId == (int)SettingsIds.MainNotifTheme) ? 1 : 0;
         ToggleOptionButtons(buttonOption2);
         preferenceCallbackAction.Invoke(fieldValue.ToString());
       };
 
       // These two rows store their choice inverted. A value of 0 selects the first option, while
       // every other row selects the first option on 1.
-      if (preferenceId == 5010 || preferenceId == 4060)
+      if (preferenceId == (int)SettingsIds.TodayWidgetTheme || preferenceId == (int)SettingsIds.MainNotifTheme)
       {
         if (fieldValue == 0)
           ToggleOptionButtons(buttonOption1);
@@ -444,9 +445,9 @@ namespace ActivityTracker.Interface
       pickerDialog = new Dialog(preferenceContext);
 
       string suffix = "";
-      if (preferenceId == 3020 && metricSystem)
+      if (preferenceId == (int)SettingsIds.UserWeight && metricSystem)
         suffix = " kg";
-      else if (preferenceId == 3020 && !metricSystem)
+      else if (preferenceId == (int)SettingsIds.UserWeight && !metricSystem)
         suffix = " lbs";
 
       imageView.SetImageBitmap(Bitmap.CreateBitmap(iconsBitmap, (int)(iconCutX * dx), (int)(iconCutY * dx), (int)dx, (int)dx));
@@ -463,7 +464,7 @@ namespace ActivityTracker.Interface
       {
         // These rows open their picker only for users with the pro version. Free users get the
         // purchase prompt instead.
-        if (preferenceId == 4080 || preferenceId == 4090 || preferenceId == 5040 || preferenceId == 5020 || preferenceId == 5030 || preferenceId == 6010 || preferenceId == 6020)
+        if (preferenceId == (int)SettingsIds.MainNotifLeftStat || preferenceId == (int)SettingsIds.MainNotifRightStat || preferenceId == (int)SettingsIds.TodayWidgetTransparency || preferenceId == (int)SettingsIds.TodayWidgetLeftStat || preferenceId == (int)SettingsIds.TodayWidgetRightStat || preferenceId == (int)SettingsIds.WatchAppLeftStat || preferenceId == (int)SettingsIds.WatchAppRightStat)
         {
           if (!AppState.Get.ProVersion)
           {
@@ -517,7 +518,7 @@ namespace ActivityTracker.Interface
       buttonPositive.Typeface = font;
       buttonNegative.Typeface = font;
 
-      if (preferenceId == 3020)
+      if (preferenceId == (int)SettingsIds.UserWeight)
       {
         if (metricSystem)
           CreateDoublePickerLayout(pickerDialog, "kg");
@@ -533,14 +534,14 @@ namespace ActivityTracker.Interface
       {
         switch (preferenceId)
         {
-          case 1000:
+          case (int)SettingsIds.DailyGoal:
             // Index 0 maps to 3500 and each step adds 3500, so the last of the 80 entries is
             // 280000.
             fieldValue = 3500 * (firstPicker.Value + 1);
             pickerTextView.Text = Toolkit.FormatNumberByRegion(preferenceContext, fieldValue, 0);
             preferenceCallbackAction.Invoke(fieldValue);
             break;
-          case 3020:
+          case (int)SettingsIds.UserWeight:
             // Joins the whole-number column with the decimal column. For example, "72" and ".5"
             // (using the culture's separator) give 72.5.
             fieldValue = Toolkit.ConverStringToFloat(firstPickerValues[firstPicker.Value]) + Toolkit.ConverStringToFloat(secondPickerValues[secondPicker.Value]);
@@ -558,7 +559,7 @@ namespace ActivityTracker.Interface
               preferenceCallbackAction.Invoke(fieldValue.ToString());
             }
             break;
-          case 3030:
+          case (int)SettingsIds.UserHeight:
             // Keeps only digits and dots from the label, so "175 cm" becomes 175.
             fieldValue = int.Parse(Regex.Replace(firstPickerValues[firstPicker.Value], "[^0-9.]", ""));
             pickerTextView.Text = firstPickerValues[firstPicker.Value];
@@ -581,7 +582,7 @@ namespace ActivityTracker.Interface
               preferenceCallbackAction.Invoke(valueToMetricSystem.ToString());
             }
             break;
-          case 3040:
+          case (int)SettingsIds.UserStepLength:
             // Index 0 is the "Auto" entry, which is stored as 0.
             if (firstPicker.Value == 0)
               fieldValue = 0;
@@ -601,7 +602,7 @@ namespace ActivityTracker.Interface
             }
 
             break;
-          case 12000:
+          case (int)SettingsIds.AccelerometerSensitivity:
             // Maps the chosen label back to a level from 1 to 5 by comparing localized strings. If
             // nothing matches, the level stays at 2.
             fieldValue = 2;
@@ -651,7 +652,7 @@ namespace ActivityTracker.Interface
 
       // The weekly target label shows the plain total without the daily average that the picker
       // entries include.
-      if (preferenceId == 1000)
+      if (preferenceId == (int)SettingsIds.DailyGoal)
         pickerTextView.Text = Toolkit.FormatNumberByRegion(preferenceContext, 3500 * (firstPicker.Value + 1), 0);
       else
         pickerTextView.Text = firstPickerValues[firstPicker.Value];
@@ -699,22 +700,22 @@ namespace ActivityTracker.Interface
     {
       switch (preferenceId)
       {
-        case 1000:
+        case (int)SettingsIds.DailyGoal:
           GenerateWeeklyTargetValues();
           break;
-        case 3020:
+        case (int)SettingsIds.UserWeight:
           GenerateWeightPickerValues();
           break;
-        case 3030:
+        case (int)SettingsIds.UserHeight:
           GenerateHeightPickerValues();
           break;
-        case 3040:
+        case (int)SettingsIds.UserStepLength:
           GenerateStepLengthPickerValues();
           break;
-        case 5040:
+        case (int)SettingsIds.TodayWidgetTransparency:
           GenerateTransparencyPickerValues();
           break;
-        case 12000:
+        case (int)SettingsIds.AccelerometerSensitivity:
           GenerateSensitivityValues();
           break;
         default:
@@ -931,7 +932,7 @@ namespace ActivityTracker.Interface
     void ManagePreferenceTap()
     {
       // These rows only pass the tap on to the callback for users with the pro version.
-      if (preferenceId == 8010 || preferenceId == 8020 || preferenceId == 8030)
+      if (preferenceId == (int)SettingsIds.BackupActivitiesData || preferenceId == (int)SettingsIds.RestoreActivitiesData || preferenceId == (int)SettingsIds.ClearData)
       {
         if (!AppState.Get.ProVersion)
         {
