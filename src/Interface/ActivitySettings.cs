@@ -273,7 +273,7 @@ namespace ActivityTracker.Interface
                 dataIo.LoadDataFromFile();
 
                 //Reloading the data
-                ActivityTracker.Engine.Engine engine = new ActivityTracker.Engine.Engine((float)15);
+                ActivityTracker.Engine.Engine engine = new ActivityTracker.Engine.Engine(15f);
                 engine.PopulateInternalArrays();
                 Toolkit.ComputeTodayStats();
 
@@ -433,8 +433,8 @@ namespace ActivityTracker.Interface
                 // Below Android M the runtime check is not available, so the support
                 // PermissionChecker is used instead. If access is not granted there, nothing is
                 // requested and the tap does nothing.
-                int readPermissionCheck = Build.VERSION.SdkInt >= BuildVersionCodes.M ? (int)CheckSelfPermission(requestedPermissions[0]) : (int)PermissionChecker.CheckSelfPermission(this, requestedPermissions[0]);
-                int writerPermissionCheck = Build.VERSION.SdkInt >= BuildVersionCodes.M ? (int)CheckSelfPermission(requestedPermissions[1]) : (int)PermissionChecker.CheckSelfPermission(this, requestedPermissions[1]);
+                int readPermissionCheck = Build.VERSION.SdkInt >= BuildVersionCodes.M ? (int)CheckSelfPermission(requestedPermissions[0]) : PermissionChecker.CheckSelfPermission(this, requestedPermissions[0]);
+                int writerPermissionCheck = Build.VERSION.SdkInt >= BuildVersionCodes.M ? (int)CheckSelfPermission(requestedPermissions[1]) : PermissionChecker.CheckSelfPermission(this, requestedPermissions[1]);
 
                 if (readPermissionCheck == (int)global::Android.Content.PM.Permission.Granted && writerPermissionCheck == (int)global::Android.Content.PM.Permission.Granted)
                 {
@@ -473,8 +473,8 @@ namespace ActivityTracker.Interface
             alert.AddAction(Resources.GetString(Resource.String.settings_dialog_ok), delegate
             {
                 String[] requestedPermissions = { Android.Manifest.Permission.ReadExternalStorage, Android.Manifest.Permission.WriteExternalStorage };
-                int readPermissionCheck = Build.VERSION.SdkInt >= BuildVersionCodes.M ? (int)CheckSelfPermission(requestedPermissions[0]) : (int)PermissionChecker.CheckSelfPermission(this, requestedPermissions[0]);
-                int writerPermissionCheck = Build.VERSION.SdkInt >= BuildVersionCodes.M ? (int)CheckSelfPermission(requestedPermissions[1]) : (int)PermissionChecker.CheckSelfPermission(this, requestedPermissions[1]);
+                int readPermissionCheck = Build.VERSION.SdkInt >= BuildVersionCodes.M ? (int)CheckSelfPermission(requestedPermissions[0]) : PermissionChecker.CheckSelfPermission(this, requestedPermissions[0]);
+                int writerPermissionCheck = Build.VERSION.SdkInt >= BuildVersionCodes.M ? (int)CheckSelfPermission(requestedPermissions[1]) : PermissionChecker.CheckSelfPermission(this, requestedPermissions[1]);
                 if (readPermissionCheck == (int)global::Android.Content.PM.Permission.Granted && writerPermissionCheck == (int)global::Android.Content.PM.Permission.Granted)
                 {
                     //Permission granted 
@@ -600,7 +600,7 @@ namespace ActivityTracker.Interface
                 alert2.Show();
 
                 //Recomputing stats
-                ActivityTracker.Engine.Engine engine = new ActivityTracker.Engine.Engine((float)15);
+                ActivityTracker.Engine.Engine engine = new ActivityTracker.Engine.Engine(15f);
                 engine.PopulateInternalArrays();
                 Toolkit.ComputeTodayStats();
 

@@ -500,17 +500,17 @@ namespace ActivityTracker.Interface
       pickerDialog.SetContentView(Resource.Layout.settings_picker);
       pickerDialog.SetCanceledOnTouchOutside(true);
 
-      TextView title = pickerDialog.FindViewById<TextView>(Resource.Id.title);
+      TextView dialogTitle = pickerDialog.FindViewById<TextView>(Resource.Id.title);
 
       LinearLayout.LayoutParams titleParams = new LinearLayout.LayoutParams((int)(preferenceContext.Resources.DisplayMetrics.WidthPixels * 0.8), LinearLayout.LayoutParams.WrapContent);
       titleParams.SetMargins(0, (int)(15 * scale), 0, 0);
-      title.LayoutParameters = titleParams;
-      title.SetPadding(0, 0, 0, 0);
-      title.Text = preferenceTitle;
-      title.SetTextSize(ComplexUnitType.Sp, 20);
-      title.Typeface = font;
-      title.SetTextColor(Color.White);
-      title.Gravity = GravityFlags.Center;
+      dialogTitle.LayoutParameters = titleParams;
+      dialogTitle.SetPadding(0, 0, 0, 0);
+      dialogTitle.Text = preferenceTitle;
+      dialogTitle.SetTextSize(ComplexUnitType.Sp, 20);
+      dialogTitle.Typeface = font;
+      dialogTitle.SetTextColor(Color.White);
+      dialogTitle.Gravity = GravityFlags.Center;
 
       Button buttonPositive = pickerDialog.FindViewById<Button>(Resource.Id.buttonOk);
       Button buttonNegative = pickerDialog.FindViewById<Button>(Resource.Id.buttonCancel);
@@ -812,18 +812,15 @@ namespace ActivityTracker.Interface
         int cnt = 0;
         for (int foot = 1; foot <= 9; foot++)
         {
-          int f = foot;
           for (int inch = 0; inch <= 11; inch++)
           {
             // Converts stored centimetres to whole inches, then splits them into feet and inches.
             // For example, 175 cm is about 68.9, which rounds to 69 inches, or 5' 9".
-            float f2 = Convert.ToInt32(fieldValue * 0.393701) / 12;
-            float i2 = Convert.ToInt32(fieldValue * 0.393701) % 12;
+            float storedFeet = Convert.ToInt32(fieldValue * 0.393701) / 12;
+            float storedInches = Convert.ToInt32(fieldValue * 0.393701) % 12;
 
-            int i = inch;
-
-            firstPickerValues[cnt] = string.Format("{0}' {1}\"", f, i);
-            if (f2 == f && i2 == i)
+            firstPickerValues[cnt] = string.Format("{0}' {1}\"", foot, inch);
+            if (storedFeet == foot && storedInches == inch)
               firstPickerSelectedValueIndex = cnt;
 
             cnt++;
