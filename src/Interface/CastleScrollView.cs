@@ -18,10 +18,10 @@ namespace ActivityTracker.Interface
 		private Context scrollViewContext;
 
 		public delegate void ScrollChangedEventHandler(object sender, EventArgs e);
-		public delegate void ScrollReachedBottomEventHandler(object sender, EventArgs e);
+		public delegate void ScrollReachedLeftLimitEventHandler(object sender, EventArgs e);
 
 		public event ScrollChangedEventHandler ScrollChanged;
-		public event ScrollReachedBottomEventHandler ScrollReachedLeftLimit;
+		public event ScrollReachedLeftLimitEventHandler ScrollReachedLeftLimit;
 
 		public int PreviousContentWidth { get; set; }
 

@@ -311,28 +311,28 @@ namespace ActivityTracker.Interface
         {
             float castleBottom = Height - 2 * castleLabelHeight;
 
-            float currentCastleX0 = 0 + PaddingLeft;
-            float currentCastleX1 = currentCastleX0 + castleDimWidth;
-            float currentCastleY2 = castleBottom + castleLabelHeight;
+            float castleLeft = 0 + PaddingLeft;
+            float castleRight = castleLeft + castleDimWidth;
+            float baseline = castleBottom + castleLabelHeight;
 
-            Paint p3 = new Paint();
-            p3.SetStyle(Paint.Style.Fill);
-            p3.AntiAlias = true;
-            p3.Color = Color.White;
+            Paint textPaint = new Paint();
+            textPaint.SetStyle(Paint.Style.Fill);
+            textPaint.AntiAlias = true;
+            textPaint.Color = Color.White;
 
-            p3.TextSize = 12 * screenSize.ScaledDensity;
-            p3.SetTypeface(Toolkit.AvenirMediumFont(castleContext));
-
-
-            float currentCastleX00 = 0 + PaddingLeft;
-            float currentCastleY00 = 0 + castleLabelHeight;
+            textPaint.TextSize = 12 * screenSize.ScaledDensity;
+            textPaint.SetTypeface(Toolkit.AvenirMediumFont(castleContext));
 
 
-            float currentCastleX10 = currentCastleX00 + castleDimWidth;
-            float currentCastleY20 = currentCastleY00 + castleBottom;
+            float backgroundLeft = 0 + PaddingLeft;
+            float backgroundTop = 0 + castleLabelHeight;
 
-            Color pastColor0 = new Color(19, 19, 19);
-            Color recentColor = new Color(38, 38, 38);
+
+            float backgroundRight = backgroundLeft + castleDimWidth;
+            float backgroundBottom = backgroundTop + castleBottom;
+
+            Color placeholderColorDark = new Color(19, 19, 19);
+            Color placeholderColorLight = new Color(38, 38, 38);
 
             bool noSeparator = separatorInterval == -1;
 
@@ -344,35 +344,35 @@ namespace ActivityTracker.Interface
 
             // Picks which background slots get the lighter colour: the first is this many slots
             // after startingIndex, then every separatorInterval slots.
-            int currentRenderedCastlesCount = (renderedCastlesCount - separatorOffset) % separatorInterval;
+            int lighterSlotOffset = (renderedCastlesCount - separatorOffset) % separatorInterval;
 
             for (int i = startingIndex; i < castleDataValues.Count; i++)
             {
-                Paint p4 = new Paint();
-                if (i == startingIndex + currentRenderedCastlesCount && !noSeparator)
+                Paint bgCastlePainter = new Paint();
+                if (i == startingIndex + lighterSlotOffset && !noSeparator)
                 {
-                    p4.Color = recentColor;
-                    currentRenderedCastlesCount += separatorInterval;
+                    bgCastlePainter.Color = placeholderColorLight;
+                    lighterSlotOffset += separatorInterval;
                 }
                 else
                 {
-                    p4.Color = pastColor0;
+                    bgCastlePainter.Color = placeholderColorDark;
                 }
-                p4.SetStyle(Paint.Style.Fill);
-                p4.AntiAlias = true;
+                bgCastlePainter.SetStyle(Paint.Style.Fill);
+                bgCastlePainter.AntiAlias = true;
 
-                RectF background = new RectF(currentCastleX00, currentCastleY00, currentCastleX10, currentCastleY20);
+                RectF background = new RectF(backgroundLeft, backgroundTop, backgroundRight, backgroundBottom);
                 // @ATTENTION: Sometimes throws an exception (notify devs. Or ignore, can't find the offending code)
                 try
                 {
-                    canvas.DrawRoundRect(background, castleCornerRadius, castleCornerRadius, p4);
+                    canvas.DrawRoundRect(background, castleCornerRadius, castleCornerRadius, bgCastlePainter);
                 }
                 catch (Exception ex)
                 {
                     Toolkit.Log(String.Format("CustomCastles exception: {0}", ex));
                 }
-                currentCastleX00 = currentCastleX10 + castleDimSpacer;
-                currentCastleX10 = currentCastleX00 + castleDimWidth;
+                backgroundLeft = backgroundRight + castleDimSpacer;
+                backgroundRight = backgroundLeft + castleDimWidth;
             }
 
 
@@ -380,72 +380,72 @@ namespace ActivityTracker.Interface
             {
                 float scaledDensity = castleContext.Resources.DisplayMetrics.ScaledDensity;
 
-                Paint p5 = new Paint();
-                p5.Color = Color.Argb(64, 255, 255, 255);
-                p5.SetStyle(Paint.Style.Stroke);
-                p5.StrokeWidth = 5 * scaledDensity;
-                p5.AntiAlias = true;
+                Paint goalLinePaint = new Paint();
+                goalLinePaint.Color = Color.Argb(64, 255, 255, 255);
+                goalLinePaint.SetStyle(Paint.Style.Stroke);
+                goalLinePaint.StrokeWidth = 5 * scaledDensity;
+                goalLinePaint.AntiAlias = true;
 
 
                 // The line marks raw value 1, at 1 / maxDataValue of the bar height. It is kept at
                 // least 2.5 sp below the top label band so the 5 sp stroke is not cut off.
-                canvas.DrawLine(PaddingLeft, Math.Max(castleBottom - castleBottom * (1 / maxDataValue) + castleLabelHeight, castleLabelHeight + 2.5f * scaledDensity), Width, Math.Max(castleBottom - castleBottom * (1 / maxDataValue) + castleLabelHeight, castleLabelHeight + 2.5f * scaledDensity), p5);
+                canvas.DrawLine(PaddingLeft, Math.Max(castleBottom - castleBottom * (1 / maxDataValue) + castleLabelHeight, castleLabelHeight + 2.5f * scaledDensity), Width, Math.Max(castleBottom - castleBottom * (1 / maxDataValue) + castleLabelHeight, castleLabelHeight + 2.5f * scaledDensity), goalLinePaint);
             }
 
 
             for (int i = startingIndex; i < castleDataValues.Count; i++)
             {
-                float currentCastleY0 = castleBottom - (castleBottom * castleDataValues[i]) + castleLabelHeight;
+                float castleTop = castleBottom - (castleBottom * castleDataValues[i]) + castleLabelHeight;
                 // Hue runs from red at raw 0 to green at raw 1 and above; type 2 uses alternating
                 // blues instead.
-                Color c0 = InterpolateColor(Color.Red, Color.Green, castleDataValuesOrig[i] >= 1 ? 1 : castleDataValuesOrig[i]);
+                Color barColor = InterpolateColor(Color.Red, Color.Green, castleDataValuesOrig[i] >= 1 ? 1 : castleDataValuesOrig[i]);
                 if (castleType == 2)
                 {
-                    c0 = i % 2 == 0 ? Toolkit.GetColorBlue1() : Toolkit.GetColorBlue2();
+                    barColor = i % 2 == 0 ? Toolkit.GetColorBlue1() : Toolkit.GetColorBlue2();
                 }
-                Paint p2 = new Paint();
-                p2.Color = c0;
-                p2.SetStyle(Paint.Style.Fill);
-                p2.AntiAlias = true;
+                Paint barCastlePainter = new Paint();
+                barCastlePainter.Color = barColor;
+                barCastlePainter.SetStyle(Paint.Style.Fill);
+                barCastlePainter.AntiAlias = true;
 
                 // On the first draw, bars start flat at the baseline and an animator grows each to
                 // its real top; afterwards they are drawn at their final height.
                 if (initialLoad && doAnimation)
                 {
-                    viewCastles.Value.Add(new RectF(currentCastleX0, castleBottom, currentCastleX1, currentCastleY2));
-                    castleAnimators.Value.Add(CreateAnimator(i - startingIndex, currentCastleY0));
+                    viewCastles.Value.Add(new RectF(castleLeft, castleBottom, castleRight, baseline));
+                    castleAnimators.Value.Add(CreateAnimator(i - startingIndex, castleTop));
                 }
                 else
                 {
-                    viewCastles.Value.Add(new RectF(currentCastleX0, currentCastleY0, currentCastleX1, currentCastleY2));
+                    viewCastles.Value.Add(new RectF(castleLeft, castleTop, castleRight, baseline));
                 }
 
                 string topText = GetTopLabelText(i);
-                Rect r = new Rect();
-                int offsetc = 0;
-                p2.GetTextBounds(topText, 0, topText.Length, r);
+                Rect textBounds = new Rect();
+                int labelOffset = 0;
+                barCastlePainter.GetTextBounds(topText, 0, topText.Length, textBounds);
                 // Centres the label in the bar, plus a 2 sp nudge.
-                offsetc = (int)((castleDimWidth - r.Width() * screenSize.ScaledDensity) / 2f) + (int)(2 * screenSize.ScaledDensity);
+                labelOffset = (int)((castleDimWidth - textBounds.Width() * screenSize.ScaledDensity) / 2f) + (int)(2 * screenSize.ScaledDensity);
 
-                canvas.DrawText(topText, currentCastleX0 + offsetc, castleLabelHeight - 6 * screenSize.ScaledDensity, p3);
+                canvas.DrawText(topText, castleLeft + labelOffset, castleLabelHeight - 6 * screenSize.ScaledDensity, textPaint);
 
                 // @ATTENTION: Sometimes throws an exception (notify devs. Or ignore, can't find the offending code)
                 try
                 {
-                    canvas.DrawRoundRect(viewCastles.Value[i - startingIndex], castleCornerRadius, castleCornerRadius, p2);
+                    canvas.DrawRoundRect(viewCastles.Value[i - startingIndex], castleCornerRadius, castleCornerRadius, barCastlePainter);
                 }
                 catch (Exception ex)
                 {
                     Toolkit.Log(String.Format("CustomCastles exception: {0}", ex));
                 }
 
-                p2.GetTextBounds(castleDataBottomText[i].ToString(), 0, castleDataBottomText[i].ToString().Length, r);
-                offsetc = (int)((castleDimWidth - r.Width() * screenSize.ScaledDensity) / 2f) + (int)(2 * screenSize.ScaledDensity);
+                barCastlePainter.GetTextBounds(castleDataBottomText[i].ToString(), 0, castleDataBottomText[i].ToString().Length, textBounds);
+                labelOffset = (int)((castleDimWidth - textBounds.Width() * screenSize.ScaledDensity) / 2f) + (int)(2 * screenSize.ScaledDensity);
                 
-                canvas.DrawText(castleDataBottomText[i].ToString(), currentCastleX0 + offsetc, Height, p3);
+                canvas.DrawText(castleDataBottomText[i].ToString(), castleLeft + labelOffset, Height, textPaint);
 
-                currentCastleX0 = currentCastleX1 + castleDimSpacer;
-                currentCastleX1 = currentCastleX0 + castleDimWidth;
+                castleLeft = castleRight + castleDimSpacer;
+                castleRight = castleLeft + castleDimWidth;
             }
 
 

@@ -156,8 +156,8 @@ namespace ActivityTracker.Interface
                 // Steps get the upper two thirds and active time the lower third of the height
                 // left after removing padding twice. These values are computed only on the first
                 // draw, so later size changes are ignored.
-                viewStepsCastleHeight = (float)(2.0f / 3.0f) * (Height - 2 * topPadding);
-                viewActiveTimeCastleHeight = (float)(1.0f / 3.0f) * (Height - 2 * topPadding);
+                viewStepsCastleHeight = (2.0f / 3.0f) * (Height - 2 * topPadding);
+                viewActiveTimeCastleHeight = (1.0f / 3.0f) * (Height - 2 * topPadding);
             }
 
             // viewCastleIndex runs 0..23 for the steps bars and 24..47 for the active-time bars,
@@ -175,7 +175,7 @@ namespace ActivityTracker.Interface
             // The tapped X is divided by the spacing between bars to get an hour index. For
             // example, with a width of 1080 and castleWidth 40, the spacing is about 45.2, so a
             // tap at x=500 selects hour 11. A tap past the last bar selects the last hour.
-            int correctedX = Math.Min((int)(lastTappedPosition.X / castleMargin), castleDataStepsValues.Count - 1);
+            int hourIndex = Math.Min((int)(lastTappedPosition.X / castleMargin), castleDataStepsValues.Count - 1);
             Paint circlePaint = new Paint();
             circlePaint.SetStyle(Paint.Style.Fill);
             circlePaint.StrokeWidth = 2 * screenSize.ScaledDensity;
@@ -200,12 +200,12 @@ namespace ActivityTracker.Interface
                 // Draw the line along the selected time
                 if (autoSelect)
                 {
-                    correctedX = autoSelectIndex;
+                    hourIndex = autoSelectIndex;
                 }
                 // selectedCastleId is overwritten on every draw, so the value set in OnTouchEvent
                 // only lasts until the next redraw recomputes it from lastTappedPosition.
-                selectedCastleId = correctedX;
-                float selectedLinePos = castleMargin * correctedX + castleWidth / 2;
+                selectedCastleId = hourIndex;
+                float selectedLinePos = castleMargin * hourIndex + castleWidth / 2;
                 if (castleDataStepsValues[selectedCastleId] > 0)
                 {
                     canvas.DrawLine(selectedLinePos, topPadding + 15 * density, selectedLinePos, viewStepsCastleHeight, circlePaint);
@@ -340,16 +340,16 @@ namespace ActivityTracker.Interface
             // Calculate the correct hour marker position
             float castleMargin = (screenSize.WidthPixels - castleWidth) / 23;
             // A tap past the last bar selects the last hour.
-            int correctedX = Math.Min((int)(lastTappedPosition.X / castleMargin), castleDataStepsValues.Count - 1);
-            if (correctedX != selectedCastleId)
+            int hourIndex = Math.Min((int)(lastTappedPosition.X / castleMargin), castleDataStepsValues.Count - 1);
+            if (hourIndex != selectedCastleId)
             {
                 // While dragging, hours with no steps are skipped and the previous selection is
                 // kept; a fresh press selects any hour.
-                if (castleDataStepsValues[correctedX] > 0 || e.Action == MotionEventActions.Down)
+                if (castleDataStepsValues[hourIndex] > 0 || e.Action == MotionEventActions.Down)
                 {
-                    selectedCastleId = correctedX;
+                    selectedCastleId = hourIndex;
                     Invalidate();
-                    OnHourSelected(this, new Toolkit.CustomEventArgs("", correctedX, ""));
+                    OnHourSelected(this, new Toolkit.CustomEventArgs("", hourIndex, ""));
                 }    
             }
             return true;
@@ -364,12 +364,12 @@ namespace ActivityTracker.Interface
             float barMaxHeight = viewStepsCastleHeight;
             float density = hoursContext.Resources.DisplayMetrics.ScaledDensity;
             int topPadding = (int)(35 * density);
-            float left = topPadding + 15 * density;
-            float right = barMaxHeight;
+            float barTop = topPadding + 15 * density;
+            float baseline = barMaxHeight;
             float animationStartYAxis = topPadding + 15 * density;
             int synthesisFactor = 500;
-            Color colorSelected = Toolkit.GetColorBlue1();
-            Color colorUnselected = Toolkit.GetColorBlue2();
+            Color evenHourColor = Toolkit.GetColorBlue1();
+            Color oddHourColor = Toolkit.GetColorBlue2();
 
             // Change values if we're drawing the active time castle
             if (id == 1)
@@ -377,11 +377,11 @@ namespace ActivityTracker.Interface
                 synthesisFactor = 5;
                 dataValues = new List<float>(castleDataActiveTimeValues);
                 barMaxHeight = viewActiveTimeCastleHeight;
-                left = Height - barMaxHeight;
-                right = Height;
+                barTop = Height - barMaxHeight;
+                baseline = Height;
                 animationStartYAxis = Height - barMaxHeight;
-                colorSelected = colorTime1;
-                colorUnselected = colorTime2;
+                evenHourColor = colorTime1;
+                oddHourColor = colorTime2;
             }
 
             // Castle placeholders
@@ -411,7 +411,7 @@ namespace ActivityTracker.Interface
                         bgCastlePainter.Color = placeholderColorDark;
                         break;
                 }
-                RectF castlePlaceholder = new RectF(castleMargin, animationStartYAxis, castleMargin + castleWidth, right);
+                RectF castlePlaceholder = new RectF(castleMargin, animationStartYAxis, castleMargin + castleWidth, baseline);
                 canvas.DrawRoundRect(castlePlaceholder, 8 * screenSize.ScaledDensity, 8 * screenSize.ScaledDensity, bgCastlePainter);
             }
 
@@ -438,7 +438,7 @@ namespace ActivityTracker.Interface
                 }
                 // stepsTicks is at least synthesisFactor, so this division never divides by zero,
                 // even when all values are zero.
-                float yAxisRatio = synthesisHeight / (float)stepsTicks;
+                float yAxisRatio = synthesisHeight / stepsTicks;
 
                 // This code makes sure that the height is properly distributed from the max height of the castle bar
                 // It also calculates the Y-offset required for rendering from the baseline
@@ -450,7 +450,7 @@ namespace ActivityTracker.Interface
                 // A zero value is placed at the baseline. Otherwise the top is measured down from
                 // the bar's top edge by the ratio, and it is capped so it never goes below the
                 // baseline.
-                float animationEndYAxis = synthesisHeight == 0 ? right : Math.Min(barHeight - (barHeight * yAxisRatio) + left, barHeight + left);
+                float animationEndYAxis = synthesisHeight == 0 ? baseline : Math.Min(barHeight - (barHeight * yAxisRatio) + barTop, barHeight + barTop);
 
                 // Draw the castle bar
                 if (initialLoad && doAnimation)
@@ -464,18 +464,18 @@ namespace ActivityTracker.Interface
                     // Even and odd hours alternate between the two shades.
                     if (i % 2 == 0)
                     {
-                        barCastlePainter.Color = colorSelected;
+                        barCastlePainter.Color = evenHourColor;
                     }
                     else
                     {
-                        barCastlePainter.Color = colorUnselected;
+                        barCastlePainter.Color = oddHourColor;
                     }
 
                     viewCastlesPainter.Value.Add(barCastlePainter);
 
                     // Calculate the rect on which to draw the bar and its animation beginnings
-                    float animationStartY = right;
-                    float animationStartX = right;
+                    float animationStartY = baseline;
+                    float animationStartX = baseline;
                     float animationEndY = animationEndYAxis;
                     // On a later Initialize, viewCastles keeps its rects, so an existing bar
                     // starts animating from its current Top instead of from the baseline; only on
@@ -485,7 +485,7 @@ namespace ActivityTracker.Interface
                         animationStartY = viewCastles.Value[viewCastleIndex].Top;
                         animationStartX = animationStartY;
                         animationEndY = animationEndYAxis;
-                        viewCastles.Value[viewCastleIndex] = new RectF(castleMargin, animationStartX, castleMargin + castleWidth, right);
+                        viewCastles.Value[viewCastleIndex] = new RectF(castleMargin, animationStartX, castleMargin + castleWidth, baseline);
                     }
                     else
                     {
@@ -495,12 +495,12 @@ namespace ActivityTracker.Interface
                     // Only the first draw after Initialize, with the animation pending, builds
                     // painters, rects and animators; later draws reuse them by viewCastleIndex, so
                     // the build order here must match the drawing order.
-                    castleAnimators.Value.Add(CreateAnimator(viewCastleIndex, animationEndY, animationStartY, right, animationStartX - animationEndY == 0 || animationEndY != right ? false : true));
+                    castleAnimators.Value.Add(CreateAnimator(viewCastleIndex, animationEndY, animationStartY, baseline, animationStartX - animationEndY == 0 || animationEndY != baseline ? false : true));
                 }
                 
                 // Bars with no data are skipped unless their rect is still above the baseline, so
                 // a bar shrinking to zero stays visible until its animation reaches the bottom.
-                if (synthesisHeight > 0 || viewCastles.Value[viewCastleIndex].Top != right)
+                if (synthesisHeight > 0 || viewCastles.Value[viewCastleIndex].Top != baseline)
                 {
                     canvas.DrawRoundRect(viewCastles.Value[viewCastleIndex], 8 * screenSize.ScaledDensity, 8 * screenSize.ScaledDensity, viewCastlesPainter.Value[viewCastleIndex]);
                 }
@@ -514,7 +514,7 @@ namespace ActivityTracker.Interface
             textPaint.AntiAlias = true;
             textPaint.Color = Color.LightGray;
             textPaint.TextSize = 12 * screenSize.ScaledDensity;
-            canvas.DrawText(stepsTicks.ToString(), 0, left + 12 * screenSize.ScaledDensity, textPaint);
+            canvas.DrawText(stepsTicks.ToString(), 0, barTop + 12 * screenSize.ScaledDensity, textPaint);
         }
 
         void GenerateLabels()
@@ -597,11 +597,11 @@ namespace ActivityTracker.Interface
         ObjectAnimator CreateAnimator(int index, float animationEndYAxis, float animationStartYAxis, float bottomY, bool changeAlpha = false)
         {
             float density = hoursContext.Resources.DisplayMetrics.ScaledDensity;
-            float animationRange = (float)animationStartYAxis - animationEndYAxis;
+            float animationRange = animationStartYAxis - animationEndYAxis;
             float animationOffset = 15 * density;
             // When a bar grows (its start is below its end), the start is pulled up by the 15 *
             // density offset so the bar begins slightly taller than empty.
-            float adjustedStart = (float)animationStartYAxis > animationEndYAxis ? animationStartYAxis - animationOffset : animationStartYAxis;
+            float adjustedStart = animationStartYAxis > animationEndYAxis ? animationStartYAxis - animationOffset : animationStartYAxis;
             // Small targets near the baseline are also raised by the offset, unless start and end
             // are equal; this keeps short bars from disappearing behind the rounded corners.
             float adjustedEnd = animationRange < animationOffset && animationEndYAxis > bottomY - animationOffset && animationEndYAxis != animationStartYAxis ? animationEndYAxis - animationOffset : animationEndYAxis;
@@ -609,7 +609,7 @@ namespace ActivityTracker.Interface
             int animationSpeed = 500;
             // A move of exactly 15 * density is hidden and made instant: the bar is made
             // transparent and the duration is set to 0.
-            if (Math.Abs(animationEndYAxis - (float)animationStartYAxis) == animationOffset)
+            if (Math.Abs(animationEndYAxis - animationStartYAxis) == animationOffset)
             {
                 viewCastlesPainter.Value[index].Alpha = 0;
                 animationSpeed = 0;
