@@ -30,7 +30,7 @@ namespace ActivityTracker.Engine
 		System.Timers.Timer timer;
 		System.DateTime unixEpoch;
 		System.DateTime googleFitLaunchDate;
-		long currentTimeMillis;
+		long batchEndMillis;
 		long googleFitLaunchMillis;
 		static readonly object padlock = new object ();
 		int yearDif;
@@ -214,7 +214,7 @@ namespace ActivityTracker.Engine
 			// e.g. batch 2 runs from three years ago to two years ago. Ending on a whole local hour
 			// makes each hourly bucket one local clock hour; the times are epoch milliseconds.
 			System.DateTime nextHour = new System.DateTime (System.DateTime.Now.AddHours (1).Ticks / TimeSpan.TicksPerHour * TimeSpan.TicksPerHour, DateTimeKind.Local);
-			currentTimeMillis = (long)(nextHour.AddYears (-1 * yearDataBatch).ToUniversalTime () - unixEpoch).TotalMilliseconds;
+			batchEndMillis = (long)(nextHour.AddYears (-1 * yearDataBatch).ToUniversalTime () - unixEpoch).TotalMilliseconds;
 			long startTimeMillis = (long)(nextHour.AddYears (-1 * (yearDataBatch + 1)).ToUniversalTime () - unixEpoch).TotalMilliseconds;
 			emptyBatchCount = 0;
 
@@ -234,14 +234,14 @@ namespace ActivityTracker.Engine
 			// Computed in int before widening, so this stays in range only up to 24 days. 14 days
 			// gives 1,209,600,000 ms.
 			long dataRequestInterval = (dataRequestDaysInterval * 24 * 60 * 60 * 1000);
-			long startTime = currentTimeMillis - dataRequestInterval;
-			long endTime = currentTimeMillis;
+			long startTime = batchEndMillis - dataRequestInterval;
+			long endTime = batchEndMillis;
 
 			// A full year is 365 / 14 ≈ 26.07 windows, so this batch issues 27 calls.
-			int batchApiCalls = (int)Math.Ceiling ((double)((double)(currentTimeMillis-startTimeMillis) / (double)dataRequestInterval));
+			int batchApiCalls = (int)Math.Ceiling ((double)(batchEndMillis-startTimeMillis) / (double)dataRequestInterval);
 			if (yearDataBatch == 0) {
 				// Set only on the first batch and covers the whole span back to launch, for the log.
-				totalApiCalls = (int)Math.Ceiling ((double)((double)(currentTimeMillis-googleFitLaunchMillis) / (double)dataRequestInterval));
+				totalApiCalls = (int)Math.Ceiling ((double)(batchEndMillis-googleFitLaunchMillis) / (double)dataRequestInterval);
 			}
 
 			Toolkit.Log (string.Format ("YearDif:{0}, YearBatch:{1}, batchApiCalls:{2}", yearDif, yearDataBatch, totalApiCalls));
@@ -328,8 +328,8 @@ namespace ActivityTracker.Engine
 									dtDataStart_Local.Month,
 									dtDataStart_Local.Year);
 
-								// Inserting at 0 reverses bucket order within a window. Line 423
-								// re-sorts everything anyway.
+								// Inserting at 0 reverses bucket order within a window.
+								// FinalizeImport re-sorts everything anyway.
 								dataList.Insert (0, hour);
 							}
 						}
@@ -505,8 +505,8 @@ namespace ActivityTracker.Engine
 				engine.PopulateInternalArrays ();
 				Toolkit.ComputeTodayStats();
 
-				DataIO DataIO = new DataIO ();
-				DataIO.WriteDataToFile(AppState.Get.XMLLock, false);
+				DataIO dataIO = new DataIO ();
+				dataIO.WriteDataToFile(AppState.Get.XMLLock, false);
 
 				alertDialog.Dismiss ();
 				var activityIntent = new Intent ();

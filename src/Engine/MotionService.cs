@@ -131,7 +131,7 @@ namespace ActivityTracker.Engine
                 {
                     // Running in the foreground with an ongoing notification keeps the system from
                     // stopping the service while counting.
-                    this.StartForeground(this.notifications.OngoingNotificationId, this.notifications.NotificationBuilder);
+                    this.StartForeground(this.notifications.OngoingNotificationId, this.notifications.CurrentNotification);
                 }
             }
 

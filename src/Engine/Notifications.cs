@@ -29,13 +29,13 @@ namespace ActivityTracker.Engine
         public static readonly int ONGOING_NOTIFICATION_ID = 1;
         /// <summary>
         /// Daily, progress and weekly alerts all post under this id, so each new alert replaces the
-        /// previous one. The weekly id is not used by the code shown here.
+        /// previous one. The weekly id is not used.
         /// </summary>
         public static readonly int DAILY_NOTIFICATION_ID = 2;
         public static readonly int WEEKLY_NOTIFICATION_ID = 3;
 
         private Context context;
-        private Notification notificationBuilder;
+        private Notification notification;
         private NotificationManager notificationManager;
         private Android.Net.Uri notificationSound;
         private AudioAttributes audioAttributes;
@@ -63,11 +63,11 @@ namespace ActivityTracker.Engine
             }
         }
 
-        public Notification NotificationBuilder
+        public Notification CurrentNotification
         {
             get
             {
-                return notificationBuilder;
+                return notification;
             }
         }
 
@@ -136,7 +136,7 @@ namespace ActivityTracker.Engine
                 // sound is set on the notification itself.
                 if (Build.VERSION.SdkInt >= BuildVersionCodes.O)
                 {
-                    notificationBuilder = new NotificationCompat.Builder(context, channelId: CreateChannelId(notificationManager, notificationType))
+                    notification = new NotificationCompat.Builder(context, channelId: CreateChannelId(notificationManager, notificationType))
                         .SetContentText(subText)
                         .SetStyle(new NotificationCompat.BigTextStyle().BigText(subText))
                         .SetSmallIcon(Resource.Mipmap.ic_notification)
@@ -147,7 +147,7 @@ namespace ActivityTracker.Engine
                 }
                 else
                 {
-                    notificationBuilder = new NotificationCompat.Builder(context)
+                    notification = new NotificationCompat.Builder(context)
                         .SetContentText(subText)
                         .SetStyle(new NotificationCompat.BigTextStyle().BigText(subText))
                         .SetSmallIcon(Resource.Mipmap.ic_notification)
@@ -158,7 +158,7 @@ namespace ActivityTracker.Engine
                         .Build();
                 }
 
-                notificationManager.Notify(DAILY_NOTIFICATION_ID, notificationBuilder);
+                notificationManager.Notify(DAILY_NOTIFICATION_ID, notification);
 
 
                 return false;
@@ -215,7 +215,7 @@ namespace ActivityTracker.Engine
                 {
                     if (!AppState.Get.MainNotifTextOnly)
                     {
-                        notificationBuilder = new NotificationCompat.Builder(context, channelId: CreateChannelId(notificationManager, NotificationTypes.Ongoing))
+                        notification = new NotificationCompat.Builder(context, channelId: CreateChannelId(notificationManager, NotificationTypes.Ongoing))
                              .SetContentTitle(mainText)
                              .SetContentText(subText)
                              .SetSmallIcon(Resource.Mipmap.ic_notification)
@@ -228,7 +228,7 @@ namespace ActivityTracker.Engine
                     }
                     else
                     {
-                        notificationBuilder = new NotificationCompat.Builder(context, channelId: CreateChannelId(notificationManager, NotificationTypes.Ongoing))
+                        notification = new NotificationCompat.Builder(context, channelId: CreateChannelId(notificationManager, NotificationTypes.Ongoing))
                              .SetContentTitle(mainText)
                              .SetContentText(subText)
                              .SetSmallIcon(Resource.Mipmap.ic_notification)
@@ -246,7 +246,7 @@ namespace ActivityTracker.Engine
                 {
                     if (!AppState.Get.MainNotifTextOnly)
                     {
-                        notificationBuilder = new NotificationCompat.Builder(context)
+                        notification = new NotificationCompat.Builder(context)
                             .SetCustomContentView(notificationLayout)
                             .SetContentTitle(mainText)
                             .SetContentText(subText)
@@ -259,7 +259,7 @@ namespace ActivityTracker.Engine
                     }
                     else
                     {
-                        notificationBuilder = new NotificationCompat.Builder(context)
+                        notification = new NotificationCompat.Builder(context)
                             .SetContentTitle(mainText)
                             .SetContentText(subText)
                             .SetSmallIcon(Resource.Mipmap.ic_notification)
@@ -275,10 +275,10 @@ namespace ActivityTracker.Engine
 
 
                 // Returns true when the service is not running yet, so the caller can start it in
-                // the foreground using NotificationBuilder rather than posting it here.
+                // the foreground using CurrentNotification rather than posting it here.
                 if (isRunning)
                 {
-                    notificationManager.Notify(ONGOING_NOTIFICATION_ID, notificationBuilder);
+                    notificationManager.Notify(ONGOING_NOTIFICATION_ID, notification);
 
                     return false;
                 }
@@ -414,7 +414,7 @@ namespace ActivityTracker.Engine
             // Resolves the attribute in the style it points to, so the actual colour comes back.
             // Returns -1, which is white, if it can't be found.
             Android.Content.Res.TypedArray arr = context.ObtainStyledAttributes(typedValue.Data, new int[] { colorAttr });
-            int color = (int)arr.GetColor(0, -1);
+            int color = arr.GetColor(0, -1);
             arr.Recycle();
 
             return color;
