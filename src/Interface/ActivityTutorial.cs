@@ -88,18 +88,18 @@ namespace ActivityTracker.Interface
                     // The main screen below shows the imported days.
                     SendBroadcast(new Intent("RefreshInterface"));
 
-                    string alertMessage = Resources.GetString(Resource.String.v_backupImportSuccessfull);
-                    string alertMessageType = Resources.GetString(Resource.String.v_successAlert);
+                    string alertTitle = Resources.GetString(Resource.String.v_backupImportSuccessfull);
+                    string alertMessage = Resources.GetString(Resource.String.v_successAlert);
 
                     // A partial import still counts as a success, but it shows a different message
                     // and title.
                     if (allDataReceived == false)
 					{
-						alertMessage = Resources.GetString(Resource.String.v_backupImportOldActivityData);
-                        alertMessageType = Resources.GetString(Resource.String.v_tutorial_activity_1C);
+						alertTitle = Resources.GetString(Resource.String.v_backupImportOldActivityData);
+                        alertMessage = Resources.GetString(Resource.String.v_tutorial_activity_1C);
                     }
 
-                    CustomAlert customAlert = new CustomAlert(this, alertMessage, alertMessageType, CustomAlertTypes.Default);
+                    CustomAlert customAlert = new CustomAlert(this, alertTitle, alertMessage, CustomAlertTypes.Default);
                     customAlert.SetCanceledOnTouchOutside(false);
                     // Back and outside taps cannot close the alert. The only way out is the OK
                     // action, which does nothing beyond closing it.
@@ -130,14 +130,14 @@ namespace ActivityTracker.Interface
 
         public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [Android.Runtime.GeneratedEnum] Permission[] grantResults)
         {
-            // Request code 0 disables the button on the first page whatever the grant results are.
-            // Code 1 is swallowed, and other codes go to the base class.
-            if (requestCode == 0)
+            // BODY_SENSORS disables the button on the first page whatever the grant results are.
+            // NOTIFICATIONS is swallowed, and other codes go to the base class.
+            if (requestCode == ActivitySettings.BODY_SENSORS)
             {
                 swipeAdapter.GetItem(0);
                 swipeAdapter.DisableButton(0);
             }
-            else if (requestCode == 1)
+            else if (requestCode == ActivitySettings.NOTIFICATIONS)
             {
 
             }

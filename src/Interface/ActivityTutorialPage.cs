@@ -322,10 +322,10 @@ namespace ActivityTracker.Interface
 			this.pageButton.Background = buttonBorders;
 
 			if (pageNumber == 0) {
-				string[] PermissionsLocation = { Android.Manifest.Permission.BodySensors };
+				string[] requestedPermissions = { Android.Manifest.Permission.BodySensors };
 				// Below API 23 there is no runtime grant, so the support-library checker is used
 				// instead.
-				int permissionCheck = Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.M ? (int)Activity.CheckSelfPermission (PermissionsLocation [0]) : PermissionChecker.CheckSelfPermission (Activity, PermissionsLocation [0]);
+				int permissionCheck = Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.M ? (int)Activity.CheckSelfPermission (requestedPermissions [0]) : PermissionChecker.CheckSelfPermission (Activity, requestedPermissions [0]);
 
 				SensorManager manager = (SensorManager)Activity.GetSystemService (Context.SensorService);
 				Android.Hardware.Sensor countSensor = manager.GetDefaultSensor (SensorType.StepCounter);
@@ -336,17 +336,17 @@ namespace ActivityTracker.Interface
 					DisableButton ();
 				}
 
-                // The request code 0 here, and 1 on page 1, must match whatever handles the
-                // permission result in the activity.
+                // The request code BODY_SENSORS here, and NOTIFICATIONS on page 1, must match
+                // whatever handles the permission result in the activity.
                 this.pageButton.Click += delegate
                 {
 					if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.M) {
-						ActivityCompat.RequestPermissions (Activity, PermissionsLocation, 0);
+						ActivityCompat.RequestPermissions (Activity, requestedPermissions, ActivitySettings.BODY_SENSORS);
 					}
 				};
 			} else if (pageNumber == 1) {
-				string[] PermissionsLocation = { Android.Manifest.Permission.AccessNotificationPolicy };
-				int permissionCheck = Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.M ? (int)Activity.CheckSelfPermission (PermissionsLocation [0]) : PermissionChecker.CheckSelfPermission (Activity, PermissionsLocation [0]);
+				string[] requestedPermissions = { Android.Manifest.Permission.AccessNotificationPolicy };
+				int permissionCheck = Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.M ? (int)Activity.CheckSelfPermission (requestedPermissions [0]) : PermissionChecker.CheckSelfPermission (Activity, requestedPermissions [0]);
 
 				if (permissionCheck == (int)Permission.Granted) {
 					this.pageButton.SetTextColor (buttonDisabledTextColor);
@@ -355,7 +355,7 @@ namespace ActivityTracker.Interface
 				}
 
 				this.pageButton.Click += delegate {
-					ActivityCompat.RequestPermissions(Activity, PermissionsLocation, 1);
+					ActivityCompat.RequestPermissions(Activity, requestedPermissions, ActivitySettings.NOTIFICATIONS);
 				};
 			} else if (pageNumber == 5) {
 				this.pageButton.Click += ImportGoogleFit;
@@ -460,9 +460,7 @@ namespace ActivityTracker.Interface
 				border,solid
 			};
 
-			LayerDrawable shape = new LayerDrawable (layers);
-
-			return shape;
+			return new LayerDrawable (layers);
 		}
 
 		/// <summary>

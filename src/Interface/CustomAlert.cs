@@ -428,14 +428,12 @@ namespace ActivityTracker.Interface
 		LayerDrawable GetBorders(Color bgColor, int borderWidth)
 		{
 			// Eight values, one x and one y radius for each of the four corners, in pixels.
-			float[] radii = new float[] { 30, 30, 30, 30, 30, 30, 30, 30 };
-			float[] radii2 = new float[] { 30, 30, 30, 30, 30, 30, 30, 30 };
+			float[] outerRadii = new float[] { 30, 30, 30, 30, 30, 30, 30, 30 };
+			float[] innerRadii = new float[] { 30, 30, 30, 30, 30, 30, 30, 30 };
 			// RoundRectShape takes outer radii, an inner rect and inner radii; with a null rect,
-			// the shape is solid and the radii2 array is not used.
-			RectF rect = new RectF(borderWidth, borderWidth, borderWidth, borderWidth);
-
-			ShapeDrawable outerSD = new ShapeDrawable(new Android.Graphics.Drawables.Shapes.RoundRectShape(radii, null, radii2));
-			ShapeDrawable innerSD = new ShapeDrawable(new Android.Graphics.Drawables.Shapes.RoundRectShape(radii, null, radii2));
+			// the shape is solid and the innerRadii array is not used.
+			ShapeDrawable outerSD = new ShapeDrawable(new Android.Graphics.Drawables.Shapes.RoundRectShape(outerRadii, null, innerRadii));
+			ShapeDrawable innerSD = new ShapeDrawable(new Android.Graphics.Drawables.Shapes.RoundRectShape(outerRadii, null, innerRadii));
 
 			outerSD.Paint.Color = borderColor;
 			outerSD.Paint.SetStyle(Paint.Style.FillAndStroke);
@@ -451,9 +449,7 @@ namespace ActivityTracker.Interface
 			innerSD.SetPadding(borderWidth, 15, borderWidth, 15);
 
 			var drawLayer = new Android.Graphics.Drawables.Drawable[] { outerSD, innerSD };
-			var layerDRawble = new LayerDrawable(drawLayer);
-
-			return layerDRawble;
+			return new LayerDrawable(drawLayer);
 		}
 	}
 

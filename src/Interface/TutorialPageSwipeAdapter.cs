@@ -64,8 +64,6 @@ namespace ActivityTracker.Interface
 			Toolkit.Log ("TutorialPageSwipeAdapter");
 			Toolkit.Log (string.Format("pages.Count: {0}", pages.Count));
 
-			Fragment activity_page;
-
 			Bundle bundle = new Bundle ();
 
 			// A new page is created only when the position is past the end of the list. Pages are
@@ -91,9 +89,7 @@ namespace ActivityTracker.Interface
 				activityPage.Arguments = bundle;
 				pages.Add (activityPage);
 			}
-			activity_page = pages [position];
-
-			return activity_page;
+			return pages [position];
 		}
 
 		public void SetButtonText(int position, string text, bool allDataReceived) {

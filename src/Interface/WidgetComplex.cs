@@ -302,8 +302,8 @@ namespace ActivityTracker.Interface
             paintLabel.TextSize = fontSizeStatUnits;
             paintLabel.Color = Color.Gray;
 
-            Rect boundRect2 = new Rect();
-            paintLabel.GetTextBounds(statValueTitle, 0, statValueTitle.Length, boundRect2);
+            Rect titleBounds = new Rect();
+            paintLabel.GetTextBounds(statValueTitle, 0, statValueTitle.Length, titleBounds);
 
             // The unit line sits below the value line, using the value's measured height plus two
             // paddings.
@@ -327,15 +327,15 @@ namespace ActivityTracker.Interface
 
             // The hue goes from 0 (red) toward 85 as the target is approached, and is fixed at 85
             // once it is exceeded.
-            float bestProgress = ratio > 1f ? 85f : ((1f / 3f) * ratio) * 255f;
-            float bestLum = AppState.Get.TodayWidgetTheme == 0 ? 0.2f : 0.8f;
+            float hue = ratio > 1f ? 85f : ((1f / 3f) * ratio) * 255f;
+            float brightness = AppState.Get.TodayWidgetTheme == 0 ? 0.2f : 0.8f;
 
 
             float sizeStrokeWidth = 12f * (context.Resources.DisplayMetrics.ScaledDensity);
 
             // Saturation is given as 255, and HSV saturation is clamped to 1, so this is full
             // saturation.
-            var color = Color.HSVToColor(new float[] { bestProgress, 255, bestLum });
+            var color = Color.HSVToColor(new float[] { hue, 255, brightness });
 
             Shader shader = new SweepGradient(bitmapWidth / 2, bitmapHeight / 2, new int[] { (int)Color.Red, (int)Color.Yellow, (int)Color.Green }, new float[] { 0f, 0.45f, 1f });
             Matrix gradient_matrix = new Matrix();
@@ -402,11 +402,11 @@ namespace ActivityTracker.Interface
             paintStepsTitle.SetTypeface(Toolkit.AvenirDemiBoldFont(context));
 
             paintStepsTitle.TextAlign = Paint.Align.Left;
-            Rect boundRect2 = new Rect();
-            paintStepsTitle.GetTextBounds(stepsTitle, 0, stepsTitle.Length, boundRect2);
+            Rect titleBounds = new Rect();
+            paintStepsTitle.GetTextBounds(stepsTitle, 0, stepsTitle.Length, titleBounds);
 
             int yLabelSub = (int)(yLabel + boundRect.Height() + 20 * ((context.Resources.DisplayMetrics.Density)));
-            int xLabelSub = (bitmapWidth / 2) - boundRect2.CenterX() - ((int)sizeStrokeWidth / 3);
+            int xLabelSub = (bitmapWidth / 2) - titleBounds.CenterX() - ((int)sizeStrokeWidth / 3);
 
             //Draw Progress Bars
             canvas.DrawArc(sizeStrokeWidth / 2, sizeStrokeWidth / 2, bitmapWidth - sizeStrokeWidth / 2, bitmapHeight - sizeStrokeWidth / 2, -245f, (int)(360 * maxArcLength), false, progressBackgroundPaint);
