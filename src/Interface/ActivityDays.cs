@@ -427,7 +427,7 @@ namespace ActivityTracker.Interface
             layout.RemoveAllViews();
 
             customCastles = rowView.FindViewById<CustomCastles>(Resource.Id.customCastles);
-            customCastles.Initialize(Resources.DisplayMetrics, castleDataValues, castleDataSteps, castleDataDistance, castleDataCalories, castleDataBottomText, castleType, visibleCastles, targetDailySteps, /* showCoins */ true, 7, separatorOffset, renderedCastlesCount, animate);
+            customCastles.Initialize(Resources.DisplayMetrics, castleDataValues, castleDataSteps, castleDataDistance, castleDataCalories, castleDataBottomText, castleType, visibleCastles, targetDailySteps, /* hasGoalGuideline */ true, 7, separatorOffset, renderedCastlesCount, animate);
 
             layout.AddView(rowView);
         }

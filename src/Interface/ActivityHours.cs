@@ -500,19 +500,19 @@ namespace ActivityTracker.Interface
                 // The two-digit year suffix is kept only when the date falls before January 1 of
                 // the current year; dayIndex < DayOfYear means the date is still in this year. For
                 // 2023 the suffix is "'23".
-                string dateRest = "'" + year.ToString().Substring(2);
+                string yearSuffix = "'" + year.ToString().Substring(2);
                 if (dayIndex < DateTime.Now.DayOfYear)
-                    dateRest = "";
+                    yearSuffix = "";
 
                 if (AppState.Get.MetricSystem)
                 {
                     // The metric setting also decides date order: day/month when metric, month/day
                     // otherwise.
-                    labelGoalProgress.Text = string.Format("{0} {1}/{2} {3}", dayName, day, month, dateRest);
+                    labelGoalProgress.Text = string.Format("{0} {1}/{2} {3}", dayName, day, month, yearSuffix);
                 }
                 else
                 {
-                    labelGoalProgress.Text = string.Format("{0} {1}/{2} {3}", dayName, month, day, dateRest);
+                    labelGoalProgress.Text = string.Format("{0} {1}/{2} {3}", dayName, month, day, yearSuffix);
                 }
             }
         }

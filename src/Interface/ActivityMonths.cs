@@ -130,8 +130,8 @@ namespace ActivityTracker.Interface
 			options.InScaled = false;
 			Bitmap icons = Toolkit.GetIconsBitmap(this, options);
 
-			float scaledDensity = (float)Math.Round(Resources.DisplayMetrics.Density);
-			float iconSize = 30 * scaledDensity;
+			float densityFactor = (float)Math.Round(Resources.DisplayMetrics.Density);
+			float iconSize = 30 * densityFactor;
 
 			buttonClose = FindViewById<ImageView>(Resource.Id.ButtonClose);
 			buttonClose.SetImageBitmap(Bitmap.CreateBitmap(icons, (int)(1 * iconSize), (int)(0 * iconSize), (int)iconSize, (int)iconSize));
@@ -149,9 +149,6 @@ namespace ActivityTracker.Interface
 			alertDialog = alertDialogBuilder.Create();
 
 
-			DateTimeFormatInfo dateTimeInfo = DateTimeFormatInfo.CurrentInfo;
-			System.Globalization.Calendar calendar = dateTimeInfo.Calendar;
-
 			// This is integer division. A weekly target below 7 gives 0, and then any month with
 			// steps divides by zero and becomes Infinity.
 			targetDailySteps = AppState.Get.TargetWeeklySteps / 7;
@@ -166,9 +163,9 @@ namespace ActivityTracker.Interface
 			{
 				// MonthsArray is read newest first, and chart slots run oldest to newest from left
 				// to right. Example: with 3 months, slot 0 takes index 2.
-				int j = AppState.Get.MonthsArray.Count - i - 1;
+				int index = AppState.Get.MonthsArray.Count - i - 1;
 
-				ATMonth month = AppState.Get.MonthsArray[j];
+				ATMonth month = AppState.Get.MonthsArray[index];
 				int steps = month.steps;
 				int monthNumber = month.month;
 				int yearNumber = month.year;
@@ -178,14 +175,14 @@ namespace ActivityTracker.Interface
 					// A month's total is divided by the daily target, not a monthly one. Example:
 					// 150000 steps with a target of 10000 a day gives 15.0. When steps is 0 the
 					// division is skipped.
-					castleDataValues[i] = (float)steps / (float)targetDailySteps;
+					castleDataValues[i] = (float)steps / targetDailySteps;
 				}
 				else
 				{
 					castleDataValues[i] = 0.0f;
 				}
 				// Example: 12345 steps rounds to 12.3, shown as "12.3K".
-				double stepsInThousands = Math.Round(((double)steps / 1000.0), 1);
+				double stepsInThousands = Math.Round((steps / 1000.0), 1);
 				castleDataSteps[i] = ($"{stepsInThousands}K");
 				castleDataDistance[i] = Toolkit.FormatNumberByRegion(this, (float)(Math.Round(Toolkit.DistanceFromSteps(steps), 1)), 0);
 				castleDataCalories[i] = Toolkit.FormatNumberByRegion(this, (int)(Math.Round(Toolkit.CaloriesFromSteps(steps))));

@@ -170,11 +170,11 @@ namespace ActivityTracker.Interface
 			Bitmap iconsBitmap = Toolkit.GetIconsBitmap(this, options);
 
 			float density = (float)Math.Round(Resources.DisplayMetrics.Density);
-			float easyIcon = 30f * density;
+			float iconSize = 30f * density;
 
 			buttonClose = FindViewById<ImageView>(Activitytracker.Android.Resource.Id.buttonClose);
-			buttonClose.SetImageBitmap(Bitmap.CreateBitmap(iconsBitmap, (int)(easyIcon * 1), (int)(easyIcon * 0),
-			                                               (int)easyIcon, (int)easyIcon));
+			buttonClose.SetImageBitmap(Bitmap.CreateBitmap(iconsBitmap, (int)(iconSize * 1), (int)(iconSize * 0),
+			                                               (int)iconSize, (int)iconSize));
 
 
 			buttonClose.Click += delegate
@@ -236,8 +236,8 @@ namespace ActivityTracker.Interface
 				}
 
 				castleDataSteps[x] = Toolkit.FormatNumberByRegion(this, steps, 0);
-				castleDataDistance[x] = Toolkit.FormatNumberByRegion(this, (float)Math.Round(Toolkit.DistanceFromSteps((float)steps), 1)); // >>> Distance.
-				castleDataCalories[x] = Toolkit.FormatNumberByRegion(this, (int)Math.Round(Toolkit.CaloriesFromSteps((float)steps))); // >>> Calories.
+				castleDataDistance[x] = Toolkit.FormatNumberByRegion(this, (float)Math.Round(Toolkit.DistanceFromSteps(steps), 1)); // >>> Distance.
+				castleDataCalories[x] = Toolkit.FormatNumberByRegion(this, (int)Math.Round(Toolkit.CaloriesFromSteps(steps))); // >>> Calories.
 				castleDataBottomText[x] = week.ToString() + "/" + year.ToString(); // Bottom caption.
 			}
 	 
